@@ -1,0 +1,100 @@
+using UnityEngine;
+using DB.Physic.Car;
+
+namespace DB.Cars.Cockpit
+{
+	public class Toyota_Celica : CockpitController 
+	{
+		private Vector3	   	 	rotationAxis;
+		private Quaternion		baseRotation;
+
+		private Transform		ratioArrow;
+		private Transform		speedArrow;
+
+		private Material		deflectors;
+
+		private float			angle;
+
+
+		// Use this for initialization
+		public Toyota_Celica (Car car):base(car)
+		{			
+			rotationAxis =  new Vector3 (0f, 1f, -1.9f).normalized;
+			baseRotation = Quaternion.Euler(288f, 0f, 0f);
+			shiftLamp = new SimpleLamp ();
+			shiftLamp.CreateGO ();
+		}
+
+		public override void SetCar(BodyObject cockpitModel, CarPhysic phisics)
+		{					
+			base.SetCar (cockpitModel, phisics);				
+			var bundle = car.modelBundle;
+			ratioArrow = cocpitTransform.Find ("rpm_arrow");
+			speedArrow = cocpitTransform.Find ("speed_arrow");
+
+			//cockput1 baked shadow+env
+			cocpitMaterial = new Material (cockpit_base_shader);
+			cocpitMaterial.SetTexture ("_baseTexture", 	  bundle.GetObjectOrNull<Texture2D> ("car_11_cockpit_albedo"));
+			cocpitMaterial.SetTexture ("_paramTexture",   bundle.GetObjectOrNull<Texture2D> ("car_11_cockpit_surface"));
+			cocpitMaterial.SetTexture ("_detailsTexture", bundle.GetObjectOrNull<Texture2D> ("car_11_cockpit_details"));	
+			SetCockpitMaterial(cocpitMaterial, new GameObject[]{cocpitTransform.Find("Object007").gameObject});
+
+
+
+			steerMaterial  = new Material(cockpit_base_shader);
+			steerMaterial.SetTexture("_baseTexture",   bundle.GetObjectOrNull<Texture2D>("car_11_steer_albedo"));
+			steerMaterial.SetTexture("_paramTexture",  bundle.GetObjectOrNull<Texture2D>("car_11_steer_surface"));
+			steerMaterial.SetTexture("_detailsTexture",bundle.GetObjectOrNull<Texture2D>("car_11_steer_detail"));	
+			SetCockpitMaterial(steerMaterial, new GameObject[]{cocpitTransform.Find("steer_wheel").gameObject});		
+
+
+
+			dashboardMaterial  = new Material(cockpit_illum_opacue);			
+			dashboardMaterial.SetTexture("_baseTexture",   bundle.GetObjectOrNull<Texture2D>("car_11_cockpit_tablo"));					
+			SetCockpitMaterial(dashboardMaterial, new GameObject[]{cocpitTransform.Find("Object008").gameObject});		
+
+			arrowMaterial = new Material(cockpit_illum_alpha);			
+			arrowMaterial.SetTexture("_baseTexture",   bundle.GetObjectOrNull<Texture2D>("car_11_cockpit_arrow"));					
+			SetCockpitMaterial(arrowMaterial, new GameObject[]{cocpitTransform.Find("rpm_arrow").gameObject, cocpitTransform.Find("speed_arrow").gameObject});					
+
+			deflectors = new Material(cockpit_base_shader);			
+			deflectors.SetTexture("_baseTexture",   bundle.GetObjectOrNull<Texture2D>("car_11_deflector_albedo"));	
+			deflectors.SetTexture("_paramTexture",   bundle.GetObjectOrNull<Texture2D>("car_11_deflector_surface"));
+			deflectors.SetTexture("_detailsTexture",   bundle.GetObjectOrNull<Texture2D>("car_11_deflector_detail"));					
+			SetCockpitMaterial(deflectors, new GameObject[]{cocpitTransform.Find("Object004").gameObject});					
+
+
+
+			mirrorMaterial = new Material(cockpit_flatMirror);
+			mirrorMaterial.SetTexture ("_Cube", car.paint_Body._cubemap);
+			SetCockpitMaterial(mirrorMaterial, new GameObject[]{cocpitTransform.Find ("mirrors").gameObject});
+
+			shiftLamp.SetCar (cockpitModel, phisics);
+			shiftLamp.SetTransform (new Vector3 (-0.191f, 0.742f, 0.889f), Quaternion.Euler(0f, -1f, -90));
+		}
+
+		public override void Remove ()
+		{
+			base.Remove ();
+			if (deflectors != null) {
+				GameObject.Destroy (deflectors);
+			}
+		}
+
+
+		public override void Update()
+		{
+			base.Update ();			
+			float RR = phisics.engine.currentRPM / 8000f;
+			float RS = phisics.velocity.z / 66.66f;
+			angle = -100 + 200 * RR;
+			ratioArrow.localRotation = Quaternion.AngleAxis(angle, cocpitTransform.rotation * rotationAxis) * baseRotation;
+			angle = -100 + 200 * RS;
+			speedArrow.localRotation = Quaternion.AngleAxis(angle, cocpitTransform.rotation * rotationAxis) * baseRotation;	
+		}
+
+
+
+
+	}
+}

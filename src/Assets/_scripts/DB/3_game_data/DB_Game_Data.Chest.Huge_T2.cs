@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+
+namespace DB.Chest
+{
+    public class Huge_T2 : Chest
+    {
+        public Huge_T2(int seed) : base(ChestType.huge, seed)
+        {
+            this.chestModel = "huge";
+            this.content.goldMin = 20;
+            this.content.goldMax = 40;
+            this.content.silverMin = 15000;
+            this.content.silverMax = 25000;
+            this.content.resource_add_min = 115;
+            this.content.resource_add_max = 165;
+            this.content.resource_base_min = 110;
+            this.content.resource_base_max = 195;
+            this.content.booster_normal_min = 0;
+            this.content.booster_normal_max = 0;
+            this.content.booster_special_min = 180;
+            this.content.booster_special_max = 225;
+            this.content.booster_legenadry_min = 85;
+            this.content.booster_legenadry_max = 135;
+            this.content.collection_min = 70;
+            this.content.collection_max = 95;
+        }
+
+        public override int GetOpeningTime()
+        {
+            return 43200;
+        }
+
+        public override List<ResourceWeightData> GetResourcesList()
+        {
+            return new List<ResourceWeightData>(10)
+            {
+                new ResourceWeightData(ResourceID.plastic, 2, 200, 100),
+                new ResourceWeightData(ResourceID.chip, 2, 200, 100),
+                new ResourceWeightData(ResourceID.lubricate, 2, 90, 25),
+                new ResourceWeightData(ResourceID.rubber, 3, 90, 35),
+                new ResourceWeightData(ResourceID.valve, 50),
+                new ResourceWeightData(ResourceID.bolt, 75),
+                new ResourceWeightData(ResourceID.cogs, 50),
+                new ResourceWeightData(ResourceID.clamp, 70),
+                new ResourceWeightData(ResourceID.spring, 60),
+                new ResourceWeightData(ResourceID.wire, 60),
+                new ResourceWeightData(ResourceID.pipe, 1, 80, 25)
+            };
+        }
+    }
+}

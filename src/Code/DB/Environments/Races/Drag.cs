@@ -1,0 +1,31 @@
+using UnityEngine;
+
+using LanteTra;
+using LanteTra.UI;
+
+using DB.Race;
+
+using DB.Cars;
+using DB.Cars.Progress;
+
+using DB.Physic.Car;
+
+using DB.Progress.MetaData;
+
+using DB.Controllers;
+
+namespace DB.Environments.Races
+{
+	public class Drag : Race
+	{
+		public Drag (DB.Race.Race race) : base (race)
+		{
+		}
+
+
+		public override void Update ()
+		{
+			base.Update ();
+		}
+	}
+}

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Runtime.Remoting.Messaging;
+using UnityEngine;
+
+using DB.Progress;
+using DB.Progress.MetaData;
+using DB.Race;
+using DB.Race.Drag;
+using DB.Progress.Quests;
+using DB.Progress.Quests.Steps;
+using DB.Progress.Quests.Steps.Race;
+using DB.Progress.Quests.Steps.Resources;
+using DB.Progress.Quests.Steps.Economic;
+using DB.Progress.Rewards;
+using DB.Boosters;
+
+namespace DB.Progress.Quests.Region_3
+{
+	public class Quest_309 : VisibleQuest
+	{
+		public Quest_309()
+			: base (QuestID.region_3_quest_309, QuestType.important)
+		{
+			SetName("quest.name.region_3.quest_309");
+			SetSteps(new QuestStep[]
+				{
+					new OnlyGoodShift(this, 8, QuestStep.RaceTypeFilter.drag_expert, 160)
+				});
+			SetReward(new ProgressReward[]
+				{
+					new DB.Progress.Rewards.Boosters(BoosterId.car_sport_fuel_T2, 4), 
+					new DB.Progress.Rewards.Boosters(BoosterId.economy_card_T2, 3)
+				});
+		}
+		
+		public override string iconName { get { return "race"; } }
+
+		public override void BeginExecution()
+		{
+			GoToCitymap();
+		}
+			
+		public override void Complite()
+		{
+			base.Complite();
+		}
+			
+		public override void Finish()
+		{
+			base.Finish();
+			AddQuest(QuestID.region_3_quest_310);
+			AddQuest(QuestID.region_3_quest_311);
+		}
+			
+		public override void Init()
+		{
+			base.Init();
+		}
+			
+		protected override void Remove()
+		{
+			base.Remove();
+		}
+	}
+}

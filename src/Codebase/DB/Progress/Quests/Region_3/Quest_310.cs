@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Runtime.Remoting.Messaging;
+
+using DB.Progress;
+using DB.Progress.MetaData;
+using DB.Race;
+using DB.Race.Drag;
+using DB.Progress.Quests;
+using DB.Progress.Quests.Steps;
+using DB.Progress.Quests.Steps.Race;
+using DB.Progress.Quests.Steps.Resources;
+using DB.Progress.Quests.Steps.Economic;
+using DB.Progress.Rewards;
+
+namespace DB.Progress.Quests.Region_3
+{
+	public class Quest_310 : VisibleQuest
+	{
+		public Quest_310()
+			: base (QuestID.region_3_quest_310, QuestType.important)
+		{
+			SetName("quest.name.region_3.quest_310");
+			SetSteps(new QuestStep[]
+				{
+					new OpenChest(this, 5, 180)
+				});
+			SetReward(new ProgressReward[]
+				{
+					new Money(14000), 
+					new Resources(ResourceID.rubber, 1), 
+					new Resources(ResourceID.metall, 3), 
+					new Resources(ResourceID.aluminium, 2)
+				});
+		}
+		
+		public override string iconName { get { return "race"; } }
+
+		public override void BeginExecution()
+		{
+			GoToCitymap();
+		}
+			
+		public override void Complite()
+		{
+			base.Complite();
+		}
+			
+		public override void Finish()
+		{
+			base.Finish();
+		}
+			
+		public override void Init()
+		{
+			base.Init();
+		}
+			
+		protected override void Remove()
+		{
+			base.Remove();
+		}
+	}
+}

@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Runtime.Remoting.Messaging;
+using UnityEngine;
+
+using DB.Progress;
+using DB.Progress.MetaData;
+using DB.Race;
+using DB.Race.Drag;
+using DB.Progress.Quests;
+using DB.Progress.Quests.Steps;
+using DB.Progress.Quests.Steps.Race;
+using DB.Progress.Quests.Steps.Resources;
+using DB.Progress.Quests.Steps.Economic;
+using DB.Progress.Rewards;
+
+namespace DB.Progress.Quests.Region_3
+{
+	public class Quest_321 : VisibleQuest
+	{
+		public Quest_321()
+			: base (QuestID.region_3_quest_321, QuestType.important)
+		{
+			SetName("quest.name.region_3.quest_321");
+			SetSteps(new QuestStep[]
+				{
+					new NeckAndNeck(this, 0.03f, 6, 190)
+				});
+			SetReward(new ProgressReward[]
+				{
+					new Money(9000)
+				});
+		}
+		
+		public override string iconName { get { return "race"; } }
+
+		public override void BeginExecution()
+		{
+			GoToCitymap();
+		}
+			
+		public override void Complite()
+		{
+			base.Complite();
+		}
+			
+		public override void Finish()
+		{
+			base.Finish();
+		}
+			
+		public override void Init()
+		{
+			base.Init();
+		}
+			
+		protected override void Remove()
+		{
+			base.Remove();
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using System;
+using UnityEngine;
+
+namespace LanteTra.Images.Filter
+{
+    static class MaskBlend
+    {
+        static bool inited = false;
+        static Material material;
+
+        public static void Applay(Texture back, Texture forward, Texture mask, RenderTexture dest)
+        {
+            if (!inited) Init();
+
+            material.SetTexture("_back", back);
+            material.SetTexture("_front", forward);
+            material.SetTexture("_mask", mask);
+
+            Graphics.Blit(null, dest, material, 0);
+        }
+
+        static void Init()
+        {
+            if (inited) return;
+            inited = true;
+
+            Shader shader = Shader.Find("LanteTra/ImageFilters/MaskBlend");
+
+            if (shader == null)
+                throw new Exception("MaskBlend effect cant init shader");
+
+            material = new Material(shader);
+        }
+
+        public static void Release()
+        {
+
+        }
+    }
+}

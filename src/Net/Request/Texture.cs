@@ -1,0 +1,37 @@
+using System;
+using UnityEngine;
+
+namespace LanteTra.Net.Request {
+	/// <summary>
+	/// Обыкновенная загрузка текстуры
+	/// </summary>
+	public class Texture : Request {
+
+		public Texture (string url, Action<Texture2D> callback)
+		{
+			www = new WWW (url);
+			Debug.Log ("запускаем загрузку тексткрки " + url);
+			this.callback = callback;
+		}
+
+		private Action<Texture2D> callback;
+
+		public override void Update ()
+		{
+			base.Update ();
+			if (www != null && www.isDone) {
+				Texture2D texture = null;
+
+				try {
+					texture = www.texture;
+				} catch (Exception e) {
+					Debug.LogError ("ошибка чтения текстуры " + e.Message + "\n " + www.text + "\n");
+				}
+				Close ();
+				if (callback != null) {
+					callback (texture);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using DB.BonusCards;
+
+namespace DB.Events
+{
+    public class Resource_FuelSpend : Event
+    {
+        public readonly int delta;
+
+        public Resource_FuelSpend(int delta)
+        {
+            this.delta = delta;
+        }
+    }
+}

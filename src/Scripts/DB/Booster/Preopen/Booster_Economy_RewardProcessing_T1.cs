@@ -1,0 +1,27 @@
+using DB.Boosters;
+using DB.Race;
+using UnityEngine;
+using DB.GUI;
+
+namespace DB.Boosters
+{
+    public class Economy_Reward_Processing_T1 : Booster
+    {
+        public Economy_Reward_Processing_T1() : base(BoosterId.economy_reward_processing_T1, BoosterTarget.character, DB.Cards.CardsTier.normal)
+        {
+
+        }
+
+        public override void BindToPlayer(RaceMember player)
+        {
+            base.BindToPlayer(player);
+            player.onFinalRewardProcessing += RewardProicessing;
+        }
+
+        void RewardProicessing(ref float multiplier)
+        {
+            multiplier *= 2;
+            new DB.GUI.BoosterActivation(this, false);
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using LanteTra.Common;
+using LanteTra.UI;
+using UnityEngine;
+using DB.Progress;
+
+namespace DB.Cards
+{
+    public class FuelCard : BonusCard
+    {
+        public readonly int amount;
+        public FuelCard(int amount) : base(CardType.fuel, 0)
+        {
+            this.amount = amount;
+        }
+
+        public override Element CreateSmallGUI()
+        {
+            var root = base.CreateSmallGUI();
+            var icon = new TexturedRect().SetSprite(Atlas.Get("shared")[
+                "icon.fuel.large"], SpriteSetMode.textureAndSize).AppendTo(root).Style("center:0px;middle:-0.015sh;").Hide() as TexturedRect;
+            var text = new Label(new Unit(0.035f, SUnit.screenHeight))
+                .SetText("x" + amount, false)
+                .SDF_Effect_Stroke(new Color(64 / 255f, 81 / 255f, 96 / 255f), 0.5f, 0.25f)
+                .Style("width:100%;bottom:0px;height:0.055sh;color:#7eeae1;")
+                .AppendTo(root);
+            
+            return root;
+        }
+
+        public override void GetBonus(CardSource source)
+        {
+            base.GetBonus(source);
+            PlayerState.AddFuel(amount);
+        }
+    }
+}
