@@ -2,7 +2,6 @@ using System;
 using LanteTra.UI;
 using UnityEngine;
 using DB.GUI.Garage.Storage;
-using System.Runtime.Remoting.Messaging;
 using LanteTra;
 
 namespace DB.GUI.Garage.Storage

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.Remoting.Messaging;
 
 using DB.Progress;
 using DB.Progress.MetaData;
