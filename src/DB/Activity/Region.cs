@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Text;
 using System;
 using UnityEngine;
-using DB.Core;
 using DB.Cars;
 using DB.Cards;
 using DB.Race;

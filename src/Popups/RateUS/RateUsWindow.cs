@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DB.Chest;
 using DB.Progress.MetaData;
-using DB.Progress.Params;
 using LanteTra;
 using LanteTra.UI;
 using LanteTra.UI.Animations;

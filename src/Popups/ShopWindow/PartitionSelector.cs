@@ -1,5 +1,4 @@
 using DB.Chest;
-using DB.Progress.Params;
 using LanteTra;
 using LanteTra.UI.Animations;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using DB.Physic.Car;
 using LanteTra;
 using LanteTra.UI;
-using LanteTra.Utility;
 using UnityEngine;
 
 namespace DB.Cars

@@ -4,7 +4,6 @@ using LanteTra;
 using LanteTra.UI;
 using Rect = LanteTra.UI.Rect;
 using DB.GUI.Controllers;
-using DB.Controllers;
 
 namespace DB.GUI
 {

@@ -4,7 +4,6 @@ using LanteTra;
 using DB.Cars;
 using DB.Cars.Animator;
 using UnityEngine;
-using DB.Physic.GearBox;
 using System.Collections.Generic;
 using LanteTra.DataProcess;
 

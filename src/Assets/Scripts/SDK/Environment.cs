@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LanteTra;
 using LanteTra.UI;
 using DB.Events;
-using DB.Question;
 using LanteTra.Develop;
 
 namespace LanteTra {

@@ -11,12 +11,10 @@ using DB.Cars;
 using DB.GUI;
 using DB.Progress;
 using DB.Physic.Car;
-using DB.Progress.JSON;
 using DB.Progress.MetaData;
 
 using DB.Events;
 
-using DB.Events.Arguments;
 
 namespace DB.Environments
 {

@@ -1,22 +1,18 @@
 using System.Collections.Generic;
 
-using LanteTra.UI.Gizmo;
 using LanteTra.UI;
 using DB.GUI.Controllers;
 
 using DB.Physic.Car;
 
-using DebugKits;
 using DB.Cars;
 using UnityEngine;
 using UnityEngine.Rendering;
 using DB.ProfileSelect;
-using DB.Cars.Items;
 using System;
 using LanteTra;
 using LanteTra.Common;
 using DB.GUI.Cameras;
-using DB.ControllModes;
 
 namespace DB.Environments
 {

@@ -9,32 +9,23 @@ using DB.Physic.Car.Modificators;
 using DB.Physic.Objects;
 using DB.Physic.Objects.Part;
 using DB.Physic;
-using DB.Physic.Objects.Part.Decal;
 
 using DB.Cars.Generators;
-using DB.Cars.Generators.Decals;
 
 using DB.Cars;
 
 using DB.GUI;
 using UnityEngine;
-using LanteTra.UI.Gizmo;
 using DB.Physic.Car;
 
-using DB.Controllers;
 
-using DB.Tests;
 using DB.GUI.Controllers;
 using DB.Effects;
 
-using DB.Textures;
 
 using LanteTra.Tools.Unity;
 
-using DB.Physic.Car.Modificators.Torques;
 
-using DB.Shaders;
-using DB.Garages.Items.Paint;
 
 using UnityEngine.Rendering;
 

@@ -8,7 +8,6 @@ using LanteTra.Develop;
 using LanteTra.UI;
 using LanteTra.UI.Advanced;
 
-using DB.GUI.Garage.Sales;
 
 using UnityEngine;
 

@@ -1,11 +1,9 @@
 using System.IO;
 
 using LanteTra;
-using LanteTra.Random;
 using LanteTra.UI;
 using LanteTra.UI.Advanced;
 
-using DB.GUI.Garage.Sales;
 
 using DB.Environments;
 using DB.Progress;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using LanteTra.Utility;
 using LanteTra.UI;
 using LanteTra.UI.Advanced;
 

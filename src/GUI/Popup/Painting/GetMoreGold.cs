@@ -5,7 +5,6 @@ using LanteTra;
 using LanteTra.UI;
 using LanteTra.UI.Advanced;
 
-using DB.GUI.Shop;
 using DB.Progress;
 
 namespace DB.GUI.Garage.Painting

@@ -6,7 +6,6 @@ using DB.GUI.CityMap;
 using DB.GUI.Controllers;
 using DB.GUI.Garage;
 using DB.GUI.Tutorial;
-using DB.GUI.Tutorial.GarageScene;
 using DB.Progress.Rewards;
 using LanteTra;
 using LanteTra.UI.Animations;

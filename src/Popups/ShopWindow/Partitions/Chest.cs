@@ -1,6 +1,5 @@
 using System;
 using DB.Chest;
-using DB.Progress.Params;
 using UnityEngine;
 using LanteTra.UI;
 using LanteTra;

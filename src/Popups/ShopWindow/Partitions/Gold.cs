@@ -1,4 +1,3 @@
-using DB.Progress.Params;
 using DB.IAP;
 using UnityEngine;
 using LanteTra.UI;

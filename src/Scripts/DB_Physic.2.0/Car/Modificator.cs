@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using LanteTra;
-using LanteTra.Audio;
 using DB.Physic.Car;
 using LanteTra.UI;
 using DB.Events;

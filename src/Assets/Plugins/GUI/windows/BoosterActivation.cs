@@ -3,7 +3,6 @@ namespace DB.GUI {
 	using UnityEngine;
 	using LanteTra;
 	using DB.Boosters;
-	using DB.Boosters.Avatars;
 	using System.Collections.Generic;
 
 	public class BoosterActivation : TexturedRect

@@ -3,11 +3,9 @@ namespace DB.GUI {
 	using UnityEngine;
 	using LanteTra;
 	using DB.Boosters;
-	using DB.Boosters.Avatars;
 	using DB.Activty;
 	using DB.Cars;
 	using DB.Cards;
-	using DB.Garage;
 
 	public class BoosterSmall : TexturedRect
 	{

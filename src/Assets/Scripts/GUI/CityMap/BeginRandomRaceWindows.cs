@@ -3,7 +3,6 @@ using LanteTra;
 using LanteTra.UI;
 using DB;
 using DB.Activty;
-using LanteTra.Graphics;
 using DB.Cars;
 using DB.Progress;
 using DB.Environments;

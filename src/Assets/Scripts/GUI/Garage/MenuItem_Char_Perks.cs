@@ -7,7 +7,6 @@ using U = DB.Progress;
 using DB.Environments;
 using DB.GUI.Garage;
 using DB.GUI;
-using DB.GUI.WorldMap;
 using DB.Events;
 
 namespace DB.GUI.Garage

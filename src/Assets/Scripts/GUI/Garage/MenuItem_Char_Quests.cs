@@ -5,7 +5,6 @@ using LanteTra;
 using DB.Environments;
 using DB.GUI.Garage;
 using DB.GUI;
-using DB.GUI.WorldMap;
 using DB.GUI.Garage.Quests;
 using DB.Events;
 

@@ -1,6 +1,5 @@
 using DB.Cars;
 using DB.Environments;
-using DB.Triggers;
 using DB.Activty;
 namespace DB.Race.Drag
 {

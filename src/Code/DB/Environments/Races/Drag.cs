@@ -6,13 +6,11 @@ using LanteTra.UI;
 using DB.Race;
 
 using DB.Cars;
-using DB.Cars.Progress;
 
 using DB.Physic.Car;
 
 using DB.Progress.MetaData;
 
-using DB.Controllers;
 
 namespace DB.Environments.Races
 {

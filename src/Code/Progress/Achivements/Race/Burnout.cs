@@ -1,6 +1,5 @@
 using DB.Events;
 using DB.Race;
-using DB.Race.Classic;
 using DB.Race.Drag;
 using DB.Progress.Statistic;
 

@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 
 using DB.Cars;
-using DB.GUI.Garage.Selector;
 using DB.Progress.Collections;
 
 using UnityEngine;
 using UnityEngine.Purchasing;
 
 using LanteTra;
-using LanteTra.JSON;
 using LanteTra.UI;
 using LanteTra.UI.Animations;
 

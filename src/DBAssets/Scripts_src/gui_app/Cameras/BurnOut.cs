@@ -1,7 +1,6 @@
 using UnityEngine;
 using DB.Physic.Car;
 using DB.Race;
-using LanteTra.Units;
 using LanteTra.UI;
 using LanteTra.Tools.Unity;
 

@@ -2,11 +2,9 @@ using UnityEngine;
 
 using DB.Physic.Car;
 using LanteTra.UI;
-using LanteTra.Units;
 using LanteTra.Tools.Unity;
 using LanteTra.Math;
 
-using DB.GUI.Widgets;
 
 namespace DB
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using LanteTra.UI;
-using LanteTra.Units;
 using LanteTra.Tools.Unity;
 using LanteTra.Math;
 

@@ -5,13 +5,10 @@ using LanteTra;
 using LanteTra.UI;
 using DB.GUI.MainMenu;
 using DB.Events;
-using DM;
-using DB.GarageToolkits;
 
 namespace DB.GUI.Controllers
 {
     using TexturedRect = LanteTra.UI.TexturedRect;
-	using Common;
 	using Garage;
 	using Unit = LanteTra.UI.Unit;
 

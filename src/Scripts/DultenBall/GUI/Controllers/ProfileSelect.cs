@@ -1,6 +1,5 @@
 using LanteTra;
 using LanteTra.UI;
-using DM;
 using UnityEngine;
 using DB.GUI.Popup;
 using LanteTra.Develop;

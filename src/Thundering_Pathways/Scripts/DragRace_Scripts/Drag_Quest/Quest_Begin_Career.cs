@@ -6,7 +6,6 @@ using LanteTra.UI;
 using LanteTra.DataProcess;
 using DB.Environments;
 using LanteTra.Tools.Unity;
-using LanteTra.Tools.Unity.EffectsSynthesizer;
 using DB;
 using DB.Race.Bots;
 using DB.Race.Drag;

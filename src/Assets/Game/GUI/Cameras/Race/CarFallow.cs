@@ -3,7 +3,6 @@ using DB.Physic.Car;
 using LanteTra.UI;
 using LanteTra;
 using UnityEngine;
-using LanteTra.Tools.Common;
 using System.Collections.Generic;
 using DB.Physic;
 using LanteTra.Tools.Unity;

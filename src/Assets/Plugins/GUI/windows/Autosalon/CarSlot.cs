@@ -2,12 +2,8 @@ namespace DB.GUI.Autosalon {
 	using LanteTra.UI;
 	using UnityEngine;
 	using LanteTra;
-	using LanteTra.FUSM;
 	using DB.Cars;
 	using DB.GUI;
-	using DB.Databasing;
-	using DB.Appbar;
-	using DB.Garage;
 
 	public class CarSlot : TexturedRect
 	{

@@ -4,7 +4,6 @@ namespace DB.GUI.Autosalon {
 	using LanteTra;
 	using DB.Cars;
 	using DB.Environments;
-	using DB.Databasing;
 	using DB.Activty;
 	using System.Collections.Generic;
 

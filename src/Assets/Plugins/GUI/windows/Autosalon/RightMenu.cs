@@ -5,7 +5,6 @@ namespace DB.GUI.Autosalon {
 	using DB.Cars;
 	using DB.Activty;
 	using DB.Environments;
-	using DB.Databasing;
 
 	public class RightMenu : TexturedRect
 	{

@@ -14,7 +14,6 @@ using DB.GUI.Controllers;
 using DB.GUI.Garage.Tuning;
 using DB.Progress;
 using DB.Progress.MetaData;
-using LannoRia;
 using UnityEngine;
 
 namespace DB.Progress.Quests.Training

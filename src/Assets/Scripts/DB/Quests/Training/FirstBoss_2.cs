@@ -5,7 +5,6 @@ using DB.GUI.CityMap;
 using DB.GUI.Tutorial;
 using DB.Physic.Car.Modificators;
 using DB.Progress.MetaData;
-using DB.Tracking;
 using LanteTra;
 using LanteTra.UI;
 using LanteTra.UI.Animations;
@@ -16,7 +15,6 @@ using DB.Environments;
 using DB.Events;
 using DB.GUI.Controllers;
 using DB.GUI.Garage.Tuning;
-using LannoRia;
 
 namespace DB.Progress.Quests.Training
 {

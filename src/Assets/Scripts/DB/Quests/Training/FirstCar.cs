@@ -1,10 +1,8 @@
 using System.Runtime;
 using System.Security.Authentication;
 using DB.Events;
-using DB.Tracking;
 using LanteTra;
 using LanteTra.UI;
-using LannoRia;
 
 namespace DB.Progress.Quests.Training
 {

@@ -10,7 +10,6 @@ using DB.GUI;
 using DB.GUI.Garage.Tuning;
 using DB.GUI.Tutorial;
 using LanteTra;
-using LannoRia;
 
 namespace DB.Progress.Quests.Training
 {

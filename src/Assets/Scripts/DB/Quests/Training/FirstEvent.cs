@@ -9,7 +9,6 @@ using DB.GUI.CityMap;
 using DB.GUI.Controllers;
 using DB.Progress.MetaData;
 using LanteTra;
-using LannoRia;
 using UnityEngine;
 
 namespace DB.Progress.Quests.Training

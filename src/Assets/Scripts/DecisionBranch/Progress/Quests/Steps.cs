@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using DB.City.NPC;
 using DB.Events;
 using DB.GUI;
 using LanteTra;
 using LanteTra.Common;
-using DB.Race.Branching;
 using LanteTra.Develop;
-using LanteTra.Input;
 using DB.Activty;
 using DB.RacingCar;
 using DB.Race;
 using DB.Race.Drag;
-using DB.RacingCar.VisualControllers;
 namespace DB.Progress.Quests
 {
     public abstract class QuestStep

@@ -3,14 +3,12 @@ using DB.Environments;
 using DB.Race.Bots.Drag;
 using DB.Cars;
 using LanteTra;
-using DB.Debug;
 using DB.Physic.Car;
 using UnityEngine;
 using DB.GUI.Cameras;
 using DB.GUI.Race.RaceEnded;
 using DB.Race.Bots;
 using DB.GUI.Race;
-using DB.GUI.Challenges;
 using DB.Events;
 using Base = DB.Race.Drag.Drag_Base;
 

@@ -4,7 +4,6 @@ using DB.Race.Bots.Drag;
 using DB.Cars;
 using LanteTra;
 using LanteTra.Tools.Unity;
-using DB.Debug;
 using DB.Physic.Car;
 using UnityEngine;
 using DB.GUI.Cameras;
@@ -12,7 +11,6 @@ using DB.GUI.Race.RaceEnded;
 using DB.Race.Bots;
 using DB.GUI.Race;
 using LanteTra.UI;
-using DB.GUI.Challenges;
 using DB.Events;
 using Base = DB.Race.Drag.Drag_Random;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using LanteTra.UI;
-using DB.Animations;
 
 using Tools = LanteTra.Tools;
 

@@ -5,7 +5,6 @@ using LanteTra.Develop;
 using LanteTra.UI;
 using LanteTra.UI.Advanced;
 using LanteTra.Tools.Unity;
-using LanteTra.Unity;
 using DB;
 using DB.GUI;
 using DB.GUI.Garage;

@@ -4,7 +4,6 @@ using LanteTra;
 using LanteTra.UI;
 using LanteTra.UI.Advanced;
 using LanteTra.Tools.Unity;
-using LanteTra.Unity;
 using DB.GUI.Garage.Storage;
 using DB;
 using DB.Boosters;

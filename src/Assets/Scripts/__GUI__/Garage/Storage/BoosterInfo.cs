@@ -4,7 +4,6 @@ using LanteTra;
 using LanteTra.Develop;
 using LanteTra.UI;
 using LanteTra.Tools.Unity;
-using LanteTra.Unity;
 using DB.Boosters;
 using DB.Progress;
 using DB.GUI.Popup;

@@ -4,11 +4,9 @@ namespace DB.GUI.Race.RaceEnded.Results
 	using DB.Race;
 	using DB.Race.Drag;
 	using LanteTra;
-	using LanteTra.Exstensions;
 	using LanteTra.UI;
 	using LanteTra.UI.Animations;
 	using LanteTra.UI.Animations.Label;
-	using LanteTra.Vectors;
 	using System;
 	using System.Collections.Generic;
 	using UnityEngine;

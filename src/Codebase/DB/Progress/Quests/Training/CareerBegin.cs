@@ -7,15 +7,11 @@ using DB.Progress.Quests;
 using DB.Boosters;
 using DB.Progress.Rewards;
 using DB.Progress.MetaData;
-using DB.Progress.MetaData.Definitions;
-using DB.Convertor;
 using DB.Race.Drag;
-using DB.Race.Drag.DragScripts;
 using DB.Race.Scripts.Drag;
 using UnityEngine;
 using LanteTra;
 using LanteTra.UI;
-using LanteTra.Unity;
 using LanteTra.Common;
 using System.Text;
 

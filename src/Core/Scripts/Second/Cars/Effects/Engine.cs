@@ -1,4 +1,3 @@
-using DB.Cars.Settings;
 using DB.Physic.Car;
 using LanteTra;
 using LanteTra.Common;

@@ -3,7 +3,6 @@ using LanteTra.Tools.Unity;
 using DB.Physic.Car;
 using DB.Physic;
 using LanteTra.Common;
-using DB.Physic.Calculate;
 
 namespace DB.Cars.Effects
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DB.BonusCards;
 
 namespace DB.Events
 {

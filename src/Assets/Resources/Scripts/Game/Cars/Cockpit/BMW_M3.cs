@@ -1,6 +1,5 @@
 using UnityEngine;
 using DB.Physic.Car;
-using LanteTra.Extentions;
 
 namespace DB.Cars.Cockpit
 {

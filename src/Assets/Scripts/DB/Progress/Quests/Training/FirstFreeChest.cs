@@ -1,5 +1,4 @@
 using DB.GUI.Tutorial;
-using DB.Race.Opponent;
 using LanteTra.UI.Animations;
 namespace DB.Progress.Quests.Training
 {

@@ -4,7 +4,6 @@ using DB.GUI;
 using DB.GUI.Tutorial;
 using DB.GUI.Garage.Quests;
 using DB.Progress.MetaData;
-using LanteTra.Timing;
 using DB.Progress;
 namespace DB.Progress.Quests.Training
 {

@@ -7,7 +7,6 @@ using DB.GUI.Tutorial;
 using DB.Race;
 using DB.Race.Drag;
 using DB.Race.Scripts.Drag;
-using LanteTra.Timing;
 using DB.Progress.MetaData;
 
 namespace DB.Progress.Quests.Training

@@ -1,5 +1,4 @@
 using DB.GUI.Race.RaceEnded;
-using DB.Race.Opponent;
 namespace DB.Progress.Quests.Training
 {
 	public class FirstRandomChest:HiddenQuest

@@ -3,8 +3,6 @@ using UnityEngine;
 using LanteTra.Common;
 using DB.Events;
 using DB.GUI.Rewards;
-using DB.Resources;
-using DB.States;
 using DB.Progress.Collections;
 using System;
 using System.Collections.Generic;

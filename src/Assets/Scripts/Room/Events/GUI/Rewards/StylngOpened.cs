@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 
 using LanteTra.UI;
-using DB.Animations;
 
 using Tools = LanteTra.Tools;
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using LanteTra.UI;
 using DB.Activty;
 using DB.Progress;
-using DB.Shop;
 
 namespace DB.GUI.Race.RaceEnded
 {

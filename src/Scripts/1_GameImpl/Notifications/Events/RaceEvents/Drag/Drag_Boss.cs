@@ -1,6 +1,5 @@
 using UnityEngine;
 using DB.Cars;
-using DB.GUI.Booster;
 using DB.Boosters;
 using DB.Physic.Car;
 using DB.Progress.Quests;

@@ -3,7 +3,6 @@ using DB.Physic.Car;
 using DB.Race.Scripts.Drag;
 using DB.Activty;
 using DB.Boosters;
-using DB.GUI.Booster;
 using DB.Cards;
 
 namespace DB.Race.Drag

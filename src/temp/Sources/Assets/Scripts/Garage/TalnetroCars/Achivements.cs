@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using LanteTra;
 using DB.Progress;
-using DB.Economy;
 using DB.Cars;
 using DB.GUI.Garage;
 using LanteTra.UI;

@@ -2,7 +2,6 @@ namespace DB.GUI.Garage.Burger
 {
 	using System;
 	using DB.PremiumShop;
-	using DB.GUI.Garage.ToolkitBoxes;
 	using LanteTra;
 	using LanteTra.UI;
 	using UnityEngine;

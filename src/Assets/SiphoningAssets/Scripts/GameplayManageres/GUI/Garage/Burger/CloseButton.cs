@@ -3,7 +3,6 @@ namespace DB.GUI.Garage.Burger
 	using System;
 	using UnityEngine;
 	using DB.PremiumShop;
-	using DB.GUI.Garage.ToolkitBoxes;
 	using LanteTra;
 	using LanteTra.UI;
 

@@ -1,7 +1,6 @@
 namespace DB.GUI.Garage.Burger
 {
 	using DB.PremiumShop;
-	using DB.GUI.Garage.ToolkitBoxes;
 	using LanteTra;
 	using LanteTra.UI;
 
