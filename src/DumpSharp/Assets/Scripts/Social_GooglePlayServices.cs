@@ -8,9 +8,7 @@ using UnityEngine.SocialPlatforms;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
-using GooglePlayGames.BasicApi.Multiplayer;
 
-using GooglePlayGames.BasicApi.Nearby;
 
 using GooglePlayGames.BasicApi.Events;
 
