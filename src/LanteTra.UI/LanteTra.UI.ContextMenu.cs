@@ -57,7 +57,7 @@ namespace LanteTra.UI
                 var labelElement = new Label(new Unit(17), TextAlign.left, TextVAlign.top, null)
                     .SetAutosize(false, false)
                     .SetTextAreaSize(new Vector2(500, 25))
-                    .SetText(item.text, relative: true)
+                    .SetText(item.text)
                     .SDF_SetThreshold(0.2F, 0.5F)
                     .Style("top:0px;left:10px;width:100%;height:100%;")
                     .AppendTo(z) as Label;

@@ -6,6 +6,7 @@ using LanteTra;
 using LanteTra.UI;
 using LanteTra.Tools.Unity;
 using DB.Progress.Quests;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Garage.Quests.Thumbs
 {

@@ -8,6 +8,7 @@ using DB.Physic.Car;
 using DB.GUI.Cameras;
 using Rect = LanteTra.UI.Rect;
 using Event = LanteTra.UI.Event;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Race
 {

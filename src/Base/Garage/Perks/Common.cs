@@ -7,6 +7,7 @@ using LanteTra;
 using LanteTra.UI;
 
 using LanteTra.Tools.Unity;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Garage.Perks
 {

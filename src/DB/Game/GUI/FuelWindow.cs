@@ -4,6 +4,7 @@ using LanteTra;
 using LanteTra.UI;
 using DB.Progress;
 using DB.GO.Tank;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI
 {

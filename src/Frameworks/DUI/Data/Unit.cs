@@ -35,6 +35,11 @@ namespace LanteTra.UI
             return new Unit(screenHeight, SUnit.screenHeight);
         }
 
+        public static Unit screenHeight(float value)
+        {
+            return new Unit(value, SUnit.screenHeight);
+        }
+
         public static Unit operator *(Unit a, float k)
         {
             Unit b = a;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using LanteTra;
 using LanteTra.UI;
 using Rect = LanteTra.UI.Rect;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Race.Heating
 {

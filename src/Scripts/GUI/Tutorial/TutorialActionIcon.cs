@@ -1,6 +1,7 @@
 namespace DB.GUI.Tutorial
 {
 	using LanteTra.UI;
+	using Animations = LanteTra.UI.Animations;
 
 	public abstract class ActionIcon : Rect
 	{

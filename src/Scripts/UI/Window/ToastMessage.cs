@@ -7,6 +7,7 @@ using LanteTra.UI;
 using UnityEngine;
 
 using Action = System.Action;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI {
 	public class ToastMessage : TileTextureRect {

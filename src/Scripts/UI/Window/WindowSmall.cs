@@ -3,6 +3,7 @@ using LanteTra.UI;
 using UnityEngine;
 
 using Env = LanteTra.Environment;
+using Animations = LanteTra.UI.Animations;
 
 
 namespace DB.GUI

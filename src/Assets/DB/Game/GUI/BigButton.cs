@@ -3,6 +3,7 @@ using LanteTra;
 using LanteTra.UI;
 using System;
 using Event = LanteTra.UI.Event;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI
 {

@@ -2,6 +2,7 @@ using LanteTra;
 using LanteTra.UI;
 using DB.Progress;
 using UnityEngine;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.PremiumShop
 {

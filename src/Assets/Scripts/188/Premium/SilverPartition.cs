@@ -2,6 +2,7 @@ using LanteTra;
 using LanteTra.UI;
 using DB.Progress;
 using DB.GUI.Popup;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.PremiumShop
 {

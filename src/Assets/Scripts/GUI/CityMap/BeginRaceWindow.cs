@@ -9,6 +9,7 @@ using DB.Boosters;
 using DB.PremiumShop.Actions.Pack;
 using DB.Cards;
 using DB.PremiumShop.Actions;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.CityMap
 {

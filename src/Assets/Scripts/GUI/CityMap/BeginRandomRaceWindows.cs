@@ -10,6 +10,7 @@ using DB.Environments;
 using DB.PremiumShop.Actions;
 using DB.PremiumShop.Actions.Pack;
 using DB.PremiumShop;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.CityMap
 {

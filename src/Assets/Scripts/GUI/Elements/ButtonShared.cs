@@ -4,6 +4,7 @@ using System;
 using UnityEngine;
 using LanteTra.DataProcess;
 using Event = LanteTra.UI.Event;
+using Animations = LanteTra.UI.Animations;
 namespace DB.GUI
 {
     public abstract class ButtonShared : Panel

@@ -6,6 +6,7 @@ using LanteTra.Common;
 using LanteTra.DataProcess;
 using DB.Events;
 using Rect = LanteTra.UI.Rect;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI
 {

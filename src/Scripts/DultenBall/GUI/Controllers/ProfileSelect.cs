@@ -5,6 +5,7 @@ using UnityEngine;
 using DB.GUI.Popup;
 using LanteTra.Develop;
 using DB.Environments;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Controllers
 {

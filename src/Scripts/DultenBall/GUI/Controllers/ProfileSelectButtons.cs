@@ -2,6 +2,7 @@ using System;
 using LanteTra;
 using LanteTra.UI;
 using UnityEngine;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Controllers
 {

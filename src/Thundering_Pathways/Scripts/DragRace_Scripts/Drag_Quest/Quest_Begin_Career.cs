@@ -20,6 +20,7 @@ using DB.GUI.Tutorial;
 using DB.GUI.Cameras;
 using DB.Progress.MetaData;
 using DB.ImageEffect;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.Race.Scripts.Drag
 {

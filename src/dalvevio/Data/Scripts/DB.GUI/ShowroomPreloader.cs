@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using LanteTra.UI;
+using Rect = LanteTra.UI.Rect;
 using LanteTra;
 
 /**

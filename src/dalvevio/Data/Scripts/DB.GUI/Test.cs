@@ -3,6 +3,7 @@ using System.Text;
 using UnityEngine;
 using LanteTra.UI;
 using LanteTra;
+using Animations = LanteTra.UI.Animations;
 
 /**
  * This namespace contains graphical user interface classes of the showroom.

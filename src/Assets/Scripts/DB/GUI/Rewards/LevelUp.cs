@@ -6,6 +6,7 @@ using LanteTra.UI;
 using UnityEngine;
 using LanteTra.Math;
 using DB.Progress;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Rewards
 {

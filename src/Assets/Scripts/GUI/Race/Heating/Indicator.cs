@@ -1,6 +1,7 @@
 using DB.Physic.Car;
 using LanteTra;
 using LanteTra.UI;
+using Rect = LanteTra.UI.Rect;
 using UnityEngine;
 
 namespace DB.GUI.Race.Heating

@@ -3,6 +3,7 @@ using LanteTra.UI;
 using UnityEngine;
 using DB.GUI.Garage.Storage;
 using LanteTra;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Garage.Storage
 {

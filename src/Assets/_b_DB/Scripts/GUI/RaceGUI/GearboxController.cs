@@ -2,6 +2,7 @@ using DB.Physic.Car;
 using LanteTra;
 using LanteTra.UI;
 using UnityEngine;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Race
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 
 namespace LanteTra.UI.Animations.Label
 {
+    using Color = UnityEngine.Color;
     public class Shadow : KeyFrame
     {
         private Color colorS;

@@ -6,6 +6,7 @@ using LanteTra.Tools.Unity;
 using DB.Cars;
 using LanteTra.UI;
 using LanteTra.UI.Animations;
+using Color = UnityEngine.Color;
 
 namespace DB.GUI.Garage.Styling
 {

@@ -10,6 +10,7 @@ namespace DB.GUI.Race.RaceEnded.Results
     using Activty;
     using DB.Race;
     using Cars;
+    using Animations = LanteTra.UI.Animations;
 
     public class RaceResult : RewardAction
     {

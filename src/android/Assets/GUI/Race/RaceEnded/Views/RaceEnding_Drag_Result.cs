@@ -10,6 +10,7 @@ using DB.Physic.Car;
 using DB.Events;
 using DB.Activty;
 using LanteTra;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Race.RaceEnded {
     public class RaceEnding_Drag_Result {

@@ -1,6 +1,8 @@
 using UnityEngine;
 using LanteTra;
 using LanteTra.UI;
+using Rect = LanteTra.UI.Rect;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Race.Achivements
 {

@@ -11,6 +11,7 @@ using static LanteTra.Tools.Unity.Assert;
 using Rect = LanteTra.UI.Rect;
 using Event = LanteTra.UI.Event;
 using Application = LanteTra.Application;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI.Garage.Painting {
 	public class PaintTypeSwitched : TexturedRect {

@@ -6,6 +6,7 @@ namespace DB.GUI.Garage.Cars
 {
     using DB.Cars;
     using LanteTra.UI;
+    using Animations = LanteTra.UI.Animations;
 
     public class CarSlot : TexturedRect
     {

@@ -1,0 +1,4 @@
+namespace LanteTra.UI
+{
+	public delegate void EventHandler(Element sender, Event e);
+}
