@@ -2,6 +2,7 @@ using System;
 using LanteTra;
 using LanteTra.UI;
 using DB.Progress;
+using Animations = LanteTra.UI.Animations;
 
 namespace DB.GUI
 {
