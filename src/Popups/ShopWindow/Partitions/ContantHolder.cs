@@ -9,7 +9,7 @@ namespace DB.GUI.PremiumShop
 {
 public class ContantHolder : LanteTra.UI.Rect
 {
-	private Label label, descLabel;
+	protected Label label, descLabel;
 	private TexturedRect icon;
 	private bool dark;
 

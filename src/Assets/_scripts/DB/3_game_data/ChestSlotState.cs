@@ -1,0 +1,11 @@
+namespace DB.Chest
+{
+	public enum ChestSlotState
+	{
+		unknown,
+		empty,
+		full,
+		openning,
+		opened
+	}
+}

@@ -1,0 +1,10 @@
+namespace DB.Chest
+{
+	public enum OpenChestSource
+	{
+		storage,
+		freeChest,
+		premShop,
+		action
+	}
+}

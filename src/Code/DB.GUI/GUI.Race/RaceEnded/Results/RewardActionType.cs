@@ -1,0 +1,8 @@
+namespace DB.GUI.Race.RaceEnded.Results
+{
+	public enum RewardActionType
+	{
+		none,
+		regionOpened
+	}
+}

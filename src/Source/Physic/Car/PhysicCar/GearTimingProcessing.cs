@@ -1,0 +1,5 @@
+namespace DB.Physic.Car
+{
+	// обработка тайминга переключения передачи (GearBox.onTimingProcessor)
+	public delegate void GearTimingProcessing(ref float timing);
+}
