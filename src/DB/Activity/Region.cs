@@ -11,7 +11,6 @@ using LanteTra;
 using LanteTra.Common;
 using LanteTra.DataProcess;
 using DB.Progress;
-using MetricEventParam = DB.Progress.MetricEventParam;
 
 /// <summary>
 /// Регион. Содержит в себе набор активностей на определённой территории

@@ -96,7 +96,7 @@ public class PartitionSelector : Border
 		if(!this.selected)
 		{
 			this.ownerShop.SetPartition(this.partition);
-			Helpers.PlayClickSound(DB.AudioCore.SoundActionID.tap_common);
+			Helpers.PlayClickSound(DB.SoundActionID.tap_common);
 		}
 	}
 

@@ -1,6 +1,5 @@
 using DB.Cars;
 using DB.Cards;
-using DB.Data.Source;
 using DB.Progress.Collections;
 using LanteTra;
 using LanteTra.Math;

@@ -101,7 +101,7 @@ namespace DB.GUI.Garage
 
         void SelectLocal()
         {
-            MetaData.GameMetaData.cloudSave.rootRevision = cloudGameData.revision;
+            DB.Progress.MetaData.GameMetaData.cloudSave.rootRevision = cloudGameData.revision;
             GameProgress.Save();
 
             gameSelected( false );

@@ -268,7 +268,7 @@ namespace DB.Environments
 			                                                  {
 				authentificationResult = result;
 
-				if (result.method == AuthenticationMethod.failed)
+				if (result.method == AuthType.none)
 				{
 					authState = AuthentificationState.failed;
 				}
@@ -299,7 +299,7 @@ namespace DB.Environments
 
 		private void EndAutentification()
 		{
-			if (authentificationResult.method != AuthenticationMethod.failed)
+			if (authentificationResult.method != AuthType.none)
 			{
 				ProfileMeneger.ActivateProfile(authentificationResult, ProfilemanagetmessageProcess);
 			}

@@ -4,6 +4,7 @@ using LanteTra.UI.Gizmo;
 using LanteTra.UI;
 using DB.GUI.Controllers;
 
+using DB.Physic;
 using DB.Physic.Car;
 
 using DebugKits;

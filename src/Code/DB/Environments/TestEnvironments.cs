@@ -6,13 +6,9 @@ using LanteTra.UI;
 using LanteTra.Common;
 
 using DB.Physic.Car.Modificators;
-using DB.Physic.Objects;
-using DB.Physic.Objects.Part;
 using DB.Physic;
-using DB.Physic.Objects.Part.Decal;
 
 using DB.Cars.Generators;
-using DB.Cars.Generators.Decals;
 
 using DB.Cars;
 
@@ -34,7 +30,6 @@ using LanteTra.Tools.Unity;
 using DB.Physic.Car.Modificators.Torques;
 
 using DB.Shaders;
-using DB.Garages.Items.Paint;
 
 using UnityEngine.Rendering;
 

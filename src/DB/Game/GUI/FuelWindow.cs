@@ -3,7 +3,6 @@ using Holoville.HOTween;
 using LanteTra;
 using LanteTra.UI;
 using DB.Progress;
-using DB.GO.Tank;
 
 namespace DB.GUI
 {

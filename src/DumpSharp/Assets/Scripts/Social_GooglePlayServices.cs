@@ -15,7 +15,6 @@ using GooglePlayGames.BasicApi.Nearby;
 using GooglePlayGames.BasicApi.Events;
 
 using System.Text;
-using DS.Base;
 
 public class Social_GooglePlayServices : Social_Controller
 {

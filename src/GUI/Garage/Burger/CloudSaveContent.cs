@@ -97,7 +97,7 @@ namespace DB.GUI.Garage.Burger
                 UpdateStateLabel( OwnerGarage.current.cloudState );
             }
 
-            var delay = Statistics.ingameTime - MetaData.GameMetaData.cloudSave.lastCloudSave;
+            var delay = Statistics.ingameTime - DB.Progress.MetaData.GameMetaData.cloudSave.lastCloudSave;
             var minuts = delay / 60;
             if( minuts != lastMinuts )
             {

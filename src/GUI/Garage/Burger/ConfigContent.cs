@@ -17,7 +17,7 @@ namespace DB.GUI.Garage.Burger
                     .Style( "width:85%;height:0.05sh;center:0px;top:0.15sh;" )
                     .AppendTo( this );
 
-            var musicSlider = new SettiningFloatSlider( 0, 1, DB.Progress.Config.audio.music );
+            var musicSlider = new SettiningFloatSlider( 0, 1, DB.Config.audio.music );
             musicSlider.Style( "top:0.21sh;center:0px;width:90%;" ).AppendTo( this );
 
             new Label( height: 0.05f.sheight() )
@@ -25,7 +25,7 @@ namespace DB.GUI.Garage.Burger
                     .Style( "width:85%;height:0.05sh;center:0px;top:0.35sh;" )
                     .AppendTo( this );
 
-            var carSlider = new SettiningFloatSlider( 0, 1, DB.Progress.Config.audio.cars );
+            var carSlider = new SettiningFloatSlider( 0, 1, DB.Config.audio.cars );
             carSlider.Style( "top:0.41sh;center:0px;width:90%;" ).AppendTo( this );
 
             new Label( height: 0.05f.sheight() )
@@ -33,22 +33,22 @@ namespace DB.GUI.Garage.Burger
                     .Style( "width:85%;height:0.05sh;center:0px;top:0.55sh;" )
                     .AppendTo( this );
 
-            var envSlider = new SettiningFloatSlider( 0.1f, 1, DB.Progress.Config.audio.environment );
+            var envSlider = new SettiningFloatSlider( 0.1f, 1, DB.Config.audio.environment );
             envSlider.Style( "top:0.61sh;center:0px;width:90%;" ).AppendTo( this );
 
 
             musicSlider.onChange += ( FloatSlider s, float v ) =>
             {
                 MusicManager.globalVolume = v;
-                DB.Progress.Config.audio.music = v;
+                DB.Config.audio.music = v;
             };
             carSlider.onChange += ( FloatSlider s, float v ) =>
             {
-                DB.Progress.Config.audio.cars = v;
+                DB.Config.audio.cars = v;
             };
             envSlider.onChange += ( FloatSlider s, float v ) =>
             {
-                DB.Progress.Config.audio.environment = v;
+                DB.Config.audio.environment = v;
             };
         }
 

@@ -45,7 +45,7 @@ namespace DB.GUI.Garage.Burger
             items.Add( new MenuItem( Localization.GetString( "garage.burger.language" ), () => { new LanguageSelect( LanguageSelected, true ); } ) );
             items.Add( new MenuItem( Localization.GetString( "garage.burger.cash" ), () => { menu.PushContent( new CashingContent( menu ) ); } ) );
             items.Add( new MenuItem( Localization.GetString( "garage.burger.synch" ), () => { menu.PushContent( CloudSaveContent.Create( menu ) ); } ) );
-            if( MetaData.GameMetaData.rateGame.state != RateGame.RateState.success )
+            if( DB.Progress.MetaData.GameMetaData.rateGame.state != DB.Progress.MetaData.RateState.rated )
                 items.Add( new MenuItem( Localization.GetString( "garage.burger.rate" ), () => { RateIt(); } ) );
             if( LanteTra.Application.isTesting )
             {

@@ -40,7 +40,7 @@ namespace DB.GUI.Garage.Painting
             paintSwitcher.onPaintAplayed += PaintApplayed;
             partSwitcher.onPartChanged += PartChange;
 
-            if( MetaData.GameMetaData.featureReference.NeedReference( MetaData.GameFeature.stylingPartition ) )
+            if( DB.Progress.MetaData.GameMetaData.featureReference.NeedReference( DB.Progress.MetaData.GameFeature.stylingPartition ) )
             {
                 new DB.GUI.Tutorial.Features.Painting( this );
             }

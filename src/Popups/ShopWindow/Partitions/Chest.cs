@@ -143,7 +143,7 @@ namespace DB.GUI.PremiumShop
 				new MetricEventParam("chest", new MetricEventParam[]{
 					new MetricEventParam("open", new MetricEventParam[]{
 						new MetricEventParam("tier."+DB.Chest.Chest.globalChestTier.ToString(), (object)cd.chest.chestModel)})})});
-			Helpers.PlayClickSound(DB.AudioCore.SoundActionID.money_spend);
+			Helpers.PlayClickSound(DB.SoundActionID.money_spend);
 			cd.chest.Open(OpenChestSource.premShop);
 			DB.Progress.PlayerState.AddGold(-cd.price);
 			cd.RenewChest();
@@ -302,7 +302,7 @@ public class ChestElement : TexturedRect
 	{
 		if(!this.selected)
 		{
-			Helpers.PlayClickSound(DB.AudioCore.SoundActionID.tap_common);
+			Helpers.PlayClickSound(DB.SoundActionID.tap_common);
 			this.onSelect(this);
 		}
 	}

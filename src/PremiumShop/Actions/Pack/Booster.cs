@@ -5,7 +5,6 @@ using LanteTra.UI;
 using LanteTra.Common;
 using DB.GUI.Garage.Actions;
 using DB.GUI;
-using DB.Effects.Description;
 using DB.Cooking;
 using DB.IAP.Products;
 using DB.IAP;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DB.Physic.Car;
-using Models;
 using LanteTra.Develop;
 
 namespace DB.Cars.Cockpit

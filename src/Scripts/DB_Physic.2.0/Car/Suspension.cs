@@ -4,7 +4,6 @@ using LanteTra.Tools;
 using DB.Cars;
 using DB.Physic.Car.Modificators;
 using LanteTra.Tools.Unity;
-using DB.Analytic.PowerPS;
 using DB.Progress;
 
 namespace DB.Physic.Car

@@ -12,7 +12,6 @@ namespace DB.Boosters
 	using DB.Activty;
 	using DB.Race;
 	using DB.Events;
-	using DB.Analytics.Metrics;
 
 	/// <summary>
 	/// Базовый класс бустера.

@@ -1,6 +1,5 @@
 using LanteTra.Tools.Unity;
 using LanteTra.UI;
-using DB.Data.Consts;
 using UnityEngine;
 using System;
 using DB.Race.Drag;

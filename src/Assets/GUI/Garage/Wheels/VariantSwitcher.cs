@@ -256,7 +256,7 @@ namespace DB.GUI.Garage.Wheels
 			else
 			{
 				silverCost.SetText(string.Format(Helpers.numberFormat, "<* e=silver.big.lock;> {0:N}", partitionData.silverCost));
-				int current = Collections.Storage.GetItems(Collections.CollectionItemID.wheels).count;
+				int current = DB.Progress.Collections.Storage.GetItems(DB.Progress.Collections.CollectionItemID.wheels).count;
 				openCountLabel.SetText(partitionData.openningCount.ToString());
 				currentCountLabel.SetText(current.ToString());
 				float openProgressFactor = ((float)current/(float)partitionData.openningCount);

@@ -139,7 +139,7 @@ namespace DB.GUI.Garage.Tuning
 				_resourceHolders[2].SetResource(upgrade.resource_2);
 				_resourceHolders[3].SetResource(upgrade.resource_3);
 
-				if (upgrade.resource_0.resource != ResourceEnum.none)
+				if (upgrade.resource_0.resource != ResourceID.undefined)
 				{
 					if (!_resourceHolders[0].slotVisible)
 						appearingSequence.Add(appearDelay, () => {
@@ -153,7 +153,7 @@ namespace DB.GUI.Garage.Tuning
 							_resourceHolders[0].Desappear();
 						});
 				}
-				if (upgrade.resource_1.resource != ResourceEnum.none)
+				if (upgrade.resource_1.resource != ResourceID.undefined)
 				{
 					if (!_resourceHolders[1].slotVisible)
 						appearingSequence.Add(appearDelay, () => {
@@ -167,7 +167,7 @@ namespace DB.GUI.Garage.Tuning
 							_resourceHolders[1].Desappear();
 						});
 				}
-				if (upgrade.resource_2.resource != ResourceEnum.none)
+				if (upgrade.resource_2.resource != ResourceID.undefined)
 				{
 					if (!_resourceHolders[2].slotVisible)
 						appearingSequence.Add(appearDelay, () => {
@@ -181,7 +181,7 @@ namespace DB.GUI.Garage.Tuning
 							_resourceHolders[2].Desappear();
 						});
 				}
-				if (upgrade.resource_3.resource != ResourceEnum.none)
+				if (upgrade.resource_3.resource != ResourceID.undefined)
 				{
 					if (!_resourceHolders[3].slotVisible)
 						appearingSequence.Add(appearDelay, () => {

@@ -73,7 +73,7 @@ namespace DB.GUI.Garage.Tuning
 				return this;
 
 			_resource = resource;
-            if (resource.resource != ResourceEnum.none)
+            if (resource.resource != ResourceID.undefined)
             {
                 UpdateResourceCounts();
                 BundleManager.GetBundle("icon_small", (bundle) => {

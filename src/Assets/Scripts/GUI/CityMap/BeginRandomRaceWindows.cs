@@ -3,6 +3,7 @@ using LanteTra;
 using LanteTra.UI;
 using DB;
 using DB.Activty;
+using DB.Boosters;
 using LanteTra.Graphics;
 using DB.Cars;
 using DB.Progress;
@@ -97,7 +98,7 @@ namespace DB.GUI.CityMap
                         {
                             Game.fuelRequestSend = true;
 
-                            DB.Metrics.LogEvent("res.fuel.insufficiently", new DB.MetricEventParam("ladder", DB.Activty.Region.Get(0).currentLadderLevel));
+                            Metrics.LogEvent("res.fuel.insufficiently", new MetricEventParam("ladder", DB.Activty.Region.Get(0).currentLadderLevel));
                         }
                             
                         FuelWindow.Open(delegate {

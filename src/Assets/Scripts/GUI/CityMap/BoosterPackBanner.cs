@@ -23,7 +23,7 @@ namespace DB.GUI.CityMap
 
         void BannerTap (Element pSender, Event pEvent)
         {
-            if (packAction.paymentState != PremiumShop.Actions.ActionState.complited) 
+            if (packAction.paymentState != DB.PremiumShop.Actions.ActionState.complited) 
             {
                 packAction.OpenWindow ();
 

@@ -159,7 +159,7 @@ namespace DB.GUI
             HiglightOn();
             if (!muteSound)
             {
-                DB.Helpers.PlayClickSound(DB.SoundActionID.tap_common);
+                Helpers.PlayClickSound(DB.SoundActionID.tap_common);
             }
             touch.onUpdate+= finger_onUpdate;
             fingerOver = true;

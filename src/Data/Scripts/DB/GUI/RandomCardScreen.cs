@@ -96,7 +96,7 @@ namespace DB.GUI.Race.RaceEnded
             }
             for (int i = 0; i < cardsGUI.Length; i++)
             {
-                DB.GUI.Race.RaceEnded.BigCard card = cardsGUI[i];
+                DB.GUI.BigCard card = cardsGUI[i];
                 card.center = new Unit((i - cardPosition_middle) * cardPosition_offset, SUnit.screenHeight);
                 card.middle = 0f.un();                
                 fadeSequence.Add(0.1f, () => card.FadeCardIn());
@@ -140,21 +140,21 @@ namespace DB.GUI.Race.RaceEnded
                             {
                                 case 0:
                                     {
-                                        DB.GUI.Race.RaceEnded.BigCard transit = cardsGUI[1];
+                                        DB.GUI.BigCard transit = cardsGUI[1];
                                         cardsGUI[1] = cardsGUI[0];
                                         cardsGUI[0] = transit;
                                         break;
                                     }
                                 case 1:
                                     {
-                                        DB.GUI.Race.RaceEnded.BigCard transit = cardsGUI[2];
+                                        DB.GUI.BigCard transit = cardsGUI[2];
                                         cardsGUI[2] = cardsGUI[0];
                                         cardsGUI[0] = transit;
                                         break;
                                     }
                                 case 2:
                                     {
-                                        DB.GUI.Race.RaceEnded.BigCard transit = cardsGUI[1];
+                                        DB.GUI.BigCard transit = cardsGUI[1];
                                         cardsGUI[1] = cardsGUI[2];
                                         cardsGUI[2] = transit;
                                         break;
@@ -164,7 +164,7 @@ namespace DB.GUI.Race.RaceEnded
 
                         for (int i = 0; i < cardsGUI.Length; i++)
                         {
-                            DB.GUI.Race.RaceEnded.BigCard card = cardsGUI[i];
+                            DB.GUI.BigCard card = cardsGUI[i];
                             card.zIndex = i * 10 + 10;
                         }
 
@@ -173,7 +173,7 @@ namespace DB.GUI.Race.RaceEnded
                     {
                         for (int i = 0; i < cardsGUI.Length; i++)
                         {
-                            DB.GUI.Race.RaceEnded.BigCard card = cardsGUI[i];
+                            DB.GUI.BigCard card = cardsGUI[i];
                             card.center = new Unit((i - cardPosition_middle) * cardPosition_offset * curve_Y_Offset_Phase_1.Evaluate(routineProgress), SUnit.screenHeight);                            
                             card.SetCardZoom(1f + (curve_Z_Offset.Evaluate(routineProgress) * ((float)i - cardPosition_middle) * 0.1f));
                         }
@@ -190,7 +190,7 @@ namespace DB.GUI.Race.RaceEnded
                     }
                     for (int i = 0; i < cardsGUI.Length; i++)
                     {
-                        DB.GUI.Race.RaceEnded.BigCard card = cardsGUI[i];
+                        DB.GUI.BigCard card = cardsGUI[i];
                         card.center = new Unit((i - cardPosition_middle) * cardPosition_offset * curve_Y_Offset_Phase_2.Evaluate(routineProgress), SUnit.screenHeight);
                     }
 
@@ -204,7 +204,7 @@ namespace DB.GUI.Race.RaceEnded
         {
             for (int i = 0; i < cardsGUI.Length; i++)
             {
-                DB.GUI.Race.RaceEnded.BigCard card = cardsGUI[i];
+                DB.GUI.BigCard card = cardsGUI[i];
                 card.SetCardRotation(angle);
             }
         }
@@ -216,7 +216,7 @@ namespace DB.GUI.Race.RaceEnded
             for (int i = 0; i < cardsGUI.Length; i++)
             {
                 int closureIndex = i;
-                DB.GUI.Race.RaceEnded.BigCard card = cardsGUI[closureIndex];
+                DB.GUI.BigCard card = cardsGUI[closureIndex];
                 if (!card.cardOpend)
                     card.OnTap((s, e) => { OpenCard(closureIndex); });
             }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using DB.GUI.CareerMenu.Popups.DynamicsWidows;
 using DB.GUI.Garage.Actions;
 using DB.GUI.Garage;
 using DB.GUI.CareerMenu;

@@ -53,7 +53,7 @@ namespace DB.GUI.Controllers
 		private void LocalAuthResult(AuthResult result)
 		{
 			Debug.Log("local auth result!");
-			if (result.method == AuthMethod.failed)
+			if (result.method == AuthType.none)
 			{
 				UnLockControll();
 				return;
@@ -95,7 +95,7 @@ namespace DB.GUI.Controllers
 
 		private void GooglePlayAuthResult(AuthResult result)
 		{
-			if (result.method == AuthMethod.failed)
+			if (result.method == AuthType.none)
 			{
 				if (!GooglePlayGames.OurUtils.PlatformUtils.Supported)
 				{

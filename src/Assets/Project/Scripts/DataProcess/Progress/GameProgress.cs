@@ -48,7 +48,7 @@ namespace DB.Progress {
 
 		public static string profileDirectory { get; private set; }
 		public static void SetTargetProfile(AuthResult authResult) {
-			if(authResult.method == AuthMethod.none) {
+			if(authResult.method == AuthType.none) {
 				throw new System.Exception("target profile not authorized!");
 			} else {
 				currentProfile   = authResult;

@@ -16,7 +16,7 @@ namespace DB.GUI.Popup
         bool tankFull = false;
 
         public FuelAdvertisementRestore(): base(Localization.GetString("popup.fuelAdvWindow.title"), null, true) {
-            MetaData.GameMetaData.rateGame.lastRateRequest = Statistics.ingameTime;
+            DB.Progress.MetaData.GameMetaData.rateGame.lastRateRequest = Statistics.ingameTime;
 
             windowBack.width = 0.95f.sh();
             windowBack.height = 0.463f.sh();

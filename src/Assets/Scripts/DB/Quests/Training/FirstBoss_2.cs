@@ -89,7 +89,7 @@ namespace DB.Progress.Quests.Training
 					if (icon.booster == null)
 						continue;
 					
-					var requiredId = (window.target == BoosterTarget.charcter) ? BoosterId.pers_shifting_T2:BoosterId.car_sport_fuel_T3;
+					var requiredId = (window.target == BoosterTarget.character) ? BoosterId.pers_shifting_T2:BoosterId.car_sport_fuel_T3;
 					
 					if (icon.booster.id == requiredId)
 					{

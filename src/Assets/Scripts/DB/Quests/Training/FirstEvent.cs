@@ -3,6 +3,7 @@ using System.Runtime;
 using System.Security.Authentication;
 using DB.Activty;
 using DB.Cards;
+using DB.Environments;
 using DB.Events;
 using DB.GUI;
 using DB.GUI.CityMap;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using DB.City.NPC;
 using DB.Events;
 using DB.GUI;
 using LanteTra;
@@ -10,10 +9,8 @@ using DB.Race.Branching;
 using LanteTra.Develop;
 using LanteTra.Input;
 using DB.Activty;
-using DB.RacingCar;
 using DB.Race;
 using DB.Race.Drag;
-using DB.RacingCar.VisualControllers;
 namespace DB.Progress.Quests
 {
     public abstract class QuestStep

@@ -33,7 +33,7 @@ namespace DB.Environments
 
             PushEscapeAction(() =>
             {
-                GUI.Helpers.PlayClickSound(GUI.SoundActionID.escapeButton);
+                GUI.Helpers.PlayClickSound(SoundActionID.escapeButton);
                 if (classSelected)
                     ShowClassSwitcher();
                 else

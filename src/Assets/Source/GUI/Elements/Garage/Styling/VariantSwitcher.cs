@@ -33,7 +33,7 @@ namespace DB.GUI.Garage.Styling
 
         private Element progressHolder, openProgress;
 
-        private Cars.StylingSlots currentStylingSlots;
+        private DB.Cars.StylingSlots currentStylingSlots;
 
         private float swapAnimationSpeed = 3.0f;
         private int lastSwapCount;
@@ -222,7 +222,7 @@ namespace DB.GUI.Garage.Styling
             UpdatePaintCostInfo();
         }
 
-        public void ChangeVariantSet(Cars.StylingSlots stylingPartition, int variantID = -1)
+        public void ChangeVariantSet(DB.Cars.StylingSlots stylingPartition, int variantID = -1)
         {
             currentStylingSlots = stylingPartition;
             variantsSet = Cars.Car.selected.prefab.stylingVariant[(int)stylingPartition];

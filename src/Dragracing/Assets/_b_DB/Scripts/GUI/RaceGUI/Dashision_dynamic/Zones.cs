@@ -127,7 +127,7 @@ namespace DB.GUI.Race.Dashboard
             //good zone
             float good0 = (a.optimalRatios - a.goodZone) / c;
             float good1;
-            if (a.type == OptimalSwitchingType.simple)
+            if (a.type == ShiftingType.starting)
                 good1 = (a.optimalRatios + a.goodZone) / c;
             else good1 = (a.optimalRatios) / c;
             zoneMaterial.SetVector("_goodZone", new Vector4(good0 - smoothSize, good0, good1, good1 + smoothSize));

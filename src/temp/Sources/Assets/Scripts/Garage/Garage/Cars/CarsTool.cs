@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using DB.Cars;
 
 namespace DB.GUI.Garage.Cars
 {

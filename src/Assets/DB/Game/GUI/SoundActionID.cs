@@ -1,0 +1,9 @@
+namespace DB
+{
+	public enum SoundActionID
+	{
+		tap_common,
+		escapeButton,
+		money_spend
+	}
+}

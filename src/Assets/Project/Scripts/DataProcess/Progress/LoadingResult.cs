@@ -1,0 +1,9 @@
+namespace DB.Progress
+{
+	public enum LoadingResult
+	{
+		success,
+		notFound,
+		error
+	}
+}

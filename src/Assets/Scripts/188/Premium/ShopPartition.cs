@@ -1,0 +1,10 @@
+namespace DB.GUI.PremiumShop
+{
+	public enum ShopPartition
+	{
+		gold,
+		silver,
+		resources,
+		chests
+	}
+}

@@ -1,0 +1,8 @@
+namespace DB.GUI
+{
+	public enum PreloaderType
+	{
+		game,
+		race
+	}
+}

@@ -1,0 +1,13 @@
+namespace DB
+{
+	public enum ResourceSource
+	{
+		unknown,
+		chest,
+		craft,
+		levelup,
+		premShop,
+		quest,
+		raceWin
+	}
+}

@@ -1,0 +1,10 @@
+namespace DB.Progress.Quests
+{
+	public enum QuestState
+	{
+		intProgress,
+		complited,
+		finished,
+		canceled
+	}
+}

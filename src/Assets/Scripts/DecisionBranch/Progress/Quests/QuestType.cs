@@ -1,0 +1,8 @@
+namespace DB.Progress.Quests
+{
+	public enum QuestType
+	{
+		important,
+		additional
+	}
+}

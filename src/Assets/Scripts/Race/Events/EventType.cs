@@ -1,0 +1,7 @@
+namespace DB.Race.Events
+{
+	public enum EventType
+	{
+		stateComplited
+	}
+}

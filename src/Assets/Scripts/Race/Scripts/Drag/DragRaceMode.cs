@@ -1,0 +1,9 @@
+namespace DB.Race.Drag
+{
+	public enum DragRaceMode
+	{
+		classic,
+		rollon,
+		expert
+	}
+}

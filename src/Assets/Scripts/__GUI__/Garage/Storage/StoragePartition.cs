@@ -1,0 +1,9 @@
+namespace DB.GUI.Garage.Storage
+{
+	public enum StoragePartition
+	{
+		resources,
+		boosters,
+		chasts
+	}
+}

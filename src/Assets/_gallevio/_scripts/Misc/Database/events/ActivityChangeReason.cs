@@ -1,0 +1,8 @@
+namespace DB.Events
+{
+	public enum ActivityChangeReason
+	{
+		complited,
+		reroll
+	}
+}

@@ -1,0 +1,7 @@
+namespace DB.Progress
+{
+	public enum StatisticPartition
+	{
+		resource
+	}
+}

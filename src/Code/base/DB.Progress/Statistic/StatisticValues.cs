@@ -1,0 +1,8 @@
+namespace DB.Progress
+{
+	public enum StatisticValues
+	{
+		resource_add,
+		booster_used
+	}
+}

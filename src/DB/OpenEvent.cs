@@ -1,0 +1,10 @@
+namespace DB
+{
+	public enum OpenEvent
+	{
+		quest,
+		randomRace,
+		ladderRace,
+		bossRace
+	}
+}

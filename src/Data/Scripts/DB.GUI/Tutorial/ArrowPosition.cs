@@ -1,0 +1,9 @@
+namespace DB.GUI.Tutorial
+{
+	public enum ArrowPosition
+	{
+		begin,
+		middle,
+		end
+	}
+}

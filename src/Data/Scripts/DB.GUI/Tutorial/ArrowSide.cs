@@ -1,0 +1,10 @@
+namespace DB.GUI.Tutorial
+{
+	public enum ArrowSide
+	{
+		left,
+		right,
+		top,
+		bottom
+	}
+}

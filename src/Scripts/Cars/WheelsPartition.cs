@@ -1,0 +1,9 @@
+namespace DB.Cars
+{
+	public enum WheelsPartition
+	{
+		standart,
+		sport,
+		rays
+	}
+}

@@ -1,0 +1,8 @@
+namespace DB.Cards
+{
+	public enum CardSource
+	{
+		race,
+		chest
+	}
+}

@@ -1,0 +1,9 @@
+namespace DB.Physic.Car
+{
+	// driver input of CarPhysic
+	public struct ControlState
+	{
+		public float throttle;
+		public float steerAngle;
+	}
+}

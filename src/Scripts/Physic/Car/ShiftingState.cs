@@ -1,0 +1,11 @@
+namespace DB.Physic.Car
+{
+	public enum ShiftingState
+	{
+		ready,
+		early,
+		good,
+		best,
+		late
+	}
+}

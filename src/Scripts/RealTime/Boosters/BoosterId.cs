@@ -1,0 +1,27 @@
+namespace DB.Boosters
+{
+	// index of Booster.storage and of "amount" in progress.sav (Booster.maxIndex = 40), in the order InitBoosters registers them
+	public enum BoosterId
+	{
+		car_preheat_T1,
+		car_preheat_T2,
+		car_preheat_T3,
+		car_sport_fuel_T1,
+		car_sport_fuel_T2,
+		car_sport_fuel_T3,
+		car_nitro_capacity_T1,
+		car_nitro_capacity_T2,
+		car_nitro_capacity_T3,
+		pers_shifting_T1,
+		pers_shifting_T2,
+		pers_shifting_T3,
+		pers_reaction_T1,
+		pers_reaction_T2,
+		pers_reaction_T3,
+		economy_card_T1,
+		economy_card_T2,
+		economy_sponsor,
+		economy_reward_processing_T1,
+		economy_reward_processing_T2
+	}
+}

@@ -1,0 +1,8 @@
+namespace DB.Boosters
+{
+	public enum BoosterTarget
+	{
+		car,
+		character
+	}
+}

@@ -1,0 +1,10 @@
+namespace DB.GUI
+{
+	public enum ToastIcon
+	{
+		quest,
+		resource,
+		chests,
+		upgrades
+	}
+}

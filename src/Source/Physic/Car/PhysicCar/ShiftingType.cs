@@ -1,0 +1,9 @@
+namespace DB.Physic.Car
+{
+	public enum ShiftingType
+	{
+		nothing,
+		starting,
+		shifting
+	}
+}

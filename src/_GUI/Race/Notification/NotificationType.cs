@@ -1,0 +1,8 @@
+namespace DB.GUI.Race.Notification
+{
+	public enum NotificationType
+	{
+		positive,
+		negative
+	}
+}
