@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using LanteTra.UI;
 using DB.GUI.Controllers;
 
+using DB.Physic;
 using DB.Physic.Car;
 
 using DB.Cars;

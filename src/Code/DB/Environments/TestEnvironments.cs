@@ -6,8 +6,6 @@ using LanteTra.UI;
 using LanteTra.Common;
 
 using DB.Physic.Car.Modificators;
-using DB.Physic.Objects;
-using DB.Physic.Objects.Part;
 using DB.Physic;
 
 using DB.Cars.Generators;

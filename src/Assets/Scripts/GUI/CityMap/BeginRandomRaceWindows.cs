@@ -3,6 +3,7 @@ using LanteTra;
 using LanteTra.UI;
 using DB;
 using DB.Activty;
+using DB.Boosters;
 using DB.Cars;
 using DB.Progress;
 using DB.Environments;
@@ -97,7 +98,7 @@ namespace DB.GUI.CityMap
                         {
                             Game.fuelRequestSend = true;
 
-                            DB.Metrics.LogEvent("res.fuel.insufficiently", new DB.MetricEventParam("ladder", DB.Activty.Region.Get(0).currentLadderLevel));
+                            Metrics.LogEvent("res.fuel.insufficiently", new MetricEventParam("ladder", DB.Activty.Region.Get(0).currentLadderLevel));
                         }
                             
                         FuelWindow.Open(delegate {

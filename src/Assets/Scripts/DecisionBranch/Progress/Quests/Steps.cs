@@ -7,7 +7,6 @@ using LanteTra;
 using LanteTra.Common;
 using LanteTra.Develop;
 using DB.Activty;
-using DB.RacingCar;
 using DB.Race;
 using DB.Race.Drag;
 namespace DB.Progress.Quests
