@@ -32,7 +32,7 @@ namespace LanteTra.UI.Advanced
 
 		static PageSlider()
 		{
-			resetCurve = Common.CurveDeserealize("0:0:0:0;0.4994927:0.4992391:2.143289:2.143289;1:1:0:0");
+			resetCurve = Tools.Unity.Common.CurveDeserealize("0:0:0:0;0.4994927:0.4992391:2.143289:2.143289;1:1:0:0");
 		}
 
 		public PageSlider (int pageCapacity)

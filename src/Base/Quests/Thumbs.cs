@@ -200,7 +200,7 @@ namespace DB.GUI.Garage.Quests.Thumbs
 					if (texture != null)
 						picture.SetTexture(texture);
 					else
-						Develop.DevTools.Report("Quest icon not found", string.Empty, Develop.ReportLevel.warning);
+						LanteTra.Develop.DevTools.Report("Quest icon not found", string.Empty, LanteTra.Develop.ReportLevel.warning);
 				}
 			);
 

@@ -66,7 +66,7 @@ namespace DB.GUI.Popup
 		// заценить
 		private void Rate()
 		{
-			Application.OpenURL("market://details?id=" + Application.bundleIdentifier);
+			UnityEngine.Application.OpenURL("market://details?id=" + UnityEngine.Application.bundleIdentifier);
 			GameMetaData.rateGame.state = RateState.rated;
 			this.Close();
 		}

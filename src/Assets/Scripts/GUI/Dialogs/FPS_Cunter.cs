@@ -25,7 +25,7 @@ namespace DB.GUI {
 
         static void EventStateChanged(Environment_StateChanged evnt)
         {
-            if (evnt.state == EnvironmentState.race && holder != null)
+            if (evnt.state == Environment_State.activation && holder != null)
             {
                 if (!holder.removed)
                     holder.Remove();

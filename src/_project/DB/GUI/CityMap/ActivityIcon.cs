@@ -127,7 +127,7 @@ namespace DB.GUI.CityMap
 		{
 			if(evnt.environment is DB.Environments.MapViewNew)
 			{
-				if(evnt.state == LanteTra.EnvironmentState.Active)
+				if(evnt.state == LanteTra.Environment_State.activation)
 				{
 					if(needPlayAnimation)
 						UpdateIconAnimation();
@@ -361,7 +361,7 @@ namespace DB.GUI.CityMap
 		{
 			if(evnt.environment is DB.Environments.MapViewNew)
 			{
-				if(evnt.state == LanteTra.EnvironmentState.Active && needBlink)
+				if(evnt.state == LanteTra.Environment_State.activation && needBlink)
 				{
 					needBlink = false;
 					new Timer(0.5f, () => 
