@@ -7,6 +7,7 @@ using DB.Activty;
 using LanteTra;
 using LanteTra.UI;
 using LanteTra.Tools.Unity;
+using Animation = UnityEngine.Animation;
 
 namespace DB.GUI.Chests
 {
@@ -52,8 +53,8 @@ namespace DB.GUI.Chests
 		Transform[] cardsTransform;
 		AnimationCurve angleByCount;
 		
-		Particles cardSmokeParticles;
-		Particles cardSparksParticles;
+		LanteTra.UI.Particles cardSmokeParticles;
+		LanteTra.UI.Particles cardSparksParticles;
 		
 		GameObject swooshGO;
 		GameObject windGO;

@@ -56,7 +56,7 @@ namespace DB.GUI.Garage.Perks
 		}
 	}
 
-	public class SwooshParticles : Particles
+	public class SwooshParticles : LanteTra.UI.Particles
 	{
 		private static UnityEngine.Object asset;
 

@@ -8,7 +8,6 @@ using LanteTra.Common;
 using DB.Physic.Car.Modificators;
 using DB.Physic;
 
-using DB.Cars.Generators;
 
 using DB.Cars;
 
@@ -18,7 +17,6 @@ using DB.Physic.Car;
 
 
 using DB.GUI.Controllers;
-using DB.Effects;
 
 
 using LanteTra.Tools.Unity;
@@ -66,7 +64,7 @@ namespace DB.Environments
 			}
 		}
 		
-		public override void ApplayToCar(CarPhysic targetCar, Race.Race race)	
+		public override void ApplayToCar(CarPhysic targetCar, DB.Race.Race race)	
 		{
 			base.ApplayToCar(targetCar, race);
 			

@@ -17,7 +17,7 @@ namespace DB.GUI.Cameras
         public Action onComplited;
         private bool fadeStart;
 
-        public MapPrepare(Race.Race race, Action onComplited)
+        public MapPrepare(DB.Race.Race race, Action onComplited)
         {
             keys = new CameraKey[] 
             {

@@ -17,7 +17,7 @@ namespace DB.GUI.Garage.Tuning
 		private Label upgradeState;
 
 		private int currentUpgradeId;
-		private Cars.UpgradeDesc currentUpgrade;
+		private DB.Cars.UpgradeDesc currentUpgrade;
 
 		private const float appearDelay = 0.05f;
 
@@ -76,7 +76,7 @@ namespace DB.GUI.Garage.Tuning
 			if (!Cars.Car.selected.CheckUpgradeAvailable(currentUpgradeId))
 				return;
 
-			Cars.UpgradeDesc upgrade = Cars.Car.selected.prefab.GetUpgrade(currentUpgradeId);
+			DB.Cars.UpgradeDesc upgrade = Cars.Car.selected.prefab.GetUpgrade(currentUpgradeId);
 
 			if (!Resource.CheckResource(upgrade.resource_0))
 				return;
@@ -111,7 +111,7 @@ namespace DB.GUI.Garage.Tuning
 			parent.UpgradeInstalled(currentUpgradeId);
 		}
 		
-		public void SetUpgrade(Cars.UpgradeDesc upgrade)
+		public void SetUpgrade(DB.Cars.UpgradeDesc upgrade)
 		{
 			currentUpgrade = upgrade;
 			currentUpgradeId = upgrade.id;

@@ -7,12 +7,12 @@ namespace DB.GUI.Garage.Tuning
 	public class TreeElement
 	{
 		public TuningIcon icon;
-		public Cars.UpgradeDesc upgrade;
+		public DB.Cars.UpgradeDesc upgrade;
 		static Action<int> upgradeSelected;
 
 		static TreeElement selected;
 
-		public TreeElement(LanteTra.UI.Element parent, Cars.UpgradeDesc upgrade)
+		public TreeElement(LanteTra.UI.Element parent, DB.Cars.UpgradeDesc upgrade)
 		{
 			this.upgrade = upgrade;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using DB.GUI.Garage.Actions;
 using DB.GUI.Garage;
-using DB.GUI.CareerMenu;
 using DB.Progress;
 using LanteTra.Common;
 using LanteTra.Develop;

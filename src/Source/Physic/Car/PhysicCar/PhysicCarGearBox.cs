@@ -4,7 +4,6 @@ using DB;
 using DB.Physic.Car;
 using DB.Cars;
 using LanteTra;
-using UnityEngine.Events;
 
 namespace DB.Physic.Car
 {

@@ -16,7 +16,7 @@ namespace DB.Race.Bots.Drag
         private bool nitroAvailable;
         #endregion
 
-        public Drag_Bot(RaceMember member,Race.Drag.Drag_Base race)
+        public Drag_Bot(RaceMember member,DB.Race.Drag.Drag_Base race)
             :base(member, race)
         {
             member.physic.engine.onProcessing += EngineProcessing;

@@ -3,7 +3,6 @@ using LanteTra.UI;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DebugLogger = LanteTra.Debug.Logger;
 
 namespace DB.GUI.Garage.Tuning
 {

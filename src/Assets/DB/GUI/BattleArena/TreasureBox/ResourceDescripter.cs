@@ -5,7 +5,6 @@ using LanteTra.UI;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DebugLogger = LanteTra.Debug.Logger;
 using Random = UnityEngine.Random;
 using Time = UnityEngine.Time;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using LanteTra;
 using DB.Race.Maps.Region_1;
 using DB.Race.Bots.Drag;
-using UnityEngine.UI;
 using System;
 using DB.GUI;
 using DB.GUI.Cameras;

@@ -32,7 +32,7 @@ abstract public class Race : Environment{
 		}
 	}
 	
-	protected Map map;
+	protected DB.Race.Map map;
 	protected DB.Race.Race race;
 	public readonly World world;
 	protected DB.GUI.Controllers.Race raceGUI;

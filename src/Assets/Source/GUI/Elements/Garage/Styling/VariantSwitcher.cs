@@ -10,7 +10,7 @@ namespace DB.GUI.Garage.Styling
         public event Action<int> onVariantAplayed;
 
         private Element prewContainer, nextContainer, currentHolder;
-        private Cars.StylingVariantDescription[] variantsSet;
+        private DB.Cars.StylingVariantDescription[] variantsSet;
         
         private int currentVariantIndex;
         private int currentListRootIndex;
@@ -231,7 +231,7 @@ namespace DB.GUI.Garage.Styling
             {
                 for (int i = 0; i < variantsSet.Length; i++)
                 {
-                    Cars.StylingVariantDescription variant = variantsSet[i];
+                    DB.Cars.StylingVariantDescription variant = variantsSet[i];
                     if (variant.variantId == variantID)
                     {
                         currentVariantIndex = i;
@@ -248,7 +248,7 @@ namespace DB.GUI.Garage.Styling
 
         void UpdatePaintCostInfo()
         {
-            Cars.StylingVariantDescription variant = variantsSet[currentVariantIndex];
+            DB.Cars.StylingVariantDescription variant = variantsSet[currentVariantIndex];
 
             var isOpen = !((StylingTB.current.variantsAvailable & (1<<variant.variantId)) == 0);
             if(isOpen)
