@@ -7,6 +7,7 @@ using DB.Activty;
 using LanteTra;
 using LanteTra.UI;
 using LanteTra.Tools.Unity;
+using Animation = UnityEngine.Animation;
 
 namespace DB.GUI.Chests
 {

@@ -1,0 +1,144 @@
+// Stand-in for the Unity engine: Vector2, a 2D point or direction.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Vector2 : IEquatable<Vector2>
+	{
+		public float x;
+		public float y;
+
+		public Vector2(float x, float y)
+		{
+			this.x = x;
+			this.y = y;
+		}
+
+		public static Vector2 zero
+		{
+			get { return new Vector2(0f, 0f); }
+		}
+
+		public static Vector2 one
+		{
+			get { return new Vector2(1f, 1f); }
+		}
+
+		public float this[int index]
+		{
+			get
+			{
+				switch (index)
+				{
+					case 0: return x;
+					case 1: return y;
+					default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
+				}
+			}
+			set
+			{
+				switch (index)
+				{
+					case 0: x = value; break;
+					case 1: y = value; break;
+					default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
+				}
+			}
+		}
+
+		public float magnitude
+		{
+			get { return (float)Math.Sqrt(x * x + y * y); }
+		}
+
+		public Vector2 normalized
+		{
+			get
+			{
+				float m = magnitude;
+				if (m > 1E-05f) return new Vector2(x / m, y / m);
+				return zero;
+			}
+		}
+
+		public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
+		}
+
+		public static float Dot(Vector2 lhs, Vector2 rhs)
+		{
+			return lhs.x * rhs.x + lhs.y * rhs.y;
+		}
+
+		public static Vector2 operator +(Vector2 a, Vector2 b)
+		{
+			return new Vector2(a.x + b.x, a.y + b.y);
+		}
+
+		public static Vector2 operator -(Vector2 a, Vector2 b)
+		{
+			return new Vector2(a.x - b.x, a.y - b.y);
+		}
+
+		public static Vector2 operator -(Vector2 a)
+		{
+			return new Vector2(-a.x, -a.y);
+		}
+
+		public static Vector2 operator *(Vector2 a, float d)
+		{
+			return new Vector2(a.x * d, a.y * d);
+		}
+
+		public static Vector2 operator /(Vector2 a, float d)
+		{
+			return new Vector2(a.x / d, a.y / d);
+		}
+
+		// equal when closer than 1e-5, as the engine compares them
+		public static bool operator ==(Vector2 lhs, Vector2 rhs)
+		{
+			float dx = lhs.x - rhs.x;
+			float dy = lhs.y - rhs.y;
+			return dx * dx + dy * dy < 1E-10f;
+		}
+
+		public static bool operator !=(Vector2 lhs, Vector2 rhs)
+		{
+			return !(lhs == rhs);
+		}
+
+		public static implicit operator Vector2(Vector3 v)
+		{
+			return new Vector2(v.x, v.y);
+		}
+
+		public static implicit operator Vector3(Vector2 v)
+		{
+			return new Vector3(v.x, v.y, 0f);
+		}
+
+		public bool Equals(Vector2 other)
+		{
+			return x.Equals(other.x) && y.Equals(other.y);
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Vector2 && Equals((Vector2)other);
+		}
+
+		public override int GetHashCode()
+		{
+			return x.GetHashCode() ^ (y.GetHashCode() << 2);
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
+		}
+	}
+}
