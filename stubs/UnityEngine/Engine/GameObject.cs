@@ -76,7 +76,12 @@ namespace UnityEngine
 			if (_activeSelf == value) return;
 			List<Behaviour> before = ActiveBehaviours();
 			_activeSelf = value;
-			List<Behaviour> after = ActiveBehaviours();
+			SwitchBehaviours(before, ActiveBehaviours());
+		}
+
+		// the behaviours that stopped being live are disabled, the ones that became live enabled
+		internal static void SwitchBehaviours(List<Behaviour> before, List<Behaviour> after)
+		{
 			foreach (Behaviour b in before)
 			{
 				if (!after.Contains(b)) b.Disabled();
@@ -88,7 +93,7 @@ namespace UnityEngine
 		}
 
 		// the enabled behaviours of this object and its children that are now live
-		private List<Behaviour> ActiveBehaviours()
+		internal List<Behaviour> ActiveBehaviours()
 		{
 			List<Behaviour> list = new List<Behaviour>();
 			foreach (Behaviour b in GetComponentsInChildren<Behaviour>(false))
@@ -225,10 +230,7 @@ namespace UnityEngine
 		// the behaviours of a fresh copy wake as if added now
 		private void WakeTree()
 		{
-			foreach (Behaviour b in GetComponentsInChildren<Behaviour>(false))
-			{
-				if (b.enabled) b.Enabled();
-			}
+			foreach (Behaviour b in ActiveBehaviours()) b.Enabled();
 		}
 
 		internal override void DestroyNow()

@@ -156,8 +156,17 @@ namespace UnityEngine
 			{
 				_touches = rawTouches;
 				rawTouches = null;
-				return;
 			}
+			else
+			{
+				_touches = FingerTouches();
+			}
+			// on a touch screen the mouse follows the first finger
+			if (_touches.Length > 0) _mousePosition = _touches[0].position;
+		}
+
+		private static Touch[] FingerTouches()
+		{
 			List<Touch> list = new List<Touch>();
 			foreach (KeyValuePair<int, Finger> pair in fingers)
 			{
@@ -169,7 +178,7 @@ namespace UnityEngine
 				else phase = TouchPhase.Stationary;
 				list.Add(new Touch(pair.Key, f.position, phase));
 			}
-			_touches = list.ToArray();
+			return list.ToArray();
 		}
 
 		internal static void EndFrame()

@@ -141,7 +141,8 @@ namespace UnityEngine
 	{
 		private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> cache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
-		internal static MethodInfo Find(Type type, string message)
+		// the method of this name taking the message's arguments (or none), from the class up to MonoBehaviour
+		internal static MethodInfo Find(Type type, string message, int argumentCount)
 		{
 			Dictionary<string, MethodInfo> methods;
 			if (!cache.TryGetValue(type, out methods))
@@ -149,29 +150,28 @@ namespace UnityEngine
 				methods = new Dictionary<string, MethodInfo>();
 				cache[type] = methods;
 			}
+			string key = message + "/" + argumentCount;
 			MethodInfo method;
-			if (!methods.TryGetValue(message, out method))
+			if (!methods.TryGetValue(key, out method))
 			{
-				for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				for (Type t = type; t != null && t != typeof(MonoBehaviour) && method == null; t = t.BaseType)
 				{
 					foreach (MethodInfo mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (mi.Name == message && !mi.IsGenericMethod)
-						{
-							method = mi;
-							break;
-						}
+						if (mi.Name != message || mi.IsGenericMethod) continue;
+						int n = mi.GetParameters().Length;
+						if (n == argumentCount) method = mi;
+						else if (n == 0 && method == null) method = mi;
 					}
-					if (method != null) break;
 				}
-				methods[message] = method;
+				methods[key] = method;
 			}
 			return method;
 		}
 
-		internal static bool Defines(MonoBehaviour target, string message)
+		internal static bool Defines(MonoBehaviour target, string message, int argumentCount)
 		{
-			return Find(target.GetType(), message) != null;
+			return Find(target.GetType(), message, argumentCount) != null;
 		}
 
 		// a camera renders: its object's scripts get the camera messages their classes define
@@ -187,7 +187,7 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour m in scripts)
 			{
-				if (!m.isActiveAndEnabled || !Defines(m, "OnRenderImage")) continue;
+				if (!m.isActiveAndEnabled || !Defines(m, "OnRenderImage", 2)) continue;
 				RenderTexture source = RenderTexture.GetTemporary(camera.pixelWidth, camera.pixelHeight);
 				Send(m, "OnRenderImage", source, camera.targetTexture);
 				RenderTexture.ReleaseTemporary(source);
@@ -197,7 +197,7 @@ namespace UnityEngine
 		// an exception in a script is logged and the frame goes on, as in Unity
 		internal static void Send(MonoBehaviour target, string message, params object[] args)
 		{
-			MethodInfo method = Find(target.GetType(), message);
+			MethodInfo method = Find(target.GetType(), message, args.Length);
 			if (method == null) return;
 			object[] pass = method.GetParameters().Length == 0 ? null : args;
 			try

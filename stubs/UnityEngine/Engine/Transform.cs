@@ -104,7 +104,7 @@ namespace UnityEngine
 			}
 			Vector3 worldPosition = position;
 			Quaternion worldRotation = rotation;
-			List<Behaviour> before = Live();
+			List<Behaviour> before = gameObject.ActiveBehaviours();
 			if ((object)_parent != null) _parent.children.Remove(this);
 			_parent = parent;
 			if ((object)parent != null) parent.children.Add(this);
@@ -114,25 +114,7 @@ namespace UnityEngine
 				rotation = worldRotation;
 			}
 			// moving under an inactive parent (or out of one) switches the scripts off (or on)
-			List<Behaviour> after = Live();
-			foreach (Behaviour b in before)
-			{
-				if (!after.Contains(b)) b.Disabled();
-			}
-			foreach (Behaviour b in after)
-			{
-				if (!before.Contains(b)) b.Enabled();
-			}
-		}
-
-		private List<Behaviour> Live()
-		{
-			List<Behaviour> list = new List<Behaviour>();
-			foreach (Behaviour b in gameObject.GetComponentsInChildren<Behaviour>(false))
-			{
-				if (b.enabled) list.Add(b);
-			}
-			return list;
+			GameObject.SwitchBehaviours(before, gameObject.ActiveBehaviours());
 		}
 
 		public Transform GetChild(int index)

@@ -45,6 +45,12 @@ namespace UnityEngine
 			textures[name] = value;
 		}
 
+		public Texture GetTexture(string name)
+		{
+			Texture t;
+			return textures.TryGetValue(name, out t) ? t : null;
+		}
+
 		public void SetFloat(string name, float value)
 		{
 			floats[name] = value;

@@ -7,7 +7,6 @@ namespace UnityEngine
 		internal bool isPlaying = true;
 		internal int particleCount;
 		internal float rateOverTime = 10f;
-		internal float startSpeed = 5f;
 
 		public float emissionRate
 		{
@@ -19,6 +18,7 @@ namespace UnityEngine
 		public Color startColor = Color.white;
 		public float startLifetime = 5f;
 		public float startSize = 1f;
+		public float startSpeed = 5f;
 
 		public MainModule main
 		{
@@ -88,7 +88,7 @@ namespace UnityEngine
 		{
 			public float constant;
 
-			public MinMaxCurve(float constant)
+			private MinMaxCurve(float constant)
 			{
 				this.constant = constant;
 			}
