@@ -53,8 +53,8 @@ namespace LanteTra.UI
 		
 		private TextMesh textMesh;
 
-		public Label (Unit size = default(Unit), TextAlign align = TextAlign.left, TextVAlign valign = TextVAlign.top, Material sharedMaterial = null)
-			: this (null, size, align, valign, sharedMaterial) {}
+		public Label (Unit height = default(Unit), TextAlign align = TextAlign.left, TextVAlign valign = TextVAlign.top, Material sharedMaterial = null)
+			: this (null, height, align, valign, sharedMaterial) {}
 		
 
 		private float _sdf_smooth = 0.1f;
@@ -231,7 +231,7 @@ namespace LanteTra.UI
 			return this;
 		}
 		
-		public Label SDF_Effect_Stroke(Color color, float width, float smooth)
+		public Label SDF_Effect_Stroke(Color color, float width, float smooth = 0.8f)
 		{
 			if (activeEffect != LabelEffect.stroke)
 			{
@@ -263,7 +263,7 @@ namespace LanteTra.UI
 			return this;
 		}
 		
-		public Label SDF_Effect_DropShadow(Color color, float width, float smooth, Vector2 offset)
+		public Label SDF_Effect_DropShadow(Color color, float width = 0.1f, float smooth = 0.33f, Vector2 offset = default(Vector2))
 		{
 			if (activeEffect != LabelEffect.dropShadow)
 			{

@@ -40,6 +40,11 @@ namespace LanteTra.UI
             return new Unit(value, SUnit.screenHeight);
         }
 
+        public static implicit operator Unit(float v)
+        {
+            return new Unit(v);
+        }
+
         public static Unit operator *(Unit a, float k)
         {
             Unit b = a;

@@ -1588,7 +1588,7 @@ namespace LanteTra.UI
       return this;
     }
 
-    public Element SetAlphaSmoothStep(float min, float max) {
+    public Element SetAlphaSmoothStep(float min = -1f, float max = -1f) {
       correctionData.y = min;
       correctionData.z = max;
       material.SetVector("_CorrectionData", correctionData);

@@ -197,7 +197,7 @@ namespace LanteTra.UI
 			
 				
 			
-				public TileTextureRect SetTexture(Texture pTex, StyleRect trect, Vector2 v2TileSize, Vector2 v2TileOffset)
+				public TileTextureRect SetTexture(Texture pTex, StyleRect trect, Vector2 v2TileSize, Vector2 v2TileOffset = default(Vector2))
 				{
 						return SetTexture(pTex, trect.topLeft, trect.bottomRight, trect.unitType, v2TileSize, v2TileOffset);
 				}

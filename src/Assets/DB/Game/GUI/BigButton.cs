@@ -16,7 +16,7 @@ namespace DB.GUI
 		Action			tapAction;
 		float			perapectiveProgress;
 
-		PerspectiveParams currentPerspective = null;
+		PerspectiveParams currentPerspective;
 		bool nowHiglight = false;
 		bool needUpdatePersp = false;
 

@@ -111,7 +111,7 @@ namespace DB.GUI
 
         
 
-        public virtual ButtonShared Disable(bool disabled)
+        public virtual ButtonShared Disable(bool disabled = true)
         {
             IgnoreEvents(disabled);
             isDisabled = disabled;

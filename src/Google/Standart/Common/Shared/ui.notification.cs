@@ -37,7 +37,7 @@ public class NotificatorBase: TileTextureRect
       .AppendTo( windowBack );
 
     headerLabel = new Label( 0.052f.screenHeight(), TextAlign.center, TextVAlign.top, null )
-      .SetText( title, doEmbed: false )
+      .SetText( title )
       .SetColorFilling( UnityEngine.Color.white, new UnityEngine.Color( 0.55f, 0.75f, 0.98f ), FontColorFilling.verticalGradient )
       .Style( "width:100%;height:0.1sh;top:0.005sh;" )
       .AppendTo( headerBorder ) as Label;
@@ -66,7 +66,7 @@ public class NotificatorBase: TileTextureRect
     if( text != null )
     {
       textLabel = new Label( 0.04f.screenHeight(), TextAlign.center, TextVAlign.middle, null )
-       .SetText( text,  doEmbed: false )
+       .SetText( text )
        .SetColorFilling( UnityEngine.Color.white, FontColorFilling.solid )
        .Style( "width:0.54sh;height:0.1315sh;color:#fff;top:0.12sh;center:0.0sh;" )
        .AppendTo( _container ) as Label;
@@ -89,12 +89,12 @@ public class NotificatorBase: TileTextureRect
 
   protected void SetLabelText( string text )
   {
-    textLabel.SetText( text, doEmbed: false );
+    textLabel.SetText( text );
   }
 
   protected void SetTitleText( string text )
   {
-    headerLabel.SetText( text, doEmbed: false );
+    headerLabel.SetText( text );
   }
 
   protected void SetTitleEmbed( Action<TextEmbed> onEmbed )

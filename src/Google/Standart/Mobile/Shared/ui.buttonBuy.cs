@@ -56,7 +56,7 @@ namespace DB.GUI
       Style( "width:0.28sh;" );
     }
 
-    public override ButtonShared Disable( bool desabled )
+    public override ButtonShared Disable( bool desabled = true )
     {
       base.Disable( desabled );
 

@@ -19,7 +19,7 @@ namespace DB.GUI.Autosalon {
 
 			Atlas shared = Atlas.Get("shared");
 			AtlasSprite screenShader = shared["screen.shader"];
-			Vector2 uvCount = screenShader.uv;
+			StyleRect uvCount = screenShader.uv;
 			SetTexture(screenShader.texture, uvCount, new Vector2(100f, 70f))
 				.Style("width:100%;height:100%;z-index:50;").AppendToRoot();
 

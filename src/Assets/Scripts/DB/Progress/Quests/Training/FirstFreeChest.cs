@@ -62,8 +62,8 @@ namespace DB.Progress.Quests.Training
 					infoWindow.Remove();
 					infoWindow=null;
 				}
-				infoWindow=(InfoWindow)new InfoWindow()
-					.Style("top:0.19sh;right:0.3sh;")
+				infoWindow=((InfoWindow)new InfoWindow()
+					.Style("top:0.19sh;right:0.3sh;"))
 						.SetText(LanteTra.Localization.GetString("training.freechest.open"),0.7f)
 						.SetArrow(ArrowSide.right,ArrowPosition.middle).StartArrawAnimation();
 				GUI.Garage.BottomBar.current.EnableButtons(false,false,false,false,false,false,false);

@@ -62,8 +62,8 @@ namespace DB.Progress.Quests.Training
 					infoWindow.Remove();
 					infoWindow=null;
 				}
-				infoWindow=(InfoWindow)new InfoWindow()
-					.Style("top:0.19sh;left:0.3sh;")
+				infoWindow=((InfoWindow)new InfoWindow()
+					.Style("top:0.19sh;left:0.3sh;"))
 						.SetText(LanteTra.Localization.GetString("training.quests.shortcut"),0.7f)
 						.SetArrow(ArrowSide.left,ArrowPosition.middle).StartArrawAnimation();
 			}

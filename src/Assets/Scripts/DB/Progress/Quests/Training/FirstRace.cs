@@ -129,8 +129,8 @@ namespace DB.Progress.Quests.Training
 			if(infoWindow!=null&&!infoWindow.removed)
 				infoWindow.Remove();
 			
-			infoWindow=(InfoWindow) new InfoWindow()
-				.Style("bottom:0.25sh;center:0.54sh;")
+			infoWindow=((InfoWindow) new InfoWindow()
+				.Style("bottom:0.25sh;center:0.54sh;"))
 					.SetText(LanteTra.Localization.GetString("training.firstRace.tapBottomIcon"),0.7f)
 						.SetArrow(ArrowSide.bottom,ArrowPosition.middle).StartArrawAnimation();
 			
@@ -163,8 +163,8 @@ namespace DB.Progress.Quests.Training
 						infoWindow.Remove();
 					}
 					
-					infoWindow=(InfoWindow)new InfoWindow()
-						.Style("top:0.33sh;center:-0.28sh;")
+					infoWindow=((InfoWindow)new InfoWindow()
+						.Style("top:0.33sh;center:-0.28sh;"))
 							.SetText(LanteTra.Localization.GetString("training.firstRace.raceIconTap"),0.7f)
 								.SetArrow(ArrowSide.right,ArrowPosition.middle).StartArrawAnimation();
 					

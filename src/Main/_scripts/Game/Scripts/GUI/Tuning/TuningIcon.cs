@@ -33,7 +33,7 @@ namespace DB.GUI.Garage.Tuning
 
         IconBorderRing ring;
         TexturedRect background;
-        Rect glow;
+        TexturedRect glow;
         Rect flare;
         float routineProgress;
         Routine routine;

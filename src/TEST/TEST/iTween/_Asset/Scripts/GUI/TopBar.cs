@@ -152,13 +152,13 @@ namespace DB.GUI
 		}
 		public void HideMiddle()
 		{
-			this.middleHolder.Animate(0.3f,CurvesPrefab.smoothStart).Top(-0.09f);
-			this.backLight.Animate(0.3f,CurvesPrefab.smoothStart).Top(-0.09f);
+			this.middleHolder.Animate(0.3f,CurvesPrefab.smoothStart,new LanteTra.UI.Animations.Top(-0.09f));
+			this.backLight.Animate(0.3f,CurvesPrefab.smoothStart,new LanteTra.UI.Animations.Top(-0.09f));
 		}
 		public void ShowMiddle()
 		{
-			this.middleHolder.Animate(0.3f,CurvesPrefab.smoothStop).Top(0);
-			this.backLight.Animate(0.3f,CurvesPrefab.smoothStop).Top(0);
+			this.middleHolder.Animate(0.3f,CurvesPrefab.smoothStop,new LanteTra.UI.Animations.Top(0));
+			this.backLight.Animate(0.3f,CurvesPrefab.smoothStop,new LanteTra.UI.Animations.Top(0));
 		}
 		private void SelectCar(Car car)
 		{
@@ -224,11 +224,11 @@ namespace DB.GUI
 							this.lastLevelProgress = progress;
 							this.levelLabel.SetText(PlayerState.level.ToString());
 							this.levelProgress.Animate(0.5f * (1 - partTime), delegate {
-							}).Width(progress.progress*100);
-						}).Width(100);
+							},new LanteTra.UI.Animations.Width(progress.progress*100));
+						},new LanteTra.UI.Animations.Width(100));
 					}else{
 						this.levelProgress.Animate(0.5f, delegate {
-						}).Width(progress.progress*100);
+						},new LanteTra.UI.Animations.Width(progress.progress*100));
 					}
 				}
 				this.lastLevelProgress = progress;
@@ -241,14 +241,14 @@ namespace DB.GUI
 					silverIncrement.onUpdate = SetSilver;
 					if (PlayerState.silver > lastSilver){
 						this.silverLabel.StopAnimation(false);
-						this.silverLabel.Animate(0.2f).Color(new UnityEngine.Color(0.5f,1,0.5f));
-						this.silverLabel.Animate(0.4f).Delay();
-						this.silverLabel.Animate(0.2f).Color(UnityEngine.Color.white);
+						this.silverLabel.Animate(0.2f,new LanteTra.UI.Animations.Color(new UnityEngine.Color(0.5f,1,0.5f)));
+						this.silverLabel.Animate(0.4f);
+						this.silverLabel.Animate(0.2f,new LanteTra.UI.Animations.Color(UnityEngine.Color.white));
 					}else{
 						this.silverLabel.StopAnimation(false);
-						this.silverLabel.Animate(0.2f).Color(new UnityEngine.Color(1,0.5f,0.5f));
-						this.silverLabel.Animate(0.4f).Delay();
-						this.silverLabel.Animate(0.2f).Color(UnityEngine.Color.white);
+						this.silverLabel.Animate(0.2f,new LanteTra.UI.Animations.Color(new UnityEngine.Color(1,0.5f,0.5f)));
+						this.silverLabel.Animate(0.4f);
+						this.silverLabel.Animate(0.2f,new LanteTra.UI.Animations.Color(UnityEngine.Color.white));
 					}
 				}
 				lastSilver = PlayerState.silver;
@@ -259,14 +259,14 @@ namespace DB.GUI
 					goldIncrement.onUpdate = SetGold;
 					if (PlayerState.gold > lastGold){
 						this.goldLabel.StopAnimation(false);
-						this.goldLabel.Animate(0.2f).Color(new UnityEngine.Color(0.5f,1,0.5f));
-						this.goldLabel.Animate(0.4f).Delay();
-						this.goldLabel.Animate(0.2f).Color(UnityEngine.Color.white);
+						this.goldLabel.Animate(0.2f,new LanteTra.UI.Animations.Color(new UnityEngine.Color(0.5f,1,0.5f)));
+						this.goldLabel.Animate(0.4f);
+						this.goldLabel.Animate(0.2f,new LanteTra.UI.Animations.Color(UnityEngine.Color.white));
 					}else{
 						this.goldLabel.StopAnimation(false);
-						this.goldLabel.Animate(0.2f).Color(new UnityEngine.Color(1,0.5f,0.5f));
-						this.goldLabel.Animate(0.4f).Delay();
-						this.goldLabel.Animate(0.2f).Color(UnityEngine.Color.white);	
+						this.goldLabel.Animate(0.2f,new LanteTra.UI.Animations.Color(new UnityEngine.Color(1,0.5f,0.5f)));
+						this.goldLabel.Animate(0.4f);
+						this.goldLabel.Animate(0.2f,new LanteTra.UI.Animations.Color(UnityEngine.Color.white));	
 					}
 				}
 				lastGold = PlayerState.gold;
@@ -275,9 +275,9 @@ namespace DB.GUI
 				if (realVisible) {
 					this.fuelLabel.SetText(string.Format("{0}/{1}",PlayerState.fuel,PlayerState.maxFuel));
 					this.fuelLabel.StopAnimation(false);
-					this.fuelLabel.Animate(0.2f).Color(new UnityEngine.Color(0.5f,1,0.5f));
-					this.fuelLabel.Animate(0.4f).Delay();
-					this.fuelLabel.Animate(0.2f).Color(UnityEngine.Color.white);
+					this.fuelLabel.Animate(0.2f,new LanteTra.UI.Animations.Color(new UnityEngine.Color(0.5f,1,0.5f)));
+					this.fuelLabel.Animate(0.4f);
+					this.fuelLabel.Animate(0.2f,new LanteTra.UI.Animations.Color(UnityEngine.Color.white));
 				}else{
 					this.fuelLabel.SetText(string.Format("{0}/{1}",PlayerState.fuel,PlayerState.maxFuel));
 				}

@@ -25,7 +25,7 @@ namespace DB.GUI.Autosalon
 		private void BuyAction()
 		{
 			if (string.IsNullOrEmpty(this.input.value))
-				this.textLabel.Animate(0.33f,CurvesPrefab.smoothStop).Color(new Color(1,0.5f,0.5f)).Animate(0.33f,CurvesPrefab.smoothStop).Color(Color.white);
+				this.textLabel.Animate(0.33f,CurvesPrefab.smoothStop,new LanteTra.UI.Animations.Color(new Color(1,0.5f,0.5f))).Animate(0.33f,CurvesPrefab.smoothStop,new LanteTra.UI.Animations.Color(Color.white));
 			else{	
 				if (isGold){
 					if (PlayerState.gold < instanceData.gold){

@@ -11,7 +11,7 @@ namespace DB.GUI.Garage.Actions
 		int expireTime;
 		bool temporalAction;
 		int lastCD = -1;
-		public ActionWindoww(ShopAction action) : base()
+		public ActionWindoww(ShopAction action) : base("")
 		{
 			windowBack.width = new ScreenHeight(0.9421f);
 			windowBack.height = new ScreenHeight(0.5763f);
