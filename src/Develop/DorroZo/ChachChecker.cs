@@ -123,7 +123,7 @@ namespace LanteTra
             }, false, (r) =>
             {
                 OnDownloadProgressChanged(r.progress);
-            }, AssetLoadingErrorReporting.internalOnly, false);
+            }, AssetLoadingErrorReporting.parseError, false);
         }
 
         static void OnDownloadProgressChanged(float currentProgress)

@@ -140,7 +140,7 @@ namespace DB.Environments
 					break;
 				default:
 					Metrics.LogEvent("language", new MetricEventParam("noTranslated", sysLang.ToString()));
-					new DB.GUI.LanguageSelect(LocalizationInited);
+					new DB.GUI.LanguageSelect(LocalizationInited, false);
 					break;
 				}
 

@@ -685,7 +685,7 @@ namespace DB.Cars
 
 		private static void PlayerStateChanged(PlayerState.State state)
 		{
-			if (state == PlayerState.State.levels || state == PlayerState.State.gold)
+			if (state == PlayerState.State.level || state == PlayerState.State.gold)
 				needCheckUpgrades = true;
 		}
 

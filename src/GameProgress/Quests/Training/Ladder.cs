@@ -103,7 +103,7 @@ namespace DB.Progress.Quests.Training
 				}
 				
 			}
-			else if (evnt.environment is OwnerGarage && !mapShowed)
+			else if (evnt.environment is DB.Environments.OwnerGarage && !mapShowed)
 			{
 				ShowRaceBeginHelp();
 			}

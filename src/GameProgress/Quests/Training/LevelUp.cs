@@ -85,7 +85,7 @@ namespace DB.Progress.Quests.Training
 
 		private void OnEnvironmentStateChanged(Environment_StateChanged evnt)
 		{
-			if (evnt.environment is OwnerGarage && evnt.state == Environment_State.sceneReady)
+			if (evnt.environment is DB.Environments.OwnerGarage && evnt.state == Environment_State.sceneReady)
 			{
 				if (skillLerned)
 				{

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using LanteTra;
+using LanteTra.Common;
 using LanteTra.UI;
 using DB.GUI;
 using DB.GUI.Garage.Actions;

@@ -94,7 +94,7 @@ namespace DB.Race.Maps.Region_1
         {
             AnimationSet result = new AnimationSet();
 
-            var drag = (race as Race.Drag.Drag_Base);
+            var drag = (race as DB.Race.Drag.Drag_Base);
 
 
             if (drag != null)

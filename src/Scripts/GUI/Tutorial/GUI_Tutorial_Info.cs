@@ -114,7 +114,7 @@ namespace DB.GUI.Tutorial
 			return this;
 		}
 
-		public InfoWindow SetArrow(ArrowSide side, ArrowPosition position)
+		public InfoWindow SetArrow(ArrowSide side, ArrowPosition position = ArrowPosition.middle)
 		{
 			arrowRect.Show();
 			this.side = side;

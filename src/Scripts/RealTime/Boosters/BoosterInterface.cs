@@ -71,7 +71,7 @@ namespace DB.Boosters
 			_count -= count;
 		}
 
-		public void Increment(int count)
+		public void Increment(int count = 1)
 		{
 			_count += count;
 		}

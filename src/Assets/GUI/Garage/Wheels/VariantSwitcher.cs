@@ -222,7 +222,7 @@ namespace DB.GUI.Garage.Wheels
 		{
 			currentPartition = partition;
 			
-			variantsSet = Wheels.GetWheelsByPartition(partition);
+			variantsSet = DB.Cars.Wheels.GetWheelsByPartition(partition);
 			currentVariantIndex = 0;
 			
 			bool hideVariantNotification = true;
@@ -245,7 +245,7 @@ namespace DB.GUI.Garage.Wheels
 
 			RebuildElements();
 
-			partitionData = Wheels.GetPartitionData(partition);
+			partitionData = DB.Cars.Wheels.GetPartitionData(partition);
 
 			silverCost.Empty();
 			if (partitionData.openned)
@@ -633,7 +633,7 @@ namespace DB.GUI.Garage.Wheels
 				Localization.GetString("wheels.notification.buy")
 			)
 		{
-			partitionData = Wheels.GetPartitionData(variant.partition);
+			partitionData = DB.Cars.Wheels.GetPartitionData(variant.partition);
 
 			new Label(0.045f.Unit(SUnit.screenHeight), TextAlign.center, TextVAlign.middle)
 				.SetText(Localization.GetString("wheels.notification.buy.or"))
@@ -686,7 +686,7 @@ namespace DB.GUI.Garage.Wheels
 				return;
 			}
 			
-			Wheels.UnlockWheel(variant.id);
+			DB.Cars.Wheels.UnlockWheel(variant.id);
 			PlayerState.AddGold(-partitionData.goldCost);
 			
 			Close();
@@ -703,7 +703,7 @@ namespace DB.GUI.Garage.Wheels
 				return;
 			}
 			
-			Wheels.UnlockWheel(variant.id);
+			DB.Cars.Wheels.UnlockWheel(variant.id);
 			PlayerState.AddSilver(-partitionData.silverCost, CurrencyStream.out_rims_buy);
 			
 			Close();

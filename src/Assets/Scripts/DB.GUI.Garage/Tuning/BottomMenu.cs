@@ -73,10 +73,10 @@ namespace DB.GUI.Garage.Tuning
 
 		void InstallTap()
 		{
-			if (!Cars.Car.selected.CheckUpgradeAvailable(currentUpgradeId))
+			if (!DB.Cars.Car.selected.CheckUpgradeAvailable(currentUpgradeId))
 				return;
 
-			DB.Cars.UpgradeDesc upgrade = Cars.Car.selected.prefab.GetUpgrade(currentUpgradeId);
+			DB.Cars.UpgradeDesc upgrade = DB.Cars.Car.selected.prefab.GetUpgrade(currentUpgradeId);
 
 			if (!Resource.CheckResource(upgrade.resource_0))
 				return;
@@ -116,7 +116,7 @@ namespace DB.GUI.Garage.Tuning
 			currentUpgrade = upgrade;
 			currentUpgradeId = upgrade.id;
 			appearingSequence.Clear();
-			bool upgradeInstalled = Cars.Car.selected.GetUpgradeState(currentUpgradeId);
+			bool upgradeInstalled = DB.Cars.Car.selected.GetUpgradeState(currentUpgradeId);
 			if (upgradeInstalled)
 			{
 				installButton.FadeOut(0.2f);
@@ -211,7 +211,7 @@ namespace DB.GUI.Garage.Tuning
 				enough = false;
 			if (!Resource.CheckResource(currentUpgrade.resource_3))
 				enough = false;
-			bool available = Cars.Car.selected.CheckUpgradeAvailable(currentUpgradeId);
+			bool available = DB.Cars.Car.selected.CheckUpgradeAvailable(currentUpgradeId);
 			if (available)
 			{
 				if (enough)

@@ -56,10 +56,10 @@ namespace DB.GUI.Garage
 
 // Проверка на заблокированность стайлинга
 			int c = 0;
-			Cars.Car car = Cars.Car.selected;
+			DB.Cars.Car car = DB.Cars.Car.selected;
 			for ( int i = 0; i < 8; ++i )
 			{
-				Cars.StylingVariantDescription[] rvs = car.prefab.stylingVariant[ i ];
+				DB.Cars.StylingVariantDescription[] rvs = car.prefab.stylingVariant[ i ];
 				if ( rvs == null )
 					continue;
 				if ( rvs.Length > 1 )

@@ -33,7 +33,7 @@ namespace DB.GUI.Garage
 		{
 			base.Prepare();
 
-			ulong upgrades = Cars.Car.selected.GetAvailableUpgrades();
+			ulong upgrades = DB.Cars.Car.selected.GetAvailableUpgrades();
 
 			if ( upgrades != 0 )
 			{

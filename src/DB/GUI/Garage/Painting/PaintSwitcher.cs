@@ -313,7 +313,7 @@ namespace DB.GUI.Garage.Painting
 					progressHolder.Hide();
 				}else
 				{
-					int currentCount = Storage.GetItems(CollectionItemID.paints).count;
+					int currentCount = DB.Progress.Collections.Storage.GetItems(CollectionItemID.paints).count;
 
 					silverCost.SetText("<* e=lock;> <* e=silver;> "+cost.silverCost);
 

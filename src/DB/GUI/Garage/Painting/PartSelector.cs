@@ -82,15 +82,15 @@ namespace DB.GUI.Garage.Painting
 
 		public void UpdateSlotChanging()
 		{
-			if(Cars.Car.selected.paint_Body_Temporary != null)
+			if(DB.Cars.Car.selected.paint_Body_Temporary != null)
 				slots[0].firstChild.Show();
 			else slots[0].firstChild.Hide();
 
-			if(Cars.Car.selected.paint_Wheel_Temporary != null)
+			if(DB.Cars.Car.selected.paint_Wheel_Temporary != null)
 				slots[1].firstChild.Show();
 			else slots[1].firstChild.Hide();
 
-			if(Cars.Car.selected.paint_Wheel2_Temporary != null)
+			if(DB.Cars.Car.selected.paint_Wheel2_Temporary != null)
 				slots[2].firstChild.Show();
 			else slots[2].firstChild.Hide();
 		}

@@ -119,7 +119,7 @@ namespace DB.Race.Scripts.Drag
 			
 			enemyAnimation.eventProcessing += SerializedAnimator.RemoveAfterComplite;
 			
-			race.bots = new Bot[] {new Race.Bots.Drag.Quest.Intro(enemyMember, race)};
+			race.bots = new Bot[] {new DB.Race.Bots.Drag.Quest.Intro(enemyMember, race)};
 			cameraAnimation_1 = CameraAnimation.ParseJSON(Json.Parse(Resources.Load<TextAsset>("camera_animation/region_1/script/intro").text) as Dictionary<string, object>).Prepare(this.environment, race.world).SetCameraController(scriptCamera);
 			cameraAnimation_1.eventProcessing += CameraAnimation.DefaultCameraEvents;
 		}

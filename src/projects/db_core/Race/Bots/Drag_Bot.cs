@@ -29,7 +29,7 @@ namespace DB.Race.Bots.Drag
 
             switch (race.mode)
             {
-                case Race.Drag.DragRaceMode.rollon:
+                case DB.Race.Drag.DragRaceMode.rollon:
                     raceInprogressTorque = 0;
                     member.physic.engine.onThrottling += RollonRaceThrottling;
                     break;

@@ -294,7 +294,7 @@ namespace DB.GUI.Garage.Tuning
                             }
                         }
 
-                        SoundManager.PlayIntarface("shared.craft", Random.Range(0.8f, 0.9f), false, mixVolume: Random.Range(0.95f, 1.05f));
+                        SoundManager.PlayIntarface("shared.craft", Random.Range(0.8f, 0.9f), false, pitch: Random.Range(0.95f, 1.05f));
 
                         resource.AddCount(1, ResourceSource.craft);
 

@@ -396,7 +396,7 @@ namespace DB.Race.Scripts.Drag
 				}
 				break;
 			case RaceState.ended:
-				Events.Manager.Race_Ended(race,player.progress);
+				DB.Events.Manager.Race_Ended(race,player.progress);
 				activity.RaceEnded(player.progress.winner);
 				for(int i=0;i<members.Length;i++){
 					RaceMember member=members [i];

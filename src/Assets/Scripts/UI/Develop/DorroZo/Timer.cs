@@ -31,7 +31,7 @@ namespace LanteTra
             activeTimers = new Timer[70]; //Макс число одновременных таймеров
         }
 
-        public Timer(float delay, Action action, string name, bool rep = false, Environment ownerEnv = null)
+        public Timer(float delay, Action action, string name = null, bool rep = false, Environment ownerEnv = null)
         {
             this.action = action;
             this.delay = delay;

@@ -9,7 +9,7 @@ namespace DB.Progress.Rewards
         public readonly int count;
         public readonly ResourceID resource;
 
-        public Resources(ResourceID resource, int count)
+        public Resources(ResourceID resource, int count = 1)
         {
             this.resource = resource;
             this.count = count;

@@ -92,7 +92,7 @@ namespace DB.GUI.CityMap
 			}
 			else
 			{
-				Delegate close = new Action(() =>
+				Action close = new Action(() =>
 					{
 						this.Show();
 					});

@@ -76,7 +76,7 @@ namespace DB.GUI.CityMap
                             Game.fuelRequestSend = true;
                             Metrics.LogEvent("res.fuel.insufficiently", new MetricEventParam("ladder", Activty.Region.Get(0).currentLadderLevel));
                         }
-                        Delegate close = new Action(() =>
+                        Action close = new Action(() =>
                             {
                                 this.Show();
                             });

@@ -144,7 +144,7 @@ namespace DB.GUI.CityMap
 
 		void Manager_onEnvironmentStateChanged (Environment_StateChanged evnt)
 		{
-			if(evnt.environment is MapViewNew && evnt.state == Environment.State.Off)
+			if(evnt.environment is MapViewNew && evnt.state == Environment_State.deactivation)
 			{
 				
 			}

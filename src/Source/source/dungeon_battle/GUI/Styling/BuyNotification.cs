@@ -34,7 +34,7 @@ namespace DB.GUI.Garage.Styling
 
             StylingCost tierOpenState = DB.Cars.Styling.GetTierOpenState(variant.tier);
 
-            int silverCount = Storage.GetItems(CollectionItemID.styling).count;
+            int silverCount = DB.Progress.Collections.Storage.GetItems(CollectionItemID.styling).count;
             if (!tierOpenState.openned)
             {
                 silverButton.Disable(true);

@@ -13,7 +13,7 @@ namespace DB.Progress.Quests.Region_1
             SetSteps(new QuestStep[] 
             { 
                 new TireHeating(this, 0.95f, 5)
-                ,new ExpertRection(this, 0.18f, 3)
+                ,new ExpertRection(this, 0.18f, 3, -1)
                 ,new BestShifting(this, 30)
             });
             SetReward(new ProgressReward[] { new Resources(ResourceID.springRetainer,1), new Resources(ResourceID.cogs,1),  new Money(6500) });

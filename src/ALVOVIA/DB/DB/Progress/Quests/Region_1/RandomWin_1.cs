@@ -91,7 +91,7 @@ namespace DB.Progress.Quests.Region_1
 		{
 			if ((evnt.environment is MapViewNew))
 			{
-				if (evnt.state == Environment.State.loaded && needShowWinDialog)
+				if (evnt.state == LanteTra.Environment_State.sceneReady && needShowWinDialog)
 				{
 					needShowWinDialog = false;
 

@@ -18,7 +18,7 @@ namespace DB.Progress.Quests.Region_2
             SetReward(new ProgressReward[] 
             {
                 new Resources(ResourceID.metall, 2), 
-                new Boosters(BoosterId.car_sport_fuel_T2, 1)
+                new Rewards.Boosters(BoosterId.car_sport_fuel_T2, 1)
             }); 
         }
         

@@ -20,8 +20,8 @@ namespace DB.Progress.Quests.Region_2
             SetReward(new ProgressReward[] 
             { 
                 new Money(8000),
-                new Boosters(BoosterId.car_nitro_capacity_T1, 5),
-                new Boosters(BoosterId.economy_reward_processing_T2, 3)
+                new Rewards.Boosters(BoosterId.car_nitro_capacity_T1, 5),
+                new Rewards.Boosters(BoosterId.economy_reward_processing_T2, 3)
             });
         }
         

@@ -76,7 +76,7 @@ namespace DB.Progress.Quests.Training
 			                                      illegalQuest.opponent=
 			                                      	new DriverDescription(LanteTra.Localization.GetString("boss.region_1.stage_4"));
 			                                      
-			                                      Drag_Quest rd=new Drag_Quest(illegalQuest);
+			                                      DB.Race.Drag.Drag_Quest rd=new DB.Race.Drag.Drag_Quest(illegalQuest);
 			
 			                                      rd.raceMap =  Map.Create(illegalQuest.map);
 			

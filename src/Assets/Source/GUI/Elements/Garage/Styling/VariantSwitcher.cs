@@ -201,7 +201,7 @@ namespace DB.GUI.Garage.Styling
                 return;
             
             var variant = variantsSet[currentVariantIndex];
-            var isOpen = !((StylingTB.current.variantsAvailable & (1<<variant.variantId)) == 0);
+            var isOpen = !((StylingTB.current.variantsAvailable & (1uL<<variant.variantId)) == 0);
             
             if(isOpen)
             {
@@ -225,7 +225,7 @@ namespace DB.GUI.Garage.Styling
         public void ChangeVariantSet(DB.Cars.StylingSlots stylingPartition, int variantID = -1)
         {
             currentStylingSlots = stylingPartition;
-            variantsSet = Cars.Car.selected.prefab.stylingVariant[(int)stylingPartition];
+            variantsSet = DB.Cars.Car.selected.prefab.stylingVariant[(int)stylingPartition];
             currentVariantIndex = 0;
             if (variantID >= 0)
             {
@@ -250,14 +250,14 @@ namespace DB.GUI.Garage.Styling
         {
             DB.Cars.StylingVariantDescription variant = variantsSet[currentVariantIndex];
 
-            var isOpen = !((StylingTB.current.variantsAvailable & (1<<variant.variantId)) == 0);
+            var isOpen = !((StylingTB.current.variantsAvailable & (1uL<<variant.variantId)) == 0);
             if(isOpen)
             {
                 silverCost.Hide();
                 goldCost.Hide();
                 progressHolder.Hide();
 
-                var slot = Cars.Car.selected.GetStylingSlot(currentStylingSlots);
+                var slot = DB.Cars.Car.selected.GetStylingSlot(currentStylingSlots);
                 if(variant.variantId == slot.variant)
                 {
                     actionButton.Hide();
@@ -278,7 +278,7 @@ namespace DB.GUI.Garage.Styling
                 silverCost.Show().Empty();
 
                 actionButton.SetLabelText(LanteTra.Localization.GetString("bodyStyling.action.buy"));
-                var tierState = Cars.Styling.GetTierOpenState(variant.tier);
+                var tierState = DB.Cars.Styling.GetTierOpenState(variant.tier);
 
                 if (tierState.openned)
                 {

@@ -15,7 +15,7 @@ namespace DB.Progress.Quests.Region_1
         {
             SetName("quest.name.region_1.ExpertWin_1");
 
-            var expert = new WinExpert(this, QuestStep.RaceLengthFilter.any, 3);
+            var expert = new WinExpert(this, QuestStep.RaceLengthFilter.any, 3, -1);
 
             SetSteps(new QuestStep[] { expert });
             SetReward(new ProgressReward[] { new Resources(ResourceID.spring), new Fuel(4), new Money(2500)});

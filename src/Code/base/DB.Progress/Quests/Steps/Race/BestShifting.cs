@@ -14,7 +14,7 @@ namespace DB.Progress.Quests.Steps.Race
         public readonly QuestStep.RaceTypeFilter raceFilter;
         private DB.Race.Race targetRace;
 
-        public BestShifting(Quest quest, int needCount, QuestStep.RaceTypeFilter raceFilter,  bool inRow, int skipPrice) 
+        public BestShifting(Quest quest, int needCount, QuestStep.RaceTypeFilter raceFilter = QuestStep.RaceTypeFilter.any,  bool inRow = false, int skipPrice = -1) 
             : base(quest, needCount, skipPrice)
         {
             className = "BestShifting";

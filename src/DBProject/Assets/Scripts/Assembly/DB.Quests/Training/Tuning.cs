@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using LanteTra.Common;
 using DB.GUI.Garage.Tuning;
 
 namespace DB.Progress.Quests.Training

@@ -1256,7 +1256,7 @@ namespace DB.GUI.Race.RaceEnded {
                 .FadeIn(0.3f) as Label;
 
             state = ShowState.aditionRewardsProcess;
-            if (progress[0].winner && race.activity.addRewardInfo.id != DB.Common.ItemID.undefined) {
+            if (progress[0].winner && race.activity.addRewardInfo.id != Results.RewardActionType.none) {
                 var reward = RewardAction.Create(race.activity.addRewardInfo);
                 RewardAction.EnqueueRewards(reward);
             }

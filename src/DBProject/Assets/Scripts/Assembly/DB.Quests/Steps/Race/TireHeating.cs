@@ -6,7 +6,7 @@ namespace DB.Progress.Quests.Steps.Race
     {
         private float threshold;
 
-        public TireHeating(Quest quest, float threshold, int needCount, int skipPrice) : base(quest, needCount, skipPrice)
+        public TireHeating(Quest quest, float threshold, int needCount, int skipPrice = -1) : base(quest, needCount, skipPrice)
         {
             className = "TireHeating";
             this.threshold = threshold;

@@ -221,7 +221,7 @@ namespace DB.GUI.Garage.Wheels
 
             if (car.changedDisk == null)
             {
-                LanteTra.Develop.DevTools.Report("Old disk not saved");
+                LanteTra.Develop.DevTools.Report("Old disk not saved", string.Empty, LanteTra.Develop.ReportLevel.warning);
                 car.suspension[axis].onModelReady -= wheelLoaded;
                 return;
             }
