@@ -9,6 +9,8 @@
 //   GAME_DEVICE_MODEL SystemInfo.deviceModel (default StandIn Device)
 //   GAME_BUNDLE_ID  Application.bundleIdentifier (default com.lantetra.dragracing)
 //   GAME_VERSION    Application.version (default 1.0)
+//   GAME_HOSTS      host names WWW sends elsewhere, like a hosts file: comma-separated host=address[:port] pairs,
+//                   e.g. cdn.game.example=127.0.0.1:8421 for the asset server (default: none)
 using System;
 using System.IO;
 

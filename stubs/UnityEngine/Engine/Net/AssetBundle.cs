@@ -15,6 +15,7 @@
 //       { "name": "fx", "type": "Shader" },
 //       { "name": "mainAsset", "type": "GameObject",                            (a prefab: a hierarchy of objects)
 //         "components": [ "MeshRenderer", "BackedLightmapData" ],              (engine or game component class names)
+//         "material": "Standard",                                              (optional: its Renderer's material, by shader name)
 //         "children": [ { "name": "chest", "position": [0, 1, 0], "rotation": [0, 90, 0], "scale": [1, 1, 1],
 //                         "components": [ "Animation" ], "children": [] } ] }
 //     ]
@@ -207,6 +208,7 @@ namespace UnityEngine
 					if (ct != typeof(Transform)) go.AddComponent(ct);
 				}
 			}
+			if (e.TryGetProperty("material", out v)) go.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find(v.GetString()));
 			if (e.TryGetProperty("children", out v))
 			{
 				foreach (JsonElement c in v.EnumerateArray()) Prefab(c, t);

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: WWW, a download. It runs in the background (HttpClient, or the file
 // of a file:// address); the game polls isDone each frame. LoadFromCacheOrDownload keeps what it
-// downloads in the cache on disk (see Caching) and reads it from there the next time.
+// downloads in the cache on disk (see Caching) and reads it from there the next time. GAME_HOSTS maps host
+// names to addresses as a device's hosts file does (see StandInSettings); the cache keeps the game's address.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -130,6 +131,22 @@ namespace UnityEngine
 			cancel.Cancel();
 		}
 
+		// the address with its host replaced as GAME_HOSTS maps it ("host=address[:port],...")
+		private static Uri Mapped(Uri uri)
+		{
+			foreach (string pair in StandInSettings.Get("GAME_HOSTS", string.Empty).Split(','))
+			{
+				string[] p = pair.Split('=');
+				if (p.Length != 2 || !string.Equals(p[0].Trim(), uri.Host, StringComparison.OrdinalIgnoreCase)) continue;
+				UriBuilder mapped = new UriBuilder(uri);
+				string[] address = p[1].Trim().Split(':');
+				mapped.Host = address[0];
+				if (address.Length > 1) mapped.Port = int.Parse(address[1]);
+				return mapped.Uri;
+			}
+			return uri;
+		}
+
 		private async Task Fetch(int version)
 		{
 			try
@@ -153,7 +170,7 @@ namespace UnityEngine
 				}
 				else
 				{
-					using (HttpResponseMessage response = await client.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
+					using (HttpResponseMessage response = await client.GetAsync(Mapped(uri), HttpCompletionOption.ResponseHeadersRead, cancel.Token))
 					{
 						Dictionary<string, string> headers = new Dictionary<string, string>();
 						headers["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
