@@ -7,42 +7,42 @@ using UnityEngine;
 namespace LanteTra.Common
 {
 	/// <summary>
-	/// Reading of parsed JSON (Json.Parse): a missing or null value gives the default
+	/// Reading of parsed JSON (Json.Parse): a missing or null value, or a missing object, gives the default
 	/// </summary>
 	public static class DictionaryExtension
 	{
 		public static int GetInt(this Dictionary<string, object> json, string name, int defaultValue = 0)
 		{
 			object value;
-			if (!json.TryGetValue(name, out value) || value == null) { return defaultValue; }
+			if (json == null || !json.TryGetValue(name, out value) || value == null) { return defaultValue; }
 			return Convert.ToInt32(value, CultureInfo.InvariantCulture);
 		}
 
 		public static ulong GetInt64(this Dictionary<string, object> json, string name, ulong defaultValue = 0)
 		{
 			object value;
-			if (!json.TryGetValue(name, out value) || value == null) { return defaultValue; }
+			if (json == null || !json.TryGetValue(name, out value) || value == null) { return defaultValue; }
 			return Convert.ToUInt64(value, CultureInfo.InvariantCulture);
 		}
 
 		public static float GetFloat(this Dictionary<string, object> json, string name, float defaultValue = 0f)
 		{
 			object value;
-			if (!json.TryGetValue(name, out value) || value == null) { return defaultValue; }
+			if (json == null || !json.TryGetValue(name, out value) || value == null) { return defaultValue; }
 			return Convert.ToSingle(value, CultureInfo.InvariantCulture);
 		}
 
 		public static string GetString(this Dictionary<string, object> json, string name, string defaultValue = null)
 		{
 			object value;
-			if (!json.TryGetValue(name, out value) || value == null) { return defaultValue; }
+			if (json == null || !json.TryGetValue(name, out value) || value == null) { return defaultValue; }
 			return Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
 
 		public static Dictionary<string, object> GetJSON(this Dictionary<string, object> json, string name)
 		{
-			object value;
-			json.TryGetValue(name, out value);
+			object value = null;
+			if (json != null) { json.TryGetValue(name, out value); }
 			return value as Dictionary<string, object>;
 		}
 
@@ -62,17 +62,12 @@ namespace LanteTra.Common
 			return result;
 		}
 
-		public static List<object> GetArray(this Dictionary<string, object> json, string name)
-		{
-			object value;
-			json.TryGetValue(name, out value);
-			return value as List<object>;
-		}
-
 		/// <param name="defaultCapacity">when there is no such array: -1 gives null, else a new empty one</param>
-		public static List<object> GetArray(this Dictionary<string, object> json, string name, int defaultCapacity)
+		public static List<object> GetArray(this Dictionary<string, object> json, string name, int defaultCapacity = 0)
 		{
-			var result = json.GetArray(name);
+			object value = null;
+			if (json != null) { json.TryGetValue(name, out value); }
+			var result = value as List<object>;
 			if (result == null && defaultCapacity >= 0) { result = new List<object>(defaultCapacity); }
 			return result;
 		}
@@ -91,26 +86,26 @@ namespace LanteTra.Common
 	{
 		public static int GetInt(this List<object> list, int index, int defaultValue = 0)
 		{
-			if (index < 0 || index >= list.Count || list[index] == null) { return defaultValue; }
+			if (list == null || index < 0 || index >= list.Count || list[index] == null) { return defaultValue; }
 			return Convert.ToInt32(list[index], CultureInfo.InvariantCulture);
 		}
 
 		public static ulong GetUlong(this List<object> list, int index, ulong defaultValue = 0)
 		{
-			if (index < 0 || index >= list.Count || list[index] == null) { return defaultValue; }
+			if (list == null || index < 0 || index >= list.Count || list[index] == null) { return defaultValue; }
 			return Convert.ToUInt64(list[index], CultureInfo.InvariantCulture);
 		}
 
 		public static float GetFloat(this List<object> list, int index, float defaultValue = 0f)
 		{
-			if (index < 0 || index >= list.Count || list[index] == null) { return defaultValue; }
+			if (list == null || index < 0 || index >= list.Count || list[index] == null) { return defaultValue; }
 			return Convert.ToSingle(list[index], CultureInfo.InvariantCulture);
 		}
 
 		/// <param name="defaultJSON">JSON text parsed when there is no object at index (null gives null)</param>
 		public static Dictionary<string, object> GetJSON(this List<object> list, int index, string defaultJSON = null)
 		{
-			var result = index >= 0 && index < list.Count ? list[index] as Dictionary<string, object> : null;
+			var result = list != null && index >= 0 && index < list.Count ? list[index] as Dictionary<string, object> : null;
 			if (result == null && defaultJSON != null) { result = Json.Parse(defaultJSON) as Dictionary<string, object>; }
 			return result;
 		}
