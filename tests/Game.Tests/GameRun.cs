@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	// Runs the program as the host does: the scene's object with MainLoop, the engine stand-in's frames, and the
+	// asset server on this machine. Each Start is a new device (its own data folder); after the first, the game
+	// is started again through its own restart (LanteTra.Application.PrepareToRestert).
+	static class GameRun
+	{
+		const int serverPort = 8431;
+		static bool started;
+		public static string dataFolder;
+		// the Google Play stand-in's player (GPG_PLAYER_ID's default): his key encodes his save
+		public const string playerId = "g20000000000000000001";
+
+		public static string profileFolder
+		{
+			get { return Path.Combine(dataFolder, "persistent", "google", playerId); }
+		}
+
+		// a device whose player already has this profile (the save's JSON), signed in before
+		public static void StartWithSave(string json)
+		{
+			Start(() =>
+			{
+				Directory.CreateDirectory(profileFolder);
+				byte[] data = Encoding.UTF8.GetBytes(json), key = Encoding.UTF8.GetBytes(playerId);
+				for (int i = 0; i < data.Length; i++) { data[i] ^= key[i % key.Length]; }
+				File.WriteAllBytes(Path.Combine(profileFolder, "progress.sav"), data);
+				PlayerPrefs.SetString("language", "en");
+				PlayerPrefs.SetString("authMethod", "playService");
+			});
+		}
+
+		public static void Start(Action prepareDevice = null)
+		{
+			if (!started) { AssetServer.Start(serverPort, AssetServer.folder); }
+			Environment.SetEnvironmentVariable("GAME_HOSTS", "cdn.game.example=127.0.0.1:" + serverPort);
+			dataFolder = Path.Combine(Path.GetTempPath(), "dragracing_test_" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataFolder);
+			if (prepareDevice != null) { prepareDevice(); }
+			if (!started)
+			{
+				started = true;
+				new GameObject("Main").AddComponent(Type.GetType("MainLoop, Assembly-CSharp", true));
+			}
+			else
+			{
+				LanteTra.Application.PrepareToRestert(() => { });
+			}
+		}
+
+		// runs frames of a tenth of a second (5 ms apart, for the downloads) until the condition holds; false when it did not within the game time
+		public static bool RunUntil(Func<bool> condition, float seconds = 120f)
+		{
+			for (float t = 0; t < seconds; t += 0.1f)
+			{
+				Player.Frame(0.1f);
+				if (condition()) { return true; }
+				Thread.Sleep(5);
+			}
+			return false;
+		}
+
+		public static T Current<T>() where T : LanteTra.Environment
+		{
+			return LanteTra.Environment.current as T;
+		}
+	}
+}
