@@ -10,29 +10,6 @@ using LanteTra.Common;
 namespace LanteTra.Tools.Unity
 {
 	/// <summary>
-	/// An opponent's car: cars.list[{path, variant, drag, prefab, stageMin, stageMax}]
-	/// </summary>
-	public struct CarInstanceInfo
-	{
-		public string path;
-		public int variant;
-		public int prefabID;
-		public float drag_402;
-		public int stageMin;
-		public int stageMax;
-
-		public CarInstanceInfo(string path, int variant, int prefabID)
-		{
-			this.path = path;
-			this.variant = variant;
-			this.prefabID = prefabID;
-			drag_402 = 0;
-			stageMin = 0;
-			stageMax = 0;
-		}
-	}
-
-	/// <summary>
 	/// A card that a random race may give: rewards.list/garant[{type, param, flags, ladder, weight, condition}]
 	/// </summary>
 	public struct RandomRewardsDescription
