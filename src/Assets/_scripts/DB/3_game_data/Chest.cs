@@ -301,6 +301,7 @@ namespace DB.Chest
 			_globalChestTier = root.GetInt("tier", 1);
 			freeChestTime = root.GetInt("free", 0);
 			freeChestReady = false;
+			LanteTra.Application.onApplicationRestartPreparing += ChestSlot.RestartPreparing;
 			slots = new ChestSlot[slotCount];
 			List<object> slotArray = root.GetArray("slots", slotCount);
 			for (int i = 0; i < slotCount; ++i)

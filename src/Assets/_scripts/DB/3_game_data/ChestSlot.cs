@@ -104,6 +104,12 @@ namespace DB.Chest
 			}
 		}
 
+		// a restart drops the listeners of the old screens, as Car does
+		internal static void RestartPreparing()
+		{
+			onSlotChanged = null;
+		}
+
 		private void Changed()
 		{
 			if (onSlotChanged != null)
