@@ -206,6 +206,7 @@ public class StoreManager : IStoreListener{
 			new MetricEventParam("IAP", 
 			new MetricEventParam("invalid")));
 			DevTools.Report("Signature check fail. Hack detected", string.Empty, ReportLevel.warning);
+			requestBuisy = false;
 			return PurchaseProcessingResult.Complete;
 		}
 		
