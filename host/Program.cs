@@ -15,10 +15,13 @@ static class Program
 {
 	static readonly ConcurrentQueue<string> commands = new ConcurrentQueue<string>();
 
+	// the first scene's object; it stays through a scene load (the game restarts itself from Initialization)
 	static void BuildScene(int index)
 	{
+		if (index != 0) return;
 		GameObject main = new GameObject("Main");
 		main.AddComponent(Type.GetType("MainLoop, Assembly-CSharp", true));
+		UnityEngine.Object.DontDestroyOnLoad(main);
 	}
 
 	static void Main()

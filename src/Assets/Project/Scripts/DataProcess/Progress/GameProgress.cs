@@ -60,6 +60,7 @@ namespace DB.Progress {
 		}
 		
 		public static GameLoadingResult LoadFromDisk() {
+			loadedFromCloud = false; // a restart loads another profile
 			executeAfterSave = new Queue<Action>(10);
 			escapeBuilder = new System.Text.StringBuilder(100);
 			UTFnoBOM = new System.Text.UTF8Encoding(false);
