@@ -47,12 +47,18 @@ namespace Game.Tests
 			if (!started)
 			{
 				started = true;
-				new GameObject("Main").AddComponent(Type.GetType("MainLoop, Assembly-CSharp", true));
+				UnityEngine.Object.DontDestroyOnLoad(new GameObject("Main").AddComponent(Type.GetType("MainLoop, Assembly-CSharp", true)));
 			}
 			else
 			{
 				LanteTra.Application.PrepareToRestert(() => { });
 			}
+		}
+
+		// the game started again on the same device (its data folder kept), through its own restart
+		public static void Restart()
+		{
+			LanteTra.Application.PrepareToRestert(() => { });
 		}
 
 		// runs frames of a tenth of a second (5 ms apart, for the downloads) until the condition holds; false when it did not within the game time
@@ -78,13 +84,19 @@ namespace Game.Tests
 		}
 
 		// the first element of that name under the current screen's root
-		public static LanteTra.UI.Element Find(string name, LanteTra.UI.Element e = null)
+		public static LanteTra.UI.Element Find(string name)
+		{
+			return Find(e => e.name == name);
+		}
+
+		// the first element under the current screen's root that matches
+		public static LanteTra.UI.Element Find(Func<LanteTra.UI.Element, bool> match, LanteTra.UI.Element e = null)
 		{
 			e = e ?? LanteTra.UI.GUI.active.rootNode;
-			if (e.name == name) { return e; }
+			if (match(e)) { return e; }
 			for (var c = e.firstChild; c != null; c = c.nextElement)
 			{
-				var found = Find(name, c);
+				var found = Find(match, c);
 				if (found != null) { return found; }
 			}
 			return null;
