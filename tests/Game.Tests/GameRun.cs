@@ -11,7 +11,8 @@ namespace Game.Tests
 	// is started again through its own restart (LanteTra.Application.PrepareToRestert).
 	static class GameRun
 	{
-		const int serverPort = 8431;
+		// TEST_ASSET_PORT: for test runs side by side on one machine
+		static readonly int serverPort = int.Parse(Environment.GetEnvironmentVariable("TEST_ASSET_PORT") ?? "8431");
 		static bool started;
 		public static string dataFolder;
 		// the Google Play stand-in's player (GPG_PLAYER_ID's default): his key encodes his save
@@ -54,6 +55,12 @@ namespace Game.Tests
 			}
 		}
 
+		// the game started again on the same device (its data folder kept), through its own restart
+		public static void Restart()
+		{
+			LanteTra.Application.PrepareToRestert(() => { });
+		}
+
 		// runs frames of a tenth of a second (5 ms apart, for the downloads) until the condition holds; false when it did not within the game time
 		public static bool RunUntil(Func<bool> condition, float seconds = 120f)
 		{
@@ -64,6 +71,29 @@ namespace Game.Tests
 				Thread.Sleep(5);
 			}
 			return false;
+		}
+
+		// a finger on the middle of the element (touches count from the bottom of the screen), then a frame
+		public static void Tap(LanteTra.UI.Element e)
+		{
+			Vector2 p = e.v2Position + e.v2Size * 0.5f;
+			Input.TouchDown(0, new Vector2(p.x, Screen.height - p.y));
+			Player.Frame(0.1f);
+			Input.TouchUp(0);
+			Player.Frame(0.1f);
+		}
+
+		// the first element of that name under the current screen's root
+		public static LanteTra.UI.Element Find(string name, LanteTra.UI.Element e = null)
+		{
+			e = e ?? LanteTra.UI.GUI.active.rootNode;
+			if (e.name == name) { return e; }
+			for (var c = e.firstChild; c != null; c = c.nextElement)
+			{
+				var found = Find(name, c);
+				if (found != null) { return found; }
+			}
+			return null;
 		}
 
 		public static T Current<T>() where T : LanteTra.Environment
