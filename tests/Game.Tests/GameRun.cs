@@ -11,7 +11,8 @@ namespace Game.Tests
 	// is started again through its own restart (LanteTra.Application.PrepareToRestert).
 	static class GameRun
 	{
-		const int serverPort = 8431;
+		// TEST_ASSET_PORT: for test runs side by side on one machine
+		static readonly int serverPort = int.Parse(Environment.GetEnvironmentVariable("TEST_ASSET_PORT") ?? "8431");
 		static bool started;
 		public static string dataFolder;
 		// the Google Play stand-in's player (GPG_PLAYER_ID's default): his key encodes his save
@@ -50,8 +51,26 @@ namespace Game.Tests
 			}
 			else
 			{
+				// a race that is still loading can't be taken down (its members' parts aren't all made): let it load
+				if (LanteTra.Environment.current is DB.Environments.Race) { RunUntil(() => false, 2f); }
 				LanteTra.Application.PrepareToRestert(() => { });
 			}
+		}
+
+		// the game started again on the same device (its data folder kept), through its own restart
+		public static void Restart()
+		{
+			LanteTra.Application.PrepareToRestert(() => { });
+		}
+
+		// a finger down and up on the middle of an element (its position is from the top left, touches from the bottom left)
+		public static void Tap(LanteTra.UI.Element element)
+		{
+			var point = element.v2Position + element.v2Size * 0.5f;
+			Input.TouchDown(0, new Vector2(point.x, Screen.height - point.y));
+			RunUntil(() => false, 0.2f);
+			Input.TouchUp(0);
+			RunUntil(() => false, 0.2f);
 		}
 
 		// runs frames of a tenth of a second (5 ms apart, for the downloads) until the condition holds; false when it did not within the game time

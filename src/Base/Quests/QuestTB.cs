@@ -36,6 +36,7 @@ namespace DB.GUI.Garage.Quests
 
 			atlas = Atlas.LockTemporary("texture/gui/atlas/quests/", "quests");
 			BundleManager.LoadBundle("textures/gui/bmp_quests", "bmp_quests");
+			BundleManager.LoadBundle("textures/gui/bmp_icons_small", "icon_small");
 
 			CreateQuestHolder();
 
@@ -50,7 +51,7 @@ namespace DB.GUI.Garage.Quests
 
 		private void CreateQuestHolder()
 		{
-			questHolder = new Rect().Style("left:0.42sh;right:0.03sh;top:0.1sh;bottom:0.03sh;").AppendTo(container);
+			questHolder = new Rect().Style("width:1.3sh;height:0.87sh;right:0.03sh;top:0.1sh;").AppendTo(container);
 
 			titleLabel = new Label(new Unit(0.065f, SUnit.screenHeight), TextAlign.left, TextVAlign.top)
 				.SetColorFilling(Color.white, new Color(0.55f, 0.75f, 0.98f), FontColorFilling.verticalGradient)
@@ -178,6 +179,7 @@ namespace DB.GUI.Garage.Quests
 			base.Remove();
 			Atlas.UnlockTemporary("quests");
 			BundleManager.UnloadBundle("bmp_quests");
+			BundleManager.UnloadBundle("icon_small");
 		}
 	}
 }

@@ -190,6 +190,11 @@ namespace UnityEngine
 			return asset;
 		}
 
+		internal static GameObject Prefab(string json)
+		{
+			using (JsonDocument d = JsonDocument.Parse(json)) { return Prefab(d.RootElement, null); }
+		}
+
 		private static GameObject Prefab(JsonElement e, Transform parent)
 		{
 			GameObject go = new GameObject(Text(e, "name") ?? "GameObject", true);

@@ -4,7 +4,7 @@ namespace DB.Progress.Rewards
 	public enum AdditionSkillpointsSource
 	{
 		common,
-		levelup,
-		region_3_quest_303
+		levelup = common, // PlayerState.GetLevelupRewards: every level's points (Perk.Load counts level - 1 points used)
+		region_3_quest_303 = 2
 	}
 }
