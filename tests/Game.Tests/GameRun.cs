@@ -51,6 +51,8 @@ namespace Game.Tests
 			}
 			else
 			{
+				// a race that is still loading can't be taken down (its members' parts aren't all made): let it load
+				if (LanteTra.Environment.current is DB.Environments.Race) { RunUntil(() => false, 2f); }
 				LanteTra.Application.PrepareToRestert(() => { });
 			}
 		}
