@@ -11,7 +11,8 @@ namespace Game.Tests
 	// is started again through its own restart (LanteTra.Application.PrepareToRestert).
 	static class GameRun
 	{
-		const int serverPort = 8431;
+		// TEST_ASSET_PORT: for test runs side by side on one machine
+		static readonly int serverPort = int.Parse(Environment.GetEnvironmentVariable("TEST_ASSET_PORT") ?? "8431");
 		static bool started;
 		public static string dataFolder;
 		// the Google Play stand-in's player (GPG_PLAYER_ID's default): his key encodes his save
@@ -64,6 +65,29 @@ namespace Game.Tests
 				Thread.Sleep(5);
 			}
 			return false;
+		}
+
+		// a finger put down on the middle of the element and lifted, a frame each (touches count from the bottom of the screen)
+		public static void Tap(LanteTra.UI.Element e)
+		{
+			Vector2 p = e.v2Position + e.v2Size * 0.5f;
+			Input.TouchDown(0, new Vector2(p.x, Screen.height - p.y));
+			Player.Frame(0.1f);
+			Input.TouchUp(0);
+			Player.Frame(0.1f);
+		}
+
+		// the first element under the current screen's root that matches
+		public static LanteTra.UI.Element Find(Func<LanteTra.UI.Element, bool> match, LanteTra.UI.Element e = null)
+		{
+			e = e ?? LanteTra.UI.GUI.active.rootNode;
+			if (match(e)) { return e; }
+			for (var c = e.firstChild; c != null; c = c.nextElement)
+			{
+				var found = Find(match, c);
+				if (found != null) { return found; }
+			}
+			return null;
 		}
 
 		public static T Current<T>() where T : LanteTra.Environment

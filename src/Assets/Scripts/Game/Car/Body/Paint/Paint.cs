@@ -28,7 +28,7 @@ namespace DB.Cars
         public int collectionCount;
         public int gold, silver;
 
-        public PaintOpeningData(PaintPartition partition, int collectionCount, int gold, int silver)
+        public PaintOpeningData(PaintPartition partition, int collectionCount, int silver, int gold)
         {
             this.partition = partition;
             this.collectionCount = collectionCount;
