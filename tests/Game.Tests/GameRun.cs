@@ -75,7 +75,7 @@ namespace Game.Tests
 			return false;
 		}
 
-		// a finger on the middle of the element (touches count from the bottom of the screen), then a frame
+		// a finger put down on the middle of the element and lifted, a frame each (touches count from the bottom of the screen)
 		public static void Tap(LanteTra.UI.Element e)
 		{
 			Vector2 p = e.v2Position + e.v2Size * 0.5f;
