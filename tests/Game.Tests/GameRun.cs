@@ -11,7 +11,8 @@ namespace Game.Tests
 	// is started again through its own restart (LanteTra.Application.PrepareToRestert).
 	static class GameRun
 	{
-		const int serverPort = 8431;
+		// TEST_ASSET_PORT: for test runs side by side on one machine
+		static readonly int serverPort = int.Parse(Environment.GetEnvironmentVariable("TEST_ASSET_PORT") ?? "8431");
 		static bool started;
 		public static string dataFolder;
 		// the Google Play stand-in's player (GPG_PLAYER_ID's default): his key encodes his save
@@ -39,6 +40,7 @@ namespace Game.Tests
 		public static void Start(Action prepareDevice = null)
 		{
 			if (!started) { AssetServer.Start(serverPort, AssetServer.folder); }
+			Time.realClock = false; // the game's timers count the frames' time, as the race's controls expect
 			Environment.SetEnvironmentVariable("GAME_HOSTS", "cdn.game.example=127.0.0.1:" + serverPort);
 			dataFolder = Path.Combine(Path.GetTempPath(), "dragracing_test_" + Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataFolder);
@@ -46,12 +48,20 @@ namespace Game.Tests
 			if (!started)
 			{
 				started = true;
-				new GameObject("Main").AddComponent(Type.GetType("MainLoop, Assembly-CSharp", true));
+				UnityEngine.Object.DontDestroyOnLoad(new GameObject("Main").AddComponent(Type.GetType("MainLoop, Assembly-CSharp", true)));
 			}
 			else
 			{
+				// a race that is still loading can't be taken down (its members' parts aren't all made): let it load
+				if (LanteTra.Environment.current is DB.Environments.Race) { RunUntil(() => false, 2f); }
 				LanteTra.Application.PrepareToRestert(() => { });
 			}
+		}
+
+		// the game started again on the same device (its data folder kept), through its own restart
+		public static void Restart()
+		{
+			LanteTra.Application.PrepareToRestert(() => { });
 		}
 
 		// runs frames of a tenth of a second (5 ms apart, for the downloads) until the condition holds; false when it did not within the game time
@@ -64,6 +74,35 @@ namespace Game.Tests
 				Thread.Sleep(5);
 			}
 			return false;
+		}
+
+		// a finger put down on the middle of the element and lifted, a frame each (touches count from the bottom of the screen)
+		public static void Tap(LanteTra.UI.Element e)
+		{
+			Vector2 p = e.v2Position + e.v2Size * 0.5f;
+			Input.TouchDown(0, new Vector2(p.x, Screen.height - p.y));
+			Player.Frame(0.1f);
+			Input.TouchUp(0);
+			Player.Frame(0.1f);
+		}
+
+		// the first element of that name under the current screen's root
+		public static LanteTra.UI.Element Find(string name)
+		{
+			return Find(e => e.name == name);
+		}
+
+		// the first element under the current screen's root that matches
+		public static LanteTra.UI.Element Find(Func<LanteTra.UI.Element, bool> match, LanteTra.UI.Element e = null)
+		{
+			e = e ?? LanteTra.UI.GUI.active.rootNode;
+			if (match(e)) { return e; }
+			for (var c = e.firstChild; c != null; c = c.nextElement)
+			{
+				var found = Find(match, c);
+				if (found != null) { return found; }
+			}
+			return null;
 		}
 
 		public static T Current<T>() where T : LanteTra.Environment

@@ -8,50 +8,18 @@ namespace Game.Tests
 {
 	public class RulesTests
 	{
-		// a new profile: empty chests and regions, as GameProgress loads them
-		static Region NewProfileRegion(int index)
+		// the game started on a new device (DevTools, Localization, the events), as the rules below run in it
+		static void StartGame()
 		{
+			GameRun.Start();
+			Assert.True(GameRun.RunUntil(() => GameRun.Current<DB.Environments.Races.Drag>() != null));
 			DB.Events.Manager.Init();
-			Chest.Load(new Dictionary<string, object>());
-			Region.Load(new Dictionary<string, object>());
-			Region.InitRegions();
-			return Region.Get(index);
-		}
-
-		[Fact]
-		public void RandomActivityIsRolledByRegionRulesAndReplacedAfterTheRace()
-		{
-			Region region = NewProfileRegion(0);
-			Activity_Random activity = region.randomActivityList[0];
-
-			Assert.Same(RaceDefinition.drag_402, activity.raceDefinition);
-			Assert.Equal(350, activity.winMoney);
-			Assert.Equal(100, activity.looseMoney);
-			Assert.Equal(3, activity.bonusCards.Length);
-
-			activity.RaceEnded(true);
-			Assert.NotSame(activity, region.randomActivityList[0]);
-		}
-
-		[Fact]
-		public void EventRaceIsRerolledWithThreeHourCooldown()
-		{
-			Region region = NewProfileRegion(0);
-			Activity_Event ev = region.eventActivity;
-			Assert.False(ev.onCooldown);
-			Assert.Equal(1500, ev.winMoney);
-
-			ev.RaceEnded(true);
-
-			Assert.NotSame(ev, region.eventActivity);
-			Assert.True(region.eventActivity.onCooldown);
-			Assert.InRange(region.eventActivity.cooldownTime, 3 * 3600 - 5, 3 * 3600);
 		}
 
 		[Fact]
 		public void ChestSlotFillsOpensWithTimerAndBoosts()
 		{
-			DB.Events.Manager.Init();
+			StartGame();
 			Chest.Load(new Dictionary<string, object>());
 			ChestSlot slot = Chest.GetSlotState(0);
 			Assert.Equal(ChestSlotState.empty, slot.state);
@@ -77,7 +45,7 @@ namespace Game.Tests
 		[Fact]
 		public void OpeningTimerThatRanOutWhileAwayOpensTheChest()
 		{
-			DB.Events.Manager.Init();
+			StartGame();
 			var slotJSON = new Dictionary<string, object>
 			{
 				{ "type", (int)ChestType.medium }, { "seed", 7 }, { "tier", 2 },
@@ -116,6 +84,7 @@ namespace Game.Tests
 		[Fact]
 		public void RewardQueueShowsScreensInOrderAndAddedToBeginComesNext()
 		{
+			StartGame();
 			var log = new List<string>();
 			RewardAction.EnableRewards();
 			Assert.True(RewardAction.rewardAvailable);

@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine: Resources and TextAsset. Resources.Load reads the folder Assets/Resources
 // (StandInSettings.resourcesFolder, setting GAME_RESOURCES). A path names a file without its extension
 // ("local/en/gui/x" is local/en/gui/x.txt, .json, .bytes...). Text files become TextAssets, PNG images
-// Texture2Ds with their pixels; other images, sounds, materials, meshes, models and prefabs become blank
-// objects of their kind named after the file. No file, or none of the kind asked, gives null, as in Unity.
+// Texture2Ds with their pixels; a .prefab file holding a prefab's JSON as in a bundle (AssetBundle) that
+// hierarchy; other images, sounds, materials, meshes, models and empty prefabs become blank objects of their
+// kind named after the file. No file, or none of the kind asked, gives null, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -210,7 +211,7 @@ namespace UnityEngine
 			}
 			else if (type == typeof(GameObject))
 			{
-				asset = new GameObject(name, true);
+				asset = data.Length > 0 ? AssetBundle.Prefab(data) : new GameObject(name, true);
 			}
 			else if (type == typeof(Mesh))
 			{

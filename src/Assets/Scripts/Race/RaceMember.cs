@@ -37,7 +37,7 @@ namespace DB.Race
 		public void Remove()
 		{
 			car.Remove();
-			cbRenderer.Remove ();
+			if (cbRenderer != null) cbRenderer.Remove (); // Prepare (its cubemap) is called by nothing
 			race = null;
 		}
 

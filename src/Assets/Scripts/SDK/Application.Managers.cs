@@ -48,6 +48,7 @@ namespace LanteTra
 				MusicManager.RemoveManager();
 				SoundManager.ReleaseSharedListener();
 				CameraGUI.Reset();
+				Font.UnloadAllFonts();
 				prepared();
 				Environment.PushEnvironment(new DB.Environments.Initialization());
 			});

@@ -91,10 +91,10 @@ namespace DB.Race.Maps.Region_1
 
         public override void Remove()
         {
-            if (!sound_back_1.removed)
+            if (sound_back_1 != null && !sound_back_1.removed) // null: removed before its scene loaded
                 sound_back_1.Remove();
 
-            if (!sound_back_2.removed)
+            if (sound_back_2 != null && !sound_back_2.removed)
                 sound_back_2.Remove();
             
             base.Remove();

@@ -16,6 +16,7 @@
 //       { "name": "mainAsset", "type": "GameObject",                            (a prefab: a hierarchy of objects)
 //         "components": [ "MeshRenderer", "BackedLightmapData" ],              (engine or game component class names)
 //         "material": "Standard",                                              (optional: its Renderer's material, by shader name)
+//         "mesh": "blank",                                                     (optional: an empty mesh on its MeshFilter)
 //         "children": [ { "name": "chest", "position": [0, 1, 0], "rotation": [0, 90, 0], "scale": [1, 1, 1],
 //                         "components": [ "Animation" ], "children": [] } ] }
 //     ]
@@ -190,6 +191,12 @@ namespace UnityEngine
 			return asset;
 		}
 
+		// a prefab's JSON alone (a .prefab file under Resources)
+		internal static GameObject Prefab(byte[] data)
+		{
+			using (JsonDocument doc = JsonDocument.Parse(data)) return Prefab(doc.RootElement, null);
+		}
+
 		private static GameObject Prefab(JsonElement e, Transform parent)
 		{
 			GameObject go = new GameObject(Text(e, "name") ?? "GameObject", true);
@@ -209,6 +216,7 @@ namespace UnityEngine
 				}
 			}
 			if (e.TryGetProperty("material", out v)) go.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find(v.GetString()));
+			if (e.TryGetProperty("mesh", out v)) go.GetComponent<MeshFilter>().sharedMesh = new Mesh();
 			if (e.TryGetProperty("children", out v))
 			{
 				foreach (JsonElement c in v.EnumerateArray()) Prefab(c, t);

@@ -1,7 +1,7 @@
 namespace DB.Physic.Car
 {
 	// PhysicCarGearBox: where the next shift is best/good (rad/s)
-	public class OptimalSwitchingData
+	public struct OptimalSwitchingData
 	{
 		public ShiftingType type;
 		public float optimalRatios;
