@@ -204,7 +204,7 @@ namespace Game.Tests
 			Assert.True(GameRun.RunUntil(() => DB.GUI.Chests.ChestOpening.current != before, 5));
 			Assert.InRange(Chest.GetFreeCooldown(), Chest.freeChestCooldown - 5, Chest.freeChestCooldown);
 
-			Assert.True(GameRun.RunUntil(() => !SavedText().Contains("\"free\":0,"), 400));
+			Assert.True(GameRun.RunUntil(() => !SavedText().Contains("\"free\":0"), 400));
 			LanteTra.Application.PrepareToRestert(() => { });
 			Assert.True(GameRun.RunUntil(() => GameRun.Current<DB.Environments.OwnerGarage>() != null));
 			Assert.InRange(Chest.GetFreeCooldown(), Chest.freeChestCooldown - 60, Chest.freeChestCooldown);
