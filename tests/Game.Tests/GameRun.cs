@@ -41,6 +41,7 @@ namespace Game.Tests
 		{
 			if (!started) { AssetServer.Start(serverPort, AssetServer.folder); }
 			Time.realClock = false; // the game's timers count the frames' time, as the race's controls expect
+			UnityEngine.Random.InitState(1); // the same opponents and rolls on every run
 			Environment.SetEnvironmentVariable("GAME_HOSTS", "cdn.game.example=127.0.0.1:" + serverPort);
 			dataFolder = Path.Combine(Path.GetTempPath(), "dragracing_test_" + Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataFolder);

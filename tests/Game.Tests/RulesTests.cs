@@ -13,7 +13,6 @@ namespace Game.Tests
 		{
 			GameRun.Start();
 			Assert.True(GameRun.RunUntil(() => GameRun.Current<DB.Environments.Races.Drag>() != null));
-			DB.Events.Manager.Init();
 		}
 
 		[Fact]

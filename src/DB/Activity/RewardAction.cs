@@ -27,6 +27,9 @@ namespace DB.Activty
 		{
 			queue.Clear();
 			_rewardAvailable = true;
+			// a restart ends the screens that would have taken the rewards
+			LanteTra.Application.onApplicationRestartPreparing -= DesableRewards;
+			LanteTra.Application.onApplicationRestartPreparing += DesableRewards;
 		}
 
 		public static void DesableRewards()
