@@ -23,19 +23,6 @@ namespace Game.Tests
 			get { return Path.Combine(GameRun.dataFolder, "persistent"); }
 		}
 
-		// the profile's bytes as GameProgress writes them: XOR with the Google player's id
-		static byte[] Code(byte[] data)
-		{
-			byte[] key = Encoding.UTF8.GetBytes(GameRun.playerId);
-			for (int i = 0; i < data.Length; i++) { data[i] ^= key[i % key.Length]; }
-			return data;
-		}
-
-		static string ReadSave()
-		{
-			return Encoding.UTF8.GetString(Code(File.ReadAllBytes(Path.Combine(GameRun.profileFolder, "progress.sav"))));
-		}
-
 		// the first element of the current screen of that class (the screens' own classes are often private)
 		static Element Find(string className)
 		{
@@ -154,7 +141,7 @@ namespace Game.Tests
 			Escape();
 			Assert.True(UnityEngine.Application.quitRequested);
 			UnityEngine.Application.quitRequested = false;
-			Assert.Contains("\"compl\":[2,", ReadSave());
+			Assert.Contains("\"compl\":[2,", GameRun.SavedText());
 
 			GameRun.Tap(Find("LogoutButton"));
 			WaitForRestart(() => GameRun.Current<DB.Environments.ProfileSelect>() != null && Find("GooglePlaySeriveButton") != null);
@@ -179,7 +166,7 @@ namespace Game.Tests
 			Escape();
 			Escape();
 			UnityEngine.Application.quitRequested = false;
-			Assert.Contains("\"audio\":{\"music\":0.5,\"cars\":1,\"env\":1}", ReadSave());
+			Assert.Contains("\"audio\":{\"music\":0.5,\"cars\":1,\"env\":1}", GameRun.SavedText());
 
 			Config.audio.music = 1;
 			GameRun.Restart();
@@ -258,7 +245,7 @@ namespace Game.Tests
 				StartDevice(folder =>
 				{
 					Directory.CreateDirectory(Path.Combine(cloud, GameRun.playerId));
-					File.WriteAllBytes(Path.Combine(cloud, GameRun.playerId, "progress.sav"), Code(Encoding.UTF8.GetBytes(richGarage)));
+					File.WriteAllBytes(Path.Combine(cloud, GameRun.playerId, "progress.sav"), GameRun.Code(Encoding.UTF8.GetBytes(richGarage)));
 					File.WriteAllText(Path.Combine(cloud, GameRun.playerId, "progress.sav.meta"), "1\n60\n5:60");
 				});
 				WaitForGarage();
@@ -279,8 +266,8 @@ namespace Game.Tests
 			// corrupt: the last good load is put back
 			StartDevice(folder =>
 			{
-				File.WriteAllBytes(Path.Combine(folder, "progress.sav"), Code(Encoding.UTF8.GetBytes("{\"common\":{\"ver")));
-				File.WriteAllBytes(Path.Combine(folder, "last_success.sav"), Code(Encoding.UTF8.GetBytes(richGarage)));
+				File.WriteAllBytes(Path.Combine(folder, "progress.sav"), GameRun.Code(Encoding.UTF8.GetBytes("{\"common\":{\"ver")));
+				File.WriteAllBytes(Path.Combine(folder, "last_success.sav"), GameRun.Code(Encoding.UTF8.GetBytes(richGarage)));
 			});
 			Assert.True(GameRun.RunUntil(() => Find("SaveCorrupted") != null));
 			GameRun.RunUntil(() => false, 1);
@@ -290,7 +277,7 @@ namespace Game.Tests
 
 			// legacy: persistentDataPath/progress.sav moves into the player's folder, the old file is kept renamed
 			string legacy = richGarage.Replace("}}}", "}},\"pad\":\"" + new string('-', 512) + "\"}");
-			StartDevice(folder => File.WriteAllBytes(Path.Combine(folder, "..", "..", "progress.sav"), Code(Encoding.UTF8.GetBytes(legacy))));
+			StartDevice(folder => File.WriteAllBytes(Path.Combine(folder, "..", "..", "progress.sav"), GameRun.Code(Encoding.UTF8.GetBytes(legacy))));
 			WaitForGarage();
 			Assert.Equal(777, PlayerState.silver);
 			Assert.True(File.Exists(Path.Combine(persistent, "legacy_save.sav")));
@@ -307,7 +294,7 @@ namespace Game.Tests
 			try
 			{
 				Directory.CreateDirectory(Path.Combine(cloud, GameRun.playerId));
-				File.WriteAllBytes(Path.Combine(cloud, GameRun.playerId, "progress.sav"), Code(Encoding.UTF8.GetBytes(richGarage)));
+				File.WriteAllBytes(Path.Combine(cloud, GameRun.playerId, "progress.sav"), GameRun.Code(Encoding.UTF8.GetBytes(richGarage)));
 				File.WriteAllText(Path.Combine(cloud, GameRun.playerId, "progress.sav.meta"), "1\n60\n5:60");
 
 				GameRun.StartWithSave(garage.Replace("}}", "},\"metadata\":{\"cloudSave\":{\"rootRevision\":5}}}"));

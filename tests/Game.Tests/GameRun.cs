@@ -23,15 +23,27 @@ namespace Game.Tests
 			get { return Path.Combine(dataFolder, "persistent", "google", playerId); }
 		}
 
+		// the profile's bytes as GameProgress writes and reads them: XOR with the player's id
+		public static byte[] Code(byte[] data)
+		{
+			byte[] key = Encoding.UTF8.GetBytes(playerId);
+			for (int i = 0; i < data.Length; i++) { data[i] ^= key[i % key.Length]; }
+			return data;
+		}
+
+		// the profile as the game saved it
+		public static string SavedText()
+		{
+			return Encoding.UTF8.GetString(Code(File.ReadAllBytes(Path.Combine(profileFolder, "progress.sav"))));
+		}
+
 		// a device whose player already has this profile (the save's JSON), signed in before
 		public static void StartWithSave(string json)
 		{
 			Start(() =>
 			{
 				Directory.CreateDirectory(profileFolder);
-				byte[] data = Encoding.UTF8.GetBytes(json), key = Encoding.UTF8.GetBytes(playerId);
-				for (int i = 0; i < data.Length; i++) { data[i] ^= key[i % key.Length]; }
-				File.WriteAllBytes(Path.Combine(profileFolder, "progress.sav"), data);
+				File.WriteAllBytes(Path.Combine(profileFolder, "progress.sav"), Code(Encoding.UTF8.GetBytes(json)));
 				PlayerPrefs.SetString("language", "en");
 				PlayerPrefs.SetString("authMethod", "playService");
 			});

@@ -41,9 +41,7 @@ namespace Game.Tests
 		// the saved profile as the game reads it
 		static Dictionary<string, object> Saved()
 		{
-			byte[] data = File.ReadAllBytes(Path.Combine(GameRun.profileFolder, "progress.sav")), key = Encoding.UTF8.GetBytes(GameRun.playerId);
-			for (int i = 0; i < data.Length; i++) { data[i] ^= key[i % key.Length]; }
-			return LanteTra.DataProcess.Json.Parse(Encoding.UTF8.GetString(data)) as Dictionary<string, object>;
+			return LanteTra.DataProcess.Json.Parse(GameRun.SavedText()) as Dictionary<string, object>;
 		}
 
 		// the game saves by itself (at most 15 s after a change); then the device starts it again

@@ -78,13 +78,6 @@ namespace Game.Tests
 			GameRun.RunUntil(() => false, 1);
 		}
 
-		static string SavedText()
-		{
-			byte[] data = File.ReadAllBytes(Path.Combine(GameRun.profileFolder, "progress.sav")), key = Encoding.UTF8.GetBytes(GameRun.playerId);
-			for (int i = 0; i < data.Length; i++) { data[i] ^= key[i % key.Length]; }
-			return Encoding.UTF8.GetString(data);
-		}
-
 		// J25: a small chest in a slot is opened, boosted by an ad and with gold, taken; its cards stay after a restart
 		[Fact]
 		public void ChestInTheStorageOpensIsBoostedAndItsCardsAreKept()
@@ -106,7 +99,7 @@ namespace Game.Tests
 			Assert.True(PlayerState.silver > 500);
 
 			int silver = PlayerState.silver, gold = PlayerState.gold;
-			Assert.True(GameRun.RunUntil(() => SavedText().Contains("\"slots\":[{},"), 400));
+			Assert.True(GameRun.RunUntil(() => GameRun.SavedText().Contains("\"slots\":[{},"), 400));
 			LanteTra.Application.PrepareToRestert(() => { });
 			Assert.True(GameRun.RunUntil(() => GameRun.Current<DB.Environments.OwnerGarage>() != null));
 			Assert.Equal(ChestSlotState.empty, Chest.GetSlotState(0).state);
@@ -204,7 +197,7 @@ namespace Game.Tests
 			Assert.True(GameRun.RunUntil(() => DB.GUI.Chests.ChestOpening.current != before, 5));
 			Assert.InRange(Chest.GetFreeCooldown(), Chest.freeChestCooldown - 5, Chest.freeChestCooldown);
 
-			Assert.True(GameRun.RunUntil(() => !SavedText().Contains("\"free\":0"), 400));
+			Assert.True(GameRun.RunUntil(() => !GameRun.SavedText().Contains("\"free\":0"), 400));
 			LanteTra.Application.PrepareToRestert(() => { });
 			Assert.True(GameRun.RunUntil(() => GameRun.Current<DB.Environments.OwnerGarage>() != null));
 			Assert.InRange(Chest.GetFreeCooldown(), Chest.freeChestCooldown - 60, Chest.freeChestCooldown);
