@@ -12,7 +12,7 @@ namespace UnityEngine
 		// every message of Debug.Log*
 		public static event LogCallback logMessageReceived;
 
-		// set by Quit; the frame loop (Player.Run, Player.RunFrames) stops on it
+		// set by Quit; the host's frame loop stops on it
 		public static bool quitRequested;
 
 		// the pages OpenURL was asked to open, and the page calls of ExternalCall, in order

@@ -3,7 +3,6 @@
 // cameras render (OnPreCull, OnPreRender, OnPostRender, OnRenderImage), then the input's one-frame states clear.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Reflection;
 
 namespace UnityEngine
@@ -54,40 +53,6 @@ namespace UnityEngine
 				inFrame = false;
 				Input.EndFrame();
 			}
-		}
-
-		// runs frames of deltaTime seconds until count frames ran or Application.Quit was called;
-		// gives the number of frames run
-		public static int RunFrames(int count, float deltaTime)
-		{
-			int n = 0;
-			while (n < count && !Application.quitRequested)
-			{
-				Frame(deltaTime);
-				n++;
-			}
-			if (Application.quitRequested) Quit();
-			return n;
-		}
-
-		// runs frames, each given the real time since the last, until Application.Quit (the host's loop);
-		// waits to keep Application.targetFrameRate when one is set
-		public static void Run()
-		{
-			Stopwatch clock = Stopwatch.StartNew();
-			double last = 0;
-			while (!Application.quitRequested)
-			{
-				if (Application.targetFrameRate > 0)
-				{
-					double wait = 1.0 / Application.targetFrameRate - (clock.Elapsed.TotalSeconds - last);
-					if (wait > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(wait));
-				}
-				double now = clock.Elapsed.TotalSeconds;
-				Frame((float)(now - last));
-				last = now;
-			}
-			Quit();
 		}
 
 		// the application gains (true) or loses (false) the focus: OnApplicationFocus to every live script
