@@ -71,7 +71,7 @@ namespace GooglePlayGames
 		public void LoadFriends(Action<bool> callback)
 		{
 			friends = new IUserProfile[0];
-			callback(true);
+			NextFrame.Run(() => callback(true));
 		}
 	}
 }

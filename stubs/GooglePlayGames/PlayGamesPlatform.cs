@@ -1,5 +1,6 @@
 // Stand-in for Google Play Games: the platform (GooglePlayGames.PlayGamesPlatform): sign-in of a stand-in
-// player, sign-out, achievements and events kept in memory, the saved-game client.
+// player, sign-out, achievements and events kept in memory, the saved-game client. As the service does, it
+// answers on a later frame (NextFrame), never inside the call.
 // Settings: GPG_PLAYER_ID, GPG_PLAYER_NAME (the signed-in player), GPG_SIGNIN=refuse (sign-in fails).
 using System;
 using System.Collections.Generic;
@@ -74,19 +75,22 @@ namespace GooglePlayGames
 
 		/// <summary>
 		/// Signs in the player named by GPG_PLAYER_ID / GPG_PLAYER_NAME; GPG_SIGNIN=refuse makes it fail.
-		/// There is no account chooser here, so silent or not is the same.
+		/// There is no account chooser here, so silent or not is the same. The answer comes on the next frame.
 		/// </summary>
 		public void Authenticate(Action<bool> callback, bool silent)
 		{
-			if (Setting("GPG_SIGNIN", string.Empty) == "refuse")
+			NextFrame.Run(() =>
 			{
-				callback(false);
-				return;
-			}
-			// the default id is none of the game's tester ids
-			playerId = Setting("GPG_PLAYER_ID", "g20000000000000000001");
-			playerName = Setting("GPG_PLAYER_NAME", "Player");
-			callback(true);
+				if (Setting("GPG_SIGNIN", string.Empty) == "refuse")
+				{
+					callback(false);
+					return;
+				}
+				// the default id is none of the game's tester ids
+				playerId = Setting("GPG_PLAYER_ID", "g20000000000000000001");
+				playerName = Setting("GPG_PLAYER_NAME", "Player");
+				callback(true);
+			});
 		}
 
 		public void SignOut()
@@ -99,8 +103,9 @@ namespace GooglePlayGames
 		{
 			if (authenticated)
 				achievements[achievementID] = progress;
+			bool reported = authenticated;
 			if (callback != null)
-				callback(authenticated);
+				NextFrame.Run(() => callback(reported));
 		}
 
 		public void LoadAchievements(Action<IAchievement[]> callback)
@@ -108,7 +113,7 @@ namespace GooglePlayGames
 			var list = new List<IAchievement>();
 			foreach (var item in achievements)
 				list.Add(new PlayGamesAchievement(item.Key, item.Value));
-			callback(list.ToArray());
+			NextFrame.Run(() => callback(list.ToArray()));
 		}
 	}
 

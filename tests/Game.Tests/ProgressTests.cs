@@ -116,6 +116,7 @@ namespace Game.Tests
 			Assert.NotNull(toolkit.container.GetChild(e => e is Label && ((Label)e).text == "3", true));
 			var achievements = new List<UnityEngine.SocialPlatforms.IAchievement>();
 			Social_Controller.active.Achivement_GetList(list => achievements.AddRange(list));
+			GameRun.RunUntil(() => achievements.Count > 0, 1); // the service answers on a later frame
 			Assert.Contains(achievements, a => a.id == "ACHIEVEMENT_ID_WINNER" && !a.completed);
 
 			RestartWhenSaved(json => json.GetJSON("stats").GetJSON("res").GetJSON("res").GetInt("all") == 3);

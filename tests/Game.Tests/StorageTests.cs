@@ -158,11 +158,16 @@ namespace Game.Tests
 			Assert.Equal(875 - price, PlayerState.gold);
 		}
 
-		// J28: a limited offer (the GT86 package) goes through the store, which answers unpaid: nothing is granted
+		// J28: an offer past its time (the NSX) is gone; a limited offer (the GT86 package) goes through the store, which
+		// answers unpaid: nothing is granted
 		[Fact]
 		public void LimitedOfferGoesThroughTheStoreAndUnpaidGrantsNothing()
 		{
-			StartInGarage("\"player\":{\"gold\":10,\"level\":3},\"premium\":{\"actions\":{\"list\":[{\"id\":3,\"state\":2,\"exp\":" + (LanteTra.Application.localTime + 86400) + "}]}}");
+			int now = LanteTra.Application.localTime;
+			StartInGarage("\"player\":{\"gold\":10,\"level\":3},\"premium\":{\"actions\":{\"list\":[{\"id\":2,\"state\":0,\"exp\":" + (now - 1) + "},{\"id\":3,\"state\":0,\"exp\":" + (now + 86400) + "}]}}");
+			// offers are checked once a wall-clock second
+			Assert.True(GameRun.RunUntil(() => DB.PremiumShop.Actions.ShopAction.actionList.Count == 1, 60));
+			Assert.IsType<DB.PremiumShop.Actions.Car.Toyota86>(DB.PremiumShop.Actions.ShopAction.actionList[0]);
 			TapUntil(First<DB.GUI.Garage.Actions.ActionsIcon>(root), () => All<DB.GUI.NotificationButtonGreen>(root).Count == 1);
 			var buy = First<DB.GUI.NotificationButtonGreen>(root);
 			Assert.True(GameRun.RunUntil(() => !buy.isDisabled, 5));
@@ -274,11 +279,11 @@ namespace Game.Tests
 			Assert.Equal(10, PlayerState.gold);
 		}
 
-		// the booster pack offer (the city map banner's window), paid by the test: the receipt check refuses it, no boosters
+		// the booster pack offer as the training adds it (the city map banner's window), paid by the test: the receipt check refuses it, no boosters
 		[Fact]
 		public void PaidBoosterPackWithoutAValidReceiptGrantsNoBoosters()
 		{
-			StartInGarage("\"premium\":{\"actions\":{\"list\":[{\"id\":1,\"state\":2,\"exp\":" + (LanteTra.Application.localTime + 86400) + "}]}}");
+			StartInGarage("\"premium\":{\"actions\":{\"list\":[{\"id\":1,\"state\":0,\"exp\":" + (LanteTra.Application.localTime + 86400) + "}]}}");
 			var pack = DB.PremiumShop.Actions.ShopAction.GetExisted<DB.PremiumShop.Actions.Pack.BoosterPack>();
 			pack.OpenWindow();
 			var buy = First<DB.GUI.NotificationButtonGreen>(root);

@@ -94,7 +94,7 @@ namespace DB.GUI.Garage
 
             new Label(new ScreenHeight(0.045f), TextAlign.center, TextVAlign.top, null).SetText(Localization.GetString("popup.cloudsave.conflict.savedBy")).SDF_SetThreshold(0.08f, 0.5f).Style("width:50%;height:0.07sh;top:0.49sh;left:50%;color:#777;").AppendTo(panel);
             new Label(new ScreenHeight(0.045f), TextAlign.center, TextVAlign.top, null).SetText(cloudGameData.date.ToString()).SDF_SetThreshold(0.08f, 0.5f).Style("width:50%;height:0.07sh;top:0.535sh;left:50%;color:#777;").AppendTo(panel);
-            new Label(new ScreenHeight(0.045f), TextAlign.center, TextVAlign.top, null).SetText( GameProgress.UnescapeString(metadata.GetString("device", "???"))).SDF_SetThreshold(0.08f, 0.5f).Style("width:50%;height:0.07sh;top:0.58sh;left:50%;color:#777;").AppendTo(panel);
+            new Label(new ScreenHeight(0.045f), TextAlign.center, TextVAlign.top, null).SetText( GameProgress.UnescapeString(metadata.GetJSON("cloudSave").GetString("device", "???"))).SDF_SetThreshold(0.08f, 0.5f).Style("width:50%;height:0.07sh;top:0.58sh;left:50%;color:#777;").AppendTo(panel);
 
             var cloudButton = new SevisionSelectorButton(Localization.GetString("popup.cloudsave.conflict.select.cloud"), SelectCloud).Style("bottom:0.03sh;center:0.32sh;").AppendTo(panel);
         }

@@ -8,6 +8,7 @@ namespace LanteTra
 		sceneReady,
 		sceneRemove,
 		remove,
-		removed
+		// the screen returned to when the one above it is removed (PopEnvironment raises activation for it)
+		removed = activation
 	}
 }

@@ -110,7 +110,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 				if (chosenMetadata != original && chosenMetadata != unmerged)
 					throw new ArgumentException("Chosen metadata is neither of the conflicting copies");
 				client.Resolve(original, (SavedGameMetadata)chosenMetadata);
-				completedCallback(SavedGameRequestStatus.Success, client.Read(original.filename, string.Empty));
+				NextFrame.Run(() => completedCallback(SavedGameRequestStatus.Success, client.Read(original.filename, string.Empty)));
 			}
 		}
 
@@ -119,7 +119,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 		{
 			if (!platform.authenticated)
 			{
-				callback(SavedGameRequestStatus.AuthenticationError, null);
+				NextFrame.Run(() => callback(SavedGameRequestStatus.AuthenticationError, null));
 				return;
 			}
 			SavedGameMetadata original = Read(filename, string.Empty);
@@ -130,7 +130,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 				Resolve(original, unmerged);
 				original = Read(filename, string.Empty);
 			}
-			callback(SavedGameRequestStatus.Success, original);
+			NextFrame.Run(() => callback(SavedGameRequestStatus.Success, original));
 		}
 
 		public void OpenWithManualConflictResolution(string filename, DataSource source, bool prefetchDataOnConflict,
@@ -138,29 +138,29 @@ namespace GooglePlayGames.BasicApi.SavedGame
 		{
 			if (!platform.authenticated)
 			{
-				completedCallback(SavedGameRequestStatus.AuthenticationError, null);
+				NextFrame.Run(() => completedCallback(SavedGameRequestStatus.AuthenticationError, null));
 				return;
 			}
 			SavedGameMetadata original = Read(filename, string.Empty);
 			SavedGameMetadata unmerged = Read(filename, Unmerged);
 			if (unmerged == null)
 			{
-				completedCallback(SavedGameRequestStatus.Success, original);
+				NextFrame.Run(() => completedCallback(SavedGameRequestStatus.Success, original));
 				return;
 			}
-			conflictCallback(new Resolver(this, original, unmerged, completedCallback),
+			NextFrame.Run(() => conflictCallback(new Resolver(this, original, unmerged, completedCallback),
 				original, prefetchDataOnConflict ? ReadData(original, string.Empty) : null,
-				unmerged, prefetchDataOnConflict ? ReadData(unmerged, Unmerged) : null);
+				unmerged, prefetchDataOnConflict ? ReadData(unmerged, Unmerged) : null));
 		}
 
 		public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
 		{
 			if (!platform.authenticated)
 			{
-				completedCallback(SavedGameRequestStatus.AuthenticationError, null);
+				NextFrame.Run(() => completedCallback(SavedGameRequestStatus.AuthenticationError, null));
 				return;
 			}
-			completedCallback(SavedGameRequestStatus.Success, ReadData((SavedGameMetadata)metadata, string.Empty));
+			NextFrame.Run(() => completedCallback(SavedGameRequestStatus.Success, ReadData((SavedGameMetadata)metadata, string.Empty)));
 		}
 
 		public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData,
@@ -168,7 +168,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 		{
 			if (!platform.authenticated)
 			{
-				callback(SavedGameRequestStatus.AuthenticationError, null);
+				NextFrame.Run(() => callback(SavedGameRequestStatus.AuthenticationError, null));
 				return;
 			}
 			var opened = (SavedGameMetadata)metadata;
@@ -179,11 +179,11 @@ namespace GooglePlayGames.BasicApi.SavedGame
 			{
 				// saved elsewhere since this copy was opened: kept apart, the next open reports the conflict
 				Write(opened.filename, Unmerged, opened.version + 1, description, played, updatedBinaryData);
-				callback(SavedGameRequestStatus.Success, Read(opened.filename, Unmerged));
+				NextFrame.Run(() => callback(SavedGameRequestStatus.Success, Read(opened.filename, Unmerged)));
 				return;
 			}
 			Write(opened.filename, string.Empty, opened.version + 1, description, played, updatedBinaryData);
-			callback(SavedGameRequestStatus.Success, Read(opened.filename, string.Empty));
+			NextFrame.Run(() => callback(SavedGameRequestStatus.Success, Read(opened.filename, string.Empty)));
 		}
 	}
 }

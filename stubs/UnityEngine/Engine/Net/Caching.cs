@@ -41,6 +41,13 @@ namespace UnityEngine
 			File.Move(file + ".part", file, true);
 		}
 
+		// deletes every cached file
+		public static bool CleanCache()
+		{
+			foreach (string f in Directory.GetFiles(folder)) File.Delete(f);
+			return true;
+		}
+
 		public static bool IsVersionCached(string url, int version)
 		{
 			return File.Exists(FileOf(url, version));

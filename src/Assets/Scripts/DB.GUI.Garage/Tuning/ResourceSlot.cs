@@ -69,7 +69,7 @@ namespace DB.GUI.Garage.Tuning
 
         public ResourceSlot SetResource(ResourceNeed resource)
         {
-			if (resource.resource == _resource.resource)
+			if (resource.resource == _resource.resource && resource.count == _resource.count)
 				return this;
 
 			_resource = resource;

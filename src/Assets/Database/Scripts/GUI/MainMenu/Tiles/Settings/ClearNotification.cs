@@ -55,6 +55,7 @@ namespace DB.GUI.MainMenu.Tiles.Settinings
                 LanteTra.Application.PrepareToRestert(() =>
                 {
                     Progress.GameProgress.ImmediatelySave();
+                    Caching.CleanCache();
                     LanteTra.Application.Close();
                 });
                 
