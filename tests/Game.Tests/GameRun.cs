@@ -118,6 +118,19 @@ namespace Game.Tests
 			return null;
 		}
 
+		// the slot's booster window, the booster in it, its OK button (the framework's own taps: the slots sit under their holder's row)
+		public static void PickBooster(DB.GUI.CityMap.BoosterSlot slot, DB.Boosters.BoosterId id)
+		{
+			slot.Tap_Emul(null);
+			Func<LanteTra.UI.Element> ok = () => Find(e => e is DB.GUI.CityMap.BoosterSelectWindow.OkButton && e.realVisible && !e.removed);
+			Xunit.Assert.True(RunUntil(() => ok() != null, 5), "no booster window");
+			RunUntil(() => false, 1f);
+			Find(e => e is DB.GUI.BoosterSmall && e.realVisible && ((DB.GUI.BoosterSmall)e).booster != null && ((DB.GUI.BoosterSmall)e).booster.id == id).Tap_Emul(null);
+			RunUntil(() => false, 0.5f);
+			Tap(ok());
+			RunUntil(() => false, 1f);
+		}
+
 		public static T Current<T>() where T : LanteTra.Environment
 		{
 			return LanteTra.Environment.current as T;
