@@ -48,7 +48,6 @@ namespace DB.Progress.Achivements
         protected virtual void ParceJSON(Dictionary<string, object> root)
         {
             reached = root.GetInt("reached", 0) != 0;
-            reached = false;
             
             if (reached)
             {
@@ -74,7 +73,6 @@ namespace DB.Progress.Achivements
 
             //загрузка данных из профиля
             var list = root.GetArray("list", 10);
-            list = new List<object>();
             for (int a = 0, c = list.Count; a < c; ++a)
             {
                 var value = list.GetJSON(a, null);
