@@ -80,6 +80,8 @@ namespace LanteTra
 		/// </summary>
 		public void Complite()
 		{
+			if (removed)
+				return;
 			for(int i=index;i<list.Count;i++)
 			{
 				list[i].action();
