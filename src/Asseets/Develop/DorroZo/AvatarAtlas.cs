@@ -171,6 +171,7 @@ namespace LanteTra
                 {
                     int tx = targetPosition.x * fullSize;
                     int ty = targetPosition.y * fullSize;
+                    if (slices[targetPosition.x, targetPosition.y].url != url) return;
                     Color32[] cols = texture.GetPixels32();
 
                     for (int x = 0; x < size; x++)
@@ -178,9 +179,9 @@ namespace LanteTra
                         {
                             int pos = tx + x + (ty + y) * 1024;
                             Color32 old = atlasColors[pos];
-                            Color32 n = cols[x + (texture.width) * y];
+                            Color32 n = cols[(x * texture.width / size) + (texture.width) * (y * texture.height / size)];
 
-                            atlasColors[pos] = new Color32(n.r, n.g, n.b, old.a);
+                            atlasColors[pos] = new Color32(n.r, n.g, n.b, placeholderColors != null ? old.a : n.a);
                         }
 
                     atlas.SetPixels32(atlasColors);
