@@ -45,6 +45,12 @@ namespace DB
 			if (y > _height - 1) {
 				y = _height - 1;
 			}					
+			if (x < 0) {
+				x = 0;
+			}
+			if (x > _width - 1) {
+				x = _width - 1;
+			}
 			colors [x + y * _width] = col;
 		}
 		
@@ -111,11 +117,11 @@ namespace DB
 			int dTy = y1 > y0 ? (y1 - y0) : (y0 - y1);
 			byte clrA = clr.a;
 			if (dTx == 0) {
-				DrawVerticalLine (x0, y0, y1, clr);
+				DrawVerticalLine (x0, Mathf.Min (y0, y1), Mathf.Max (y0, y1), clr);
 				return;
 			}
 			if (dTy == 0) {
-				DrawHorizontalLine (x0, x1, y1, clr);
+				DrawHorizontalLine (Mathf.Min (x0, x1), Mathf.Max (x0, x1), y1, clr);
 				return;
 			}
 			////Алгоритм
@@ -130,7 +136,7 @@ namespace DB
 					y1 = y1 - y0;
 				}
 				////Основные переменные				
-				float grad = (float)dTy / (float)dTx;								
+				float grad = (float)(y1 - y0) / (float)dTx;								
 				float yA = y0 + grad;
 				PutPixel (x0, y0, clr);//Первую точку всегда рисуем 1 раз
 				for (int tX = x0 + 1; tX < x1; tX++) {//цикл по Х						
@@ -150,7 +156,7 @@ namespace DB
 					y1 = y1 - y0;
 				}
 				////Основные переменные				
-				float grad = (float)dTx / (float)dTy;				
+				float grad = (float)(x1 - x0) / (float)dTy;				
 				float xA = x0 + grad;
 				PutPixel (x0, y0, clr);
 				for (int tY = y0 + 1; tY < y1; tY++) {

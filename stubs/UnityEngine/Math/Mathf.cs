@@ -54,6 +54,26 @@ namespace UnityEngine
 			return Math.Abs(value);
 		}
 
+		public static float Min(float a, float b)
+		{
+			return Math.Min(a, b);
+		}
+
+		public static int Min(int a, int b)
+		{
+			return Math.Min(a, b);
+		}
+
+		public static float Max(float a, float b)
+		{
+			return Math.Max(a, b);
+		}
+
+		public static int Max(int a, int b)
+		{
+			return Math.Max(a, b);
+		}
+
 		// Unity rounds halves to even
 		public static float Round(float f)
 		{
