@@ -2,6 +2,7 @@ using System;
 using LanteTra.Common;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using UnityEngine;
 
 namespace DB
@@ -103,15 +104,15 @@ namespace DB
 		{
 			stream.Append ("{");
 			
-			stream.Append ("\"pos\":").Append (startPosition);
+			stream.Append ("\"pos\":").Append (startPosition.ToString (CultureInfo.InvariantCulture));
 
-			stream.Append (",\"dir\":\"").Append (startDirection.x.ToString ("0.000") + ":" 
-				                                                        + startDirection.y.ToString ("0.000") + ":" 
-				                                                        + startDirection.z.ToString ("0.000")).Append ('\"');
+			stream.Append (",\"dir\":\"").Append (startDirection.x.ToString ("0.000", CultureInfo.InvariantCulture) + ":" 
+				                                                        + startDirection.y.ToString ("0.000", CultureInfo.InvariantCulture) + ":" 
+				                                                        + startDirection.z.ToString ("0.000", CultureInfo.InvariantCulture)).Append ('\"');
 		
-			stream.Append (",\"col\":\"").Append (startColor.r.ToString ("0.000") + ":" 
-			                                                            + startColor.g.ToString ("0.000") + ":" 
-			                                                            + startColor.b.ToString ("0.000")).Append ('\"');	
+			stream.Append (",\"col\":\"").Append (startColor.r.ToString ("0.000", CultureInfo.InvariantCulture) + ":" 
+			                                                            + startColor.g.ToString ("0.000", CultureInfo.InvariantCulture) + ":" 
+			                                                            + startColor.b.ToString ("0.000", CultureInfo.InvariantCulture)).Append ('\"');	
 			
 			stream.Append ("}");
 		}
