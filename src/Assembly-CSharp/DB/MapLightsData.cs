@@ -129,6 +129,8 @@ namespace DB
 			
 			loightsData.segments.Add(LightSegment.GetDefault());
 			
+			loightsData.Init();
+			
 			return loightsData;
 		}
 		
