@@ -21,7 +21,7 @@ namespace DB
 		{
 			stream.Append ("{");
 			
-			stream.Append ("\"time\":").Append (time);
+			stream.Append ("\"time\":").Append (time.ToString (System.Globalization.CultureInfo.InvariantCulture));
 			
 			if(name != null)
 				stream.Append (",\"name\":\"").Append (name).Append ("\"");
