@@ -88,9 +88,9 @@ namespace DB.Cars.Cockpit
 			float RR = phisics.engine.currentRPM / 8000f;
 			float RS = phisics.velocity.z / 66.66f;
 			angle = -100 + 200 * RR;
-			ratioArrow.localRotation = Quaternion.AngleAxis(angle, cocpitTransform.rotation * rotationAxis) * baseRotation;
+			ratioArrow.localRotation = Quaternion.AngleAxis(angle, rotationAxis) * baseRotation;
 			angle = -100 + 200 * RS;
-			speedArrow.localRotation = Quaternion.AngleAxis(angle, cocpitTransform.rotation * rotationAxis) * baseRotation;	
+			speedArrow.localRotation = Quaternion.AngleAxis(angle, rotationAxis) * baseRotation;	
 		}
 
 
