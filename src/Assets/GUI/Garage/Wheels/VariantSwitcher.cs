@@ -583,6 +583,9 @@ namespace DB.GUI.Garage.Wheels
 		
 		void SampleTap(Element sender, Event evnt)
 		{
+			if (routine != RoutineType.idle || _locked)
+				return;
+
 			Swap((sender as DiskPreview).targetOffset);
 		}
 		
