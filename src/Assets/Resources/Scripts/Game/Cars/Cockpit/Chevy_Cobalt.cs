@@ -76,9 +76,9 @@ namespace DB.Cars.Cockpit
 			float speed = phisics.velocity.z / 66.66f;
 
 			angle = -100f + 200 * rpm;
-			ratioArrow.localRotation = Quaternion.AngleAxis(angle, cocpitTransform.rotation * rotationAxis) * baseRotation;
+			ratioArrow.localRotation = Quaternion.AngleAxis(angle, rotationAxis) * baseRotation;
 			angle = -100f + 200 * speed;
-			speedArrow.localRotation = Quaternion.AngleAxis(angle, cocpitTransform.rotation * rotationAxis) * baseRotation;
+			speedArrow.localRotation = Quaternion.AngleAxis(angle, rotationAxis) * baseRotation;
 		}
 	}
 }
