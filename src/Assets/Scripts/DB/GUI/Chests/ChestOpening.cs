@@ -274,6 +274,7 @@ namespace DB.GUI.Chests
         void Remove()
         {
             UnityEngine.Object.Destroy(chestGO);
+            UnityEngine.Object.Destroy(studioGO);
 
             environmentCamera.ContinueRendering();
 
