@@ -171,6 +171,8 @@ namespace DB.Progress.Quests.Training
 			if (!(evnt.environment is MapViewNew))
 				return;
 			
+			Manager.onEnvironmentStateChanged -= OnEnvironmentStateChanged;
+			
 			DialogWindow dialog = null;
 			float time = Time.realtimeSinceStartup;
 			dialog = new DialogWindow("training/firstCrafting.init",() =>
