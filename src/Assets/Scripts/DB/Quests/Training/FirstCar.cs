@@ -61,6 +61,7 @@ namespace DB.Progress.Quests.Training
 		{
 			base.Remove();
 			Manager.onEnvironmentTransition -= EnvironmantsTransaction;
+			Manager.onBeginGame -= OnGameBegin;
 			Manager.onCarAdded -= AddCarToGarage;
 		}
 	}
