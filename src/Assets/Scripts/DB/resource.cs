@@ -175,6 +175,9 @@ namespace DB
 
         public static bool CheckResourcesWithCraft(ResourceNeed needs1, ResourceNeed needs2, ResourceNeed needs3, ResourceNeed needs4)
         {
+            for (int i = 0; i < resourceList.Length; i++)
+                baseResourceNeed[i] = resourceList[i] != null ? resourceList[i].count : 0;
+
             baseResourceNeed[40] = GetResource(ResourceID.metall).count;
             baseResourceNeed[6] = GetResource(ResourceID.aluminium).count;
             baseResourceNeed[5] = GetResource(ResourceID.plastic).count;
@@ -194,8 +197,9 @@ namespace DB
         private static bool CheckResourceWithCraft(ResourceID needId, int count)
         {
             Resource need = GetResource(needId);
-            int crafted = count - need.count;
             int baseIndex = (int)need.id;
+            int crafted = count - baseResourceNeed[baseIndex];
+            baseResourceNeed[baseIndex] = crafted > 0 ? 0 : -crafted;
             
             if (crafted > 0)
             {
