@@ -152,6 +152,13 @@ namespace DB.Progress.Quests
 	    public virtual void Cansel()
 	    {
 	        state = QuestState.canceled;
+	        if (steps != null)
+	        {
+	            foreach (QuestStep step in steps)
+	            {
+	                step.UnbindEvents();
+	            }
+	        }
             RemoveScript(this);
 	    }
 
