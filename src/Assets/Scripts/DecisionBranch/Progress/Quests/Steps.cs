@@ -273,7 +273,7 @@ namespace DB.Progress.Quests
                         this.Complited();
                     }
                     else
-                        progress = (bestTime - startTime) / (targetTime - startTime);
+                        progress = Math.Max(0f, (bestTime - startTime) / (targetTime - startTime));
                 }
             }
             else
@@ -307,13 +307,13 @@ namespace DB.Progress.Quests
         public override void ToJSON(StringBuilder stream)
         {
             base.ToJSON(stream);
-            stream.Append("\"time\":").Append(this.bestTime);
+            stream.Append("\"time\":").Append(this.bestTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
         public override void ParceJSON(Dictionary<string, object> json)
         {
             base.ParceJSON(json);
             this.bestTime = json.GetFloat("time");
-            this.progress = (bestTime - startTime) / (targetTime - startTime);
+            this.progress = Math.Max(0f, (bestTime - startTime) / (targetTime - startTime));
             if (invert)
             {
                 if (bestTime <= this.targetTime)
