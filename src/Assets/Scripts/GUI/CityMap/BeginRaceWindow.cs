@@ -111,7 +111,8 @@ namespace DB.GUI.CityMap
                 return;
 
             MainGameCamera camera = LanteTra.Environment.current.GetCamera ();
-            camera.ContinueRendering ();
+            if (camera != null)
+                camera.ContinueRendering ();
 
             base.Remove ();
         }
