@@ -39,6 +39,9 @@ namespace DB.GUI {
 				return;
 
 			Application.RemoveUpdatableObject (updater);
+			if (!holder.removed)
+				holder.Remove();
+			holder = null;
 
 			Manager.onEnvironmentStateChanged -= EventStateChanged;
 		}
