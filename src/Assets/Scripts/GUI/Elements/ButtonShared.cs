@@ -121,10 +121,10 @@ namespace DB.GUI
                 switch (textureType)
                 {
                     case TextureSprite.roundBig_Green:
-                        label.color = new Color(0.3f,0.3f,0.3f);
+                        if (label != null) label.color = new Color(0.3f,0.3f,0.3f);
                         break;
                     default:
-                        label.color = new Color(0.5f, 0.5f, 0.5f);
+                        if (label != null) label.color = new Color(0.5f, 0.5f, 0.5f);
                         break;
                 }
                 Render_Correction(RMode_Correction.saturation);
@@ -132,7 +132,7 @@ namespace DB.GUI
             }
             else
             {
-                label.color = new Color(1f, 1f, 1f);
+                if (label != null) label.color = new Color(1f, 1f, 1f);
                 Render_Correction(RMode_Correction.disabled);
             }
 
@@ -248,6 +248,7 @@ namespace DB.GUI
         {
             base.HideAction();
             hightlight.Hide();
+            if (label == null) return;
             label.color = Color.white;
 
             if (label.firstChild != null)
@@ -300,7 +301,7 @@ namespace DB.GUI
 
 
 		public FlatButton(string title, System.Action tapAction) : base(new Unit(0.0118f, SUnit.screenHeight)){
-            if (atlas == null)
+            if (atlas == null || atlas.unloaded)
                 atlas = LanteTra.UI.Atlas.Get("shared");
 
 			
