@@ -225,6 +225,8 @@ namespace DB.Cars
 
             int count = Storage.GetItems(CollectionItemID.paints).count;
 
+            openedPartitionIndex = openingSequence.Length;
+
             for (int i = 0; i < openingSequence.Length; ++i)
             {
                 if (openingSequence[i].collectionCount > count)
@@ -240,6 +242,11 @@ namespace DB.Cars
         public static Range GetProgressDelta(int delta)
         {
             int currentCount = Storage.GetItems(CollectionItemID.paints).count;
+
+            if (openedPartitionIndex >= openingSequence.Length)
+            {
+                return new Range(1f, 1f);
+            }
 
             int lastCount = openedPartitionIndex == 0 ? 0 : openingSequence[openedPartitionIndex - 1].collectionCount;
             int nextCount = delta + currentCount;
