@@ -281,7 +281,8 @@ namespace DB.Race
 		{
 			// remove member ----
 			for (int i = 0; i < members.Length; i++) {
-				members [i].Remove ();
+				if (members [i] != null)
+					members [i].Remove ();
 			}
 
 			// remove script
