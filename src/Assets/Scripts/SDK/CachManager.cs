@@ -10,6 +10,7 @@ namespace LanteTra {
 		private static Dictionary<string, BundleDescription> assetPool = new Dictionary<string, BundleDescription>(250);
 		private static Dictionary<string, AudioClip> soundPool = new Dictionary<string, AudioClip>(250);
         private static Dictionary<string, bool> soundAssetLoading = new Dictionary<string, bool>(10);
+        private static Dictionary<string, Action> soundAssetWaiting = new Dictionary<string, Action>(10);
 		////////////////////////////////////////////////////Текстуры/////////////////////////////////////
 
 		public static bool ContainsTexture(string texture) { return texturePool.ContainsKey(texture); }
@@ -28,7 +29,13 @@ namespace LanteTra {
         public static void LoadSoundAsset(string name, Action readyAction = null) {
 			lock (soundAssetLoading) {
 				if (soundAssetLoading.ContainsKey(name)) {
-					if (readyAction != null) { readyAction(); }
+					if (assetPool.ContainsKey("sound/snd-" + name)) {
+						if (readyAction != null) { readyAction(); }
+					} else if (readyAction != null) {
+						Action waiting;
+						soundAssetWaiting.TryGetValue(name, out waiting);
+						soundAssetWaiting[name] = waiting + readyAction;
+					}
 					return;
 				}
 				soundAssetLoading[name] = true;
@@ -38,6 +45,12 @@ namespace LanteTra {
 		            }
 		            assetPool.Add("sound/snd-" + name, bundle);
 		            if (readyAction != null) { readyAction(); }
+		            Action pending;
+		            lock (soundAssetLoading) {
+			            soundAssetWaiting.TryGetValue(name, out pending);
+			            soundAssetWaiting.Remove(name);
+		            }
+		            if (pending != null) { pending(); }
 	            }, false);
 			}
         }
