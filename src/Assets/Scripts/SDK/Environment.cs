@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using LanteTra;
 using LanteTra.UI;
 using DB.Events;
@@ -130,7 +131,7 @@ namespace LanteTra {
 					r = executeBeforeUpdate.Dequeue();
 					r.routine();
 				} catch (Exception e) {
-					UnityEngine.Debug.Log("Before update routine e:" + _current.ToString() + "->" + r.name + " exception: " + e.Message);
+					UnityEngine.Debug.Log("Before update routine e:" + _current + "->" + r.name + " exception: " + e.Message);
 				}
 			}
 			if (_current != null) {
@@ -145,7 +146,7 @@ namespace LanteTra {
 					r = executeAfterUpdate.Dequeue();
 					r.routine();
 				} catch (Exception e) {
-					UnityEngine.Debug.Log("Afterupdate routine e:" + _current.ToString() + "->" + r.name + " exception: " + e.Message);
+					UnityEngine.Debug.Log("Afterupdate routine e:" + _current + "->" + r.name + " exception: " + e.Message);
 				}
 			}
 		}
@@ -276,17 +277,17 @@ namespace LanteTra {
 
 			var array = renderConfig["fogColor"].ToString().Split();
 			sceneSettining.fogColor = new UnityEngine.Color(
-				float.Parse(array[0]),
-				float.Parse(array[1]),
-				float.Parse(array[2]),
-				float.Parse(array[3])
+				float.Parse(array[0], CultureInfo.InvariantCulture),
+				float.Parse(array[1], CultureInfo.InvariantCulture),
+				float.Parse(array[2], CultureInfo.InvariantCulture),
+				float.Parse(array[3], CultureInfo.InvariantCulture)
 				);
 			array = renderConfig["abmLight"].ToString().Split();
 			sceneSettining.ambientColor = new UnityEngine.Color(
-				float.Parse(array[0]),
-				float.Parse(array[1]),
-				float.Parse(array[2]),
-				float.Parse(array[3])				
+				float.Parse(array[0], CultureInfo.InvariantCulture),
+				float.Parse(array[1], CultureInfo.InvariantCulture),
+				float.Parse(array[2], CultureInfo.InvariantCulture),
+				float.Parse(array[3], CultureInfo.InvariantCulture)
 				);
 			if (assetBundle.Contains("skybox")) { sceneSettining.skyBox = assetBundle.LoadAsset<UnityEngine.Material>("skybox"); }			
 			if (activated) {
