@@ -31,7 +31,7 @@ public abstract class Metrics
                 break;
             case 3:
                 silver = (silver + 5000) / 10000 * 10000;
-                return;
+                break;
         }
         Hashtable ht = new Hashtable(5);
         ht["silver"] = silver;
