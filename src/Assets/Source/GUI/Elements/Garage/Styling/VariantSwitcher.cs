@@ -342,7 +342,7 @@ namespace DB.GUI.Garage.Styling
                     previewNext[i] = previewNext[i + 1].SetTargetOffset(i + 1);
 
                 previewNext[last - 1].SetDesappearProgress(0f);
-                previewNext[last] = tmp.SetVariant(variantsSet[(currentVariantIndex + last + 1) % l]).SetTargetOffset(1);
+                previewNext[last] = tmp.SetVariant(variantsSet[(currentVariantIndex + last + 1) % l]).SetTargetOffset(last + 1);
 
                 last = previewPrev.Length - 1;
 
@@ -371,7 +371,7 @@ namespace DB.GUI.Garage.Styling
                     previewNext[i] = previewNext[i - 1].SetTargetOffset(i + 1);
 
                 previewNext[0] = tmp;
-                tmp.SetVariant(variantsSet[(currentVariantIndex + 1) % l]).SetDesappearProgress(0f);
+                tmp.SetVariant(variantsSet[(currentVariantIndex + 1) % l]).SetDesappearProgress(0f).SetTargetOffset(1);
 
                 previewNext[last].SetVariant(variantsSet[(currentVariantIndex + last + 1) % l]);
 
