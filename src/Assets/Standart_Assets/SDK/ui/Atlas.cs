@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using LanteTra.Develop;
 
 namespace LanteTra.UI
@@ -261,10 +262,10 @@ namespace LanteTra.UI
                 var newSprite = new AtlasSprite();
                 newSprite.texture = texture;
                 newSprite.uv = new StyleRect(
-                    float.Parse(values[0]),
-                    float.Parse(values[1]),
-                    float.Parse(values[2]),
-                    float.Parse(values[3]),
+                    float.Parse(values[0], CultureInfo.InvariantCulture),
+                    float.Parse(values[1], CultureInfo.InvariantCulture),
+                    float.Parse(values[2], CultureInfo.InvariantCulture),
+                    float.Parse(values[3], CultureInfo.InvariantCulture),
                     SUnit.uv);
                 newSprite.width = sizeProcessing != null ? sizeProcessing(int.Parse(values[4])) : new Unit(int.Parse(values[4]));
                 newSprite.height = sizeProcessing != null ? sizeProcessing(int.Parse(values[5])) : new Unit(int.Parse(values[5]));
