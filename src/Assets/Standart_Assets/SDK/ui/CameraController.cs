@@ -15,7 +15,7 @@ namespace LanteTra.UI
         {
             Shader.SetGlobalVector("camera_right", camTrans.right);
             Shader.SetGlobalVector("camera_up", camTrans.up);
-            Shader.SetGlobalVector("camera_forward", camTrans.up);
+            Shader.SetGlobalVector("camera_forward", camTrans.forward);
             Shader.SetGlobalVector("camera_position", camTrans.position);
             Shader.SetGlobalMatrix("camera_ToWorld", camera3d.unityCamera.cameraToWorldMatrix);
         }
