@@ -253,7 +253,7 @@ namespace DB.GUI.Garage.Storage.Chests
 				slots[i].UpdateSlotState();
 			}
 
-			UpdateButtonState();
+			if (selected != null) UpdateButtonState();
 		}
 
 		public override void Remove()
