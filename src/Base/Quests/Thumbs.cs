@@ -68,7 +68,7 @@ namespace DB.GUI.Garage.Quests.Thumbs
 				return;
 
 			Thumb thumb = new Thumb(quest, this);
-			thumb.top = new Unit(step * (thumbsList.Count + 1) + topOffset);
+			thumb.top = new Unit(step * thumbsList.Count + topOffset);
 
 			Debug.Log("Quest added " + evnt.quest.id + "   " + thumb.top.value);
 
@@ -77,6 +77,7 @@ namespace DB.GUI.Garage.Quests.Thumbs
 			thumb.PrepareToFade();
 			thumb.Activation();
 			thumbsList.Add(thumb);
+			scrollingZoneSize = thumbsList.Count * step + topOffset + LanteTra.UI.GUI.active.screenHeight * 0.0223f;
 		}
 
 		public void RemoveThumb(Thumb thumb)
@@ -91,6 +92,7 @@ namespace DB.GUI.Garage.Quests.Thumbs
 
 					thumb.Deactivation();
 					thumbsList.RemoveAt(i);
+					scrollingZoneSize = thumbsList.Count * step + topOffset + LanteTra.UI.GUI.active.screenHeight * 0.0223f;
 
 					ActionSequence seq = new ActionSequence(thumbsList.Count - i + 1);
 					seq.Add(0.1f, ()=>
