@@ -28,6 +28,13 @@ namespace LanteTra
 			Asset.Get (url, (AssetBundle asset) => {
 				if (asset == null) {
 					DevTools.Report ("Asset bundle is null ", "URL: " + this.url, ReportLevel.warning);
+					if (BundleManager.BundleExists (this.name)) {
+						lockCount = 0;
+						BundleManager.UnloadBundle (this.name);
+					}
+					if (onComplited != null) {
+						onComplited (this);
+					}
 					return;
 				}
 				bundle = asset;
