@@ -268,7 +268,9 @@ namespace DB.Cars
 			if(effectSystem != null) {
 				effectSystem.Remove ();
 			}
-			physic.Remove ();
+			if(physic != null) {
+				physic.Remove ();
+			}
 
 			modelBody.Remove ();
 			for (int i = 0; i < 8; i++) {
