@@ -48,7 +48,10 @@ namespace DB.Progress.Quests.Training
                 
                 LanteTra.UI.SoundManager.ReleaseSharedListener();
 
-                DB.GUI.Preloader.current.Cut();
+                if (DB.GUI.Preloader.current != null)
+                {
+                    DB.GUI.Preloader.current.Cut();
+                }
                 LanteTra.Environment.PopEnvironment();
     
                 DB.Environments.Race race = DB.Environments.Race.Create(drag);
