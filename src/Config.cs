@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using LanteTra.Common;
 
 namespace DB
@@ -64,9 +65,9 @@ namespace DB
 			public void Save( StringBuilder stream )
 			{
 				stream.Append( '{' );
-				stream.Append( "\"music\":" ).Append( music );
-				stream.Append( ",\"cars\":" ).Append( cars );
-				stream.Append( ",\"env\":" ).Append( environment );
+				stream.Append( "\"music\":" ).Append( music.ToString( CultureInfo.InvariantCulture ) );
+				stream.Append( ",\"cars\":" ).Append( cars.ToString( CultureInfo.InvariantCulture ) );
+				stream.Append( ",\"env\":" ).Append( environment.ToString( CultureInfo.InvariantCulture ) );
 				stream.Append( '}' );
 			}
 		}
