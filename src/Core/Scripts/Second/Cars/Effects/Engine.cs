@@ -306,7 +306,7 @@ namespace DB.Cars.Effects
             float throttleValume = 0.8f + (throttle * 0.4f);
 
             //Search sample slot
-            int sampleID = 0;
+            int sampleID = engineSamples.Count - 1;
             for (int i = 0; i < engineSamples.Count; i++)
             {
                 if (engineSamples[i].maxRatio > rpm)
