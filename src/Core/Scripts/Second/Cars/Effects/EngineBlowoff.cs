@@ -100,7 +100,7 @@ namespace DB.Cars.Effects
                 float normPos = (argRatio - sample.pressureRange.min) / (sample.pressureRange.max - sample.pressureRange.min);
                 source.clip = sample.clip;
                 source.volume = valumeMul * UnityEngine.Mathf.Lerp(sample.valume.min, sample.valume.max, normPos);
-                source.pitch = valumeMul * UnityEngine.Mathf.Lerp(sample.pitch.min, sample.pitch.max, normPos);
+                source.pitch = UnityEngine.Mathf.Lerp(sample.pitch.min, sample.pitch.max, normPos);
                 source.Play();
             }
         }
