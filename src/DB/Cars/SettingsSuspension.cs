@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using LanteTra.Common;
 
@@ -18,14 +19,14 @@ namespace DB.Cars
         public void ToJSON(StringBuilder stream)
         {
             stream.Append('{');
-            stream.Append("\"lb\":").Append(lengthBack);
-            stream.Append(",\"lf\":").Append(lengthFrwd);
+            stream.Append("\"lb\":").Append(lengthBack.ToString(CultureInfo.InvariantCulture));
+            stream.Append(",\"lf\":").Append(lengthFrwd.ToString(CultureInfo.InvariantCulture));
 
-            stream.Append(",\"sb\":").Append(strokeBack);
-            stream.Append(",\"sf\":").Append(strokeFrwd);
+            stream.Append(",\"sb\":").Append(strokeBack.ToString(CultureInfo.InvariantCulture));
+            stream.Append(",\"sf\":").Append(strokeFrwd.ToString(CultureInfo.InvariantCulture));
 
-            stream.Append(",\"fb\":").Append(stiffnesBack);
-            stream.Append(",\"ff\":").Append(stiffnesFrwd);
+            stream.Append(",\"fb\":").Append(stiffnesBack.ToString(CultureInfo.InvariantCulture));
+            stream.Append(",\"ff\":").Append(stiffnesFrwd.ToString(CultureInfo.InvariantCulture));
             stream.Append('}');
         }
 
