@@ -427,7 +427,7 @@ namespace DB.GUI.Garage.Painting
 					
 				previewNext[0] = overlastNext;
 
-				overlastNext.SetPaint(paintSet[(currentPaintIndex+1)%count]).SetDesappearProgress(0f);
+				overlastNext.SetPaint(paintSet[(currentPaintIndex+1)%count]).SetDesappearProgress(0f).SetTargetOffset(1);
 				previewNext[overlastIndex].SetPaint(paintSet[(currentPaintIndex+overlastIndex+1)%count]);
 
 
