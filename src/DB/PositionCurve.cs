@@ -210,7 +210,7 @@ namespace DB
 				if(relativeTransform != null)
 				{
 					lastSample.position = relativeTransform.TransformPoint(lastSample.position);
-					lastSample.direction = relativeTransform.TransformPoint(lastSample.direction);
+					lastSample.direction = relativeTransform.TransformDirection(lastSample.direction);
 				}
 			}
 			else

@@ -160,6 +160,11 @@ namespace UnityEngine
 			return (object)_parent == null ? p : _parent.TransformPoint(p);
 		}
 
+		public Vector3 TransformDirection(Vector3 direction)
+		{
+			return rotation * direction;
+		}
+
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 p = (object)_parent == null ? position : _parent.InverseTransformPoint(position);
