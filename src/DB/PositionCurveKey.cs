@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using LanteTra.Math;
 using LanteTra.Common;
@@ -94,11 +95,11 @@ namespace DB
 		public void ToJSON(System.Text.StringBuilder stream)
 		{
 			stream.Append("{");
-				stream.Append("\"pos\":\"").Append(position.x).Append(":").Append(position.y).Append(":").Append(position.z).Append('"');
-				stream.Append(",\"out\":\"").Append(handleOut.x).Append(":").Append(handleOut.y).Append(":").Append(handleOut.z).Append('"');
-				stream.Append(",\"in\":\"").Append(handleIn.x).Append(":").Append(handleIn.y).Append(":").Append(handleIn.z).Append('"');
-				stream.Append(",\"hIn\":").Append(hermitIn);
-				stream.Append(",\"hOut\":").Append(hermitOut);
+				stream.Append("\"pos\":\"").Append(position.x.ToString(CultureInfo.InvariantCulture)).Append(":").Append(position.y.ToString(CultureInfo.InvariantCulture)).Append(":").Append(position.z.ToString(CultureInfo.InvariantCulture)).Append('"');
+				stream.Append(",\"out\":\"").Append(handleOut.x.ToString(CultureInfo.InvariantCulture)).Append(":").Append(handleOut.y.ToString(CultureInfo.InvariantCulture)).Append(":").Append(handleOut.z.ToString(CultureInfo.InvariantCulture)).Append('"');
+				stream.Append(",\"in\":\"").Append(handleIn.x.ToString(CultureInfo.InvariantCulture)).Append(":").Append(handleIn.y.ToString(CultureInfo.InvariantCulture)).Append(":").Append(handleIn.z.ToString(CultureInfo.InvariantCulture)).Append('"');
+				stream.Append(",\"hIn\":").Append(hermitIn.ToString(CultureInfo.InvariantCulture));
+				stream.Append(",\"hOut\":").Append(hermitOut.ToString(CultureInfo.InvariantCulture));
 				stream.Append(",\"i\":").Append(index);
 				stream.Append(",\"s\":").Append(smooth?1:0);
 				stream.Append(",\"r\":").Append(relative?1:0);
@@ -114,11 +115,11 @@ namespace DB
 
 			string[] s = null;
 			s = root.GetString("pos", "0:0:0").Split(':');
-			A.position = new Vector3(float.Parse(s[0]),float.Parse(s[1]),float.Parse(s[2]));
+			A.position = new Vector3(float.Parse(s[0], CultureInfo.InvariantCulture),float.Parse(s[1], CultureInfo.InvariantCulture),float.Parse(s[2], CultureInfo.InvariantCulture));
 			s = root.GetString("out", "0:0:0").Split(':');
-			A.handleOut = new Vector3(float.Parse(s[0]),float.Parse(s[1]),float.Parse(s[2]));
+			A.handleOut = new Vector3(float.Parse(s[0], CultureInfo.InvariantCulture),float.Parse(s[1], CultureInfo.InvariantCulture),float.Parse(s[2], CultureInfo.InvariantCulture));
 			s = root.GetString("in", "0:0:0").Split(':');
-			A.handleIn = new Vector3(float.Parse(s[0]),float.Parse(s[1]),float.Parse(s[2]));
+			A.handleIn = new Vector3(float.Parse(s[0], CultureInfo.InvariantCulture),float.Parse(s[1], CultureInfo.InvariantCulture),float.Parse(s[2], CultureInfo.InvariantCulture));
 
 			A.smooth = root.GetInt("s", 0) != 0;
 			A.relative = root.GetInt("r", 0) != 0;
