@@ -47,6 +47,7 @@ namespace DB
 
 					_scrollOffset = 0;
 					_interpolation = 0;
+					inited = false;
 				}
 
 				private bool inited;
