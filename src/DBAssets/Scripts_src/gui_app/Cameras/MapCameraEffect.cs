@@ -110,11 +110,10 @@ namespace DB
 				public override RenderTexture CaptureScreenAndStopRendering (int downScale = 0)
 				{
 					
-					if(captureScreenDeep != 0)
+					if(captureScreenDeep++ != 0)
 					{
 						return mainTarget;
 					}
-					captureScreenDeep ++;
 
 					unityCamera.enabled = false;
 					gatherCamera.enabled = false;
@@ -134,8 +133,6 @@ namespace DB
 					{
 						return;
 					}
-
-					base.ContinueRendering();
 					
 					unityCamera.enabled = true;
 					gatherCamera.enabled = true;
@@ -166,6 +163,7 @@ namespace DB
 						bloomBlurPass.SetTexture("_blendText",tmp);
 						
 						Graphics.Blit(null, blumTexture, bloomBlurPass, 1);
+						bloomBlurPass.SetTexture("_blendText",blumTexture);
 					}
 					
 					RenderTexture.ReleaseTemporary(tmp);
