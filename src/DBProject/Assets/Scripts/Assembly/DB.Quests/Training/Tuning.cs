@@ -319,8 +319,12 @@ namespace DB.Progress.Quests.Training
 
         private void OnCarUpgradeIntalled(DB.Events.Cars_UpgradeInstalled evnt)
         {
-            LanteTra.Environment.current.PopEscapeAction();
-            blockBackground.Remove();
+            if (blockBackground != null)
+            {
+                LanteTra.Environment.current.PopEscapeAction();
+                blockBackground.Remove();
+                blockBackground = null;
+            }
 
             phase = 10;
         }
