@@ -116,8 +116,8 @@ namespace DB.GUI
 			else
 			{
 				blot.Render_Correction(RMode_Correction.disabled);
-				icon.Render_Correction(RMode_Correction.saturation);
-				Render_Correction(RMode_Correction.saturation);
+				icon.Render_Correction(RMode_Correction.disabled);
+				Render_Correction(RMode_Correction.disabled);
 			}
 		}
 
