@@ -134,9 +134,9 @@ namespace DB.GUI.Race.RaceEnded
                         routineProgress = 0;
                         currentRoutine = Routine.mixPhase_2;
                         //mixing
-                        for (int i = 0; i < 20; i++)
+                        for (int i = 0; cardsGUI.Length > 1 && i < 20; i++)
                         {
-                            switch (UnityEngine.Random.Range(0, 3))
+                            switch (UnityEngine.Random.Range(0, cardsGUI.Length > 2 ? 3 : 1))
                             {
                                 case 0:
                                     {
