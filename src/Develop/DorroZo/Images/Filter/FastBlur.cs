@@ -14,8 +14,8 @@ namespace LanteTra.Images.Filter
             if (!inited) Init();
 
             naterial.SetTexture("_blendText", source);
-            naterial.SetFloat("_vStep", 1.0f / source.width);
-            naterial.SetFloat("_uStep", 1.0f / source.height);
+            naterial.SetFloat("_vStep", uStep / source.width);
+            naterial.SetFloat("_uStep", vStep / source.height);
 
             bool noDestMode = dest == null;
 
