@@ -71,7 +71,7 @@ namespace LanteTra.UI
             {
                 try
                 {
-                    return new Unit(float.Parse(str.Substring(0, p)), SUnit.pixel);
+                    return new Unit(float.Parse(str.Substring(0, p).Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture), SUnit.pixel);
                 }
                 catch (Exception e)
                 {
@@ -84,7 +84,7 @@ namespace LanteTra.UI
 
                 try
                 {
-                    return new Unit(float.Parse(str.Substring(0, p)), SUnit.percent);
+                    return new Unit(float.Parse(str.Substring(0, p).Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture), SUnit.percent);
                 }
                 catch (Exception e)
                 {
@@ -98,7 +98,7 @@ namespace LanteTra.UI
 
                 try
                 {
-                    return new Unit(float.Parse(str.Substring(0, p)), SUnit.screenHeight);
+                    return new Unit(float.Parse(str.Substring(0, p).Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture), SUnit.screenHeight);
                 }
                 catch (Exception e)
                 {
