@@ -369,6 +369,7 @@ namespace LanteTra.UI
             int i = 0;
             int i2 = 0;
             int ill = 0;
+            int wordStartK = 0;
             float blockSize = 0;
             float extraSpace = 0f;
             Vector3 _3;
@@ -434,7 +435,7 @@ namespace LanteTra.UI
                                     if (ts[j] == 's')
                                     {
                                         int lh = ts.IndexOf(';', j + 2) - j - 2;
-                                        float size = float.Parse(ts.Substring(j + 2, lh = ts.IndexOf(';', j + 2) - j - 2));
+                                        float size = float.Parse(ts.Substring(j + 2, lh = ts.IndexOf(';', j + 2) - j - 2), System.Globalization.CultureInfo.InvariantCulture);
 
 
                                         itemNewParam._charSize.value *= size;
@@ -444,7 +445,7 @@ namespace LanteTra.UI
                                     if (ts[j] == 'o')
                                     {
                                         int lh = ts.IndexOf(';', j + 2) - j - 2;
-                                        float lineOffset = float.Parse(ts.Substring(j + 2, lh = ts.IndexOf(';', j + 2) - j - 2));
+                                        float lineOffset = float.Parse(ts.Substring(j + 2, lh = ts.IndexOf(';', j + 2) - j - 2), System.Globalization.CultureInfo.InvariantCulture);
 
                                         itemNewParam.lineOffset = lineOffset;
                                         j += lh + 2;
@@ -591,6 +592,7 @@ namespace LanteTra.UI
                     if (ill == 0)
                     {
                         blockSize = xPx;
+                        wordStartK = k;
                     }
                     ill++;
                     i2++;
@@ -693,11 +695,14 @@ namespace LanteTra.UI
                             newMeshVert[o*4 + 1] += _3;
                             newMeshVert[o*4 + 2] += _3;
                             newMeshVert[o*4 + 3] += _3;
+                        }
 
-                            if (par.generatePositionMap)
+                        if (par.generatePositionMap)
+                        {
+                            for (var t = wordStartK; t <= k; t++)
                             {
-                                par.charPosition[o].x += _3.x;
-                                par.charPosition[o].y += _3.y;
+                                par.charPosition[t].x += _3.x;
+                                par.charPosition[t].y += _3.y;
                             }
                         }
 
