@@ -35,6 +35,7 @@ namespace DB.Progress.Quests.Training
 			{
 				environment.BlockStandartAction();
 				this.environment = environment;
+				environment.onResourceLoaded -= ResourcesLoaded;
 				environment.onResourceLoaded += ResourcesLoaded;
 			}
 		}
