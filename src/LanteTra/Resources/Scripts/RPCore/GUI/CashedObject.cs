@@ -68,6 +68,8 @@ namespace LanteTra.UI {
 			if((mask & CashedObjectContent.mesh) == 0)
 				throw new Exception("GUI Object have not Mesh");
 		
+			if(this.meshShared)
+				_mesh = oldMesh;
 			if(meshShared) {
 				this.meshShared = meshShared;
 				oldMesh = _mesh;
