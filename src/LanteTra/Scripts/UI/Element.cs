@@ -221,7 +221,7 @@ namespace LanteTra.UI
     {
       set
       {
-        _is3d = true;
+        _is3d = value;
       }
       get
       {
@@ -642,7 +642,7 @@ namespace LanteTra.UI
       {
         rotated = value == 0;
         rotationMatrix = Matrix2x2.Rotation((_rotationAngle = value) * Mathf.Deg2Rad);
-        worldRotateMatrix =  parentNode.worldRotateMatrix * rotationMatrix;
+        worldRotateMatrix = parentNode != null ? parentNode.worldRotateMatrix * rotationMatrix : rotationMatrix;
         localX = worldRotateMatrix.left;
         localY = worldRotateMatrix.up;
         goTransform.localRotation = Quaternion.Euler(0f, 0f, rotationAngle);
@@ -892,7 +892,7 @@ namespace LanteTra.UI
     //Snapshot
 
     public virtual RenderTexture GetSnapshot(RenderTexture targetTexture, bool recurcivity = false, int border = 0) {
-      targetTexture = new RenderTexture((int)v2Size.x, (int)v2Size.y, 0);
+      if (targetTexture == null) targetTexture = new RenderTexture((int)v2Size.x, (int)v2Size.y, 0);
       var gameObject = new GameObject();
       var camera = gameObject.AddComponent<Camera>();
       camera.enabled = false;
@@ -1298,7 +1298,7 @@ namespace LanteTra.UI
       }
       set
       {
-        this.material.renderQueue = value;
+        if (this.material != null) this.material.renderQueue = value;
         var child = firstChild;
         while(child != null) {
           child.renderQueue = value;
@@ -2108,16 +2108,16 @@ namespace LanteTra.UI
                       property = val.Substring(1).Split(',');
                       if (property.Length == 3)
                         color = new Color(
-                          float.Parse(property[0]),
-                          float.Parse(property[1]),
-                          float.Parse(property[2])
+                          float.Parse(property[0], System.Globalization.CultureInfo.InvariantCulture),
+                          float.Parse(property[1], System.Globalization.CultureInfo.InvariantCulture),
+                          float.Parse(property[2], System.Globalization.CultureInfo.InvariantCulture)
                         );
                       if (property.Length == 4)
                         color = new Color(
-                          float.Parse(property[0]),
-                          float.Parse(property[1]),
-                          float.Parse(property[2]),
-                          float.Parse(property[3])
+                          float.Parse(property[0], System.Globalization.CultureInfo.InvariantCulture),
+                          float.Parse(property[1], System.Globalization.CultureInfo.InvariantCulture),
+                          float.Parse(property[2], System.Globalization.CultureInfo.InvariantCulture),
+                          float.Parse(property[3], System.Globalization.CultureInfo.InvariantCulture)
                         );
                     }
                     catch
@@ -2147,10 +2147,10 @@ namespace LanteTra.UI
                   this.zIndex = int.Parse(val); break;
 
                 case "saturation":
-                  this.saturation=float.Parse(val);break;
+                  this.saturation=float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);break;
                 case "opacity":
                   var newc = this.color;
-                  newc.a = float.Parse(val);
+                  newc.a = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
                   this.color = newc;break;
 
                 case "scale":
@@ -2158,11 +2158,11 @@ namespace LanteTra.UI
                   switch (property.Length)
                   {
                     case 1:
-                      var s = float.Parse(property[0]);
+                      var s = float.Parse(property[0], System.Globalization.CultureInfo.InvariantCulture);
                       scale = new Vector2(s,s);break;
                     case 2:
-                      var sx = float.Parse(property[0]);
-                      var sy = float.Parse(property[1]);
+                      var sx = float.Parse(property[0], System.Globalization.CultureInfo.InvariantCulture);
+                      var sy = float.Parse(property[1], System.Globalization.CultureInfo.InvariantCulture);
                       scale = new Vector2(sx, sy);break;
 
                   }
@@ -2186,18 +2186,18 @@ namespace LanteTra.UI
                     switch (property.Length)
                     {
                       case 1:
-                        var all = float.Parse(property[0]);
+                        var all = float.Parse(property[0], System.Globalization.CultureInfo.InvariantCulture);
                         this.pixelSizeCorrect = new StyleRect(all, all, all, all, unit);break;
                       case 2:
-                        var v = float.Parse(property[0]);
-                        var h = float.Parse(property[1]);
+                        var v = float.Parse(property[0], System.Globalization.CultureInfo.InvariantCulture);
+                        var h = float.Parse(property[1], System.Globalization.CultureInfo.InvariantCulture);
                         this.pixelSizeCorrect = new StyleRect(h, v, h, v, unit);break;
                       case 4:
                         this.pixelSizeCorrect = new StyleRect(
-                          float.Parse(property[3]),
-                          float.Parse(property[0]),
-                          float.Parse(property[1]),
-                          float.Parse(property[2]),
+                          float.Parse(property[3], System.Globalization.CultureInfo.InvariantCulture),
+                          float.Parse(property[0], System.Globalization.CultureInfo.InvariantCulture),
+                          float.Parse(property[1], System.Globalization.CultureInfo.InvariantCulture),
+                          float.Parse(property[2], System.Globalization.CultureInfo.InvariantCulture),
                         unit);break;
                       default: throw(new Exception("invalid params"));
                     }
