@@ -114,6 +114,13 @@ namespace LanteTra.UI
 					float x = cap.value;
 					if ( cap.type == SUnit.pixel )
 							x /= pTex.width;
+
+					if ( unit == SUnit.pixel )
+					{
+							v2P0 = new Vector2( v2P0.x / pTex.width, (pTex.height - v2P0.y) / pTex.height );
+							v2P1 = new Vector2( v2P1.x / pTex.width, (pTex.height - v2P1.y) / pTex.height );
+							unit = SUnit.uv;
+					}
 			
 					switch (unit) 
 					{
