@@ -247,6 +247,7 @@ namespace LanteTra.UI
 						if (change)
 								UpdateCursorPos();
 				
+						if (change)
 						try
 						{
 								Event e = new Event();
