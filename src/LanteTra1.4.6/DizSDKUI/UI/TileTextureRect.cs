@@ -224,8 +224,8 @@ namespace LanteTra.UI
 						lastP0 = v2P0;
 						lastP1 = v2P1;
 						lastUnit= unit;
-						_v2TileOffset.x = v2TileOffset.x % v2TileSize.x;
-						_v2TileOffset.y = v2TileOffset.y % v2TileSize.y;
+						_v2TileOffset.x = v2TileSize.x != 0 ? v2TileOffset.x % v2TileSize.x : v2TileOffset.x;
+						_v2TileOffset.y = v2TileSize.y != 0 ? v2TileOffset.y % v2TileSize.y : v2TileOffset.y;
 						_v2TileSize = v2TileSize;
 				
 						if (pTex != null)
