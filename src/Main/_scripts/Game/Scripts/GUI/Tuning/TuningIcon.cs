@@ -174,6 +174,9 @@ namespace DB.GUI.Garage.Tuning
                 case ElementState.available:
                     toColor = color_ring_unselect_available;
                     break;
+                case ElementState.ready:
+                    toColor = color_ring_unselect_ready;
+                    break;
             }
 
 
