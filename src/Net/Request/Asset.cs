@@ -146,7 +146,7 @@ namespace LanteTra.Net.Request
 					} catch (Exception e) {
 						DevTools.Report ("AssetBoundle '" + fullURL + "' decode exception", "Exception: " + e.Message + "\nstack" + e.StackTrace, ReportLevel.warning);
 					}
-					if (cashing) {
+					if (cashing && bundle != null) {
 						cashedAsset [url] = bundle;
 					}
 					try {
