@@ -20,6 +20,8 @@ namespace LanteTra.Net.Request {
 			if (www != null && www.isDone) {
 				bool done = false;
 				try {
+					if (!string.IsNullOrEmpty (www.error))
+						throw new Exception (www.error);
 					www.LoadImageIntoTexture (targetTexture);
 					done = true;
 				} catch (Exception e) {
