@@ -52,6 +52,11 @@ namespace UnityEngine
 			get { return (float)Math.Sqrt(x * x + y * y); }
 		}
 
+		public float sqrMagnitude
+		{
+			get { return x * x + y * y; }
+		}
+
 		public Vector2 normalized
 		{
 			get

@@ -512,7 +512,7 @@ namespace LanteTra.UI{
 									size.x = ( anchorCRect.left + anchorCRect.right ) * 0.5f - target.v2Size.x * 0.5f + target.center.value + brd.left;
 									break;
 								case SUnit.percent:
-									size.x = ( anchorCRect.left + anchorCRect.right ) * 0.5f - target.v2Size.x * 0.5f + posElem.v2Size.x * target.left.value * 0.01f + brd.left;
+									size.x = ( anchorCRect.left + anchorCRect.right ) * 0.5f - target.v2Size.x * 0.5f + posElem.v2Size.x * target.center.value * 0.01f + brd.left;
 									break;
 								default:
 									DevTools.Report( "GUI-> Invalid unit type for center of element " + target.name, string.Empty, ReportLevel.warning );
@@ -905,7 +905,7 @@ namespace LanteTra.UI{
 						}
 						
 						if(!finger.dragStarted){
-							float diff = (finger.position - finger.startPosition).magnitude;
+							float diff = (finger.position - finger.startPosition).sqrMagnitude;
 							float maximumDiff = screenHeight * 0.008f;
 							maximumDiff *= maximumDiff;
 							if ( diff > maximumDiff){
