@@ -59,7 +59,8 @@ namespace DB.Race.Maps.Region_1
         public override void Remove()
         {
             base.Remove();
-            flatMirror.Remove();
+            if (flatMirror != null)
+                flatMirror.Remove();
         }
 
         #region implementation IPathMap
