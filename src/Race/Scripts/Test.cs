@@ -240,14 +240,14 @@ namespace DB.Race.Scripts
 
                     if (race.members[0].progress.raceEnded)
                     {
-                        if (!race.members[1].progress.raceEnded)
+                        if (race.members[1] != null && !race.members[1].progress.raceEnded)
                         {
                             var dif = -(race.members[1].physic.position.z - 402.25f);
                             var time = dif / race.members[1].physic.velocity.z;
                             race.members[1].progress.raceTime = stateTime + time;
                         }
 
-                        if (race.members[0].progress.raceTime < race.members[1].progress.raceTime)
+                        if (race.members[1] == null || race.members[0].progress.raceTime < race.members[1].progress.raceTime)
                         {
                             SoundManager.PlayIntarface("race.race_win", 0.7f);
                             race.members[0].progress.winner = true;
