@@ -304,7 +304,8 @@ namespace DB.Race.Drag
             }
             else
             {
-                member.progress.startingTier = 1;
+                member.progress.startingTier = 0;
+                new GUI.Race.Notification.ExpertStarting(GUI.Race.Notification.ExpertStarting.Tier.bad, true, rollout);
                 StartEvent(ShiftingState.late);
             }
         }
