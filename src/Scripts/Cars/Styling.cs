@@ -62,6 +62,7 @@ namespace DB.Cars
 			var info = CollectionItemID.styling;
 			var info2 = Storage.GetItems(info);
 			int count = info2.count;
+			openedPartitionIndex = openingSequence.Length;
 
 			for (int i = 0; i < openingSequence.Length; i++)
 			{
@@ -105,6 +106,8 @@ namespace DB.Cars
 
 		public static Range GetProgressDelta(int delta)
 		{
+			if (openedPartitionIndex >= openingSequence.Length)
+				return new Range(1f, 1f);
 			int playerCount = Storage.GetItems(CollectionItemID.styling).count;
 			int before = openedPartitionIndex == 0 ? 0 : openingSequence[openedPartitionIndex - 1].collectionCount;
 			int after = delta + playerCount;
