@@ -140,6 +140,7 @@ namespace DB.Cars
 			var info2 = Storage.GetItems(info);
 			int count = info2.count;
 
+			openedPartitionIndex = openingSequence.Length;
 			for (int i = 0; i < openingSequence.Length; i++)
 			{
 				if (openingSequence[i].collectionCount > count)
@@ -168,6 +169,8 @@ namespace DB.Cars
 		public static Range GetProgressDelta(int delta)
 		{
 			int playerCount = Storage.GetItems(CollectionItemID.wheels).count;
+			if (openedPartitionIndex >= openingSequence.Length)
+				return new Range(1f, 1f);
 			int before = openedPartitionIndex == 0 ? 0 : openingSequence[openedPartitionIndex - 1].collectionCount;
 			int after = delta + playerCount;
 			float maxCount = openingSequence[openedPartitionIndex].collectionCount - before;
