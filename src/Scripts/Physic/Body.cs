@@ -116,7 +116,7 @@ namespace DB.Physic {
 		// velocityAtWorldPoint
 		// get velocity at local point
 		public Vector3 VelocityAtLocalPoint(Vector3 localPoint) {
-			return velocity + Vector3.Cross(angularVelocity, localPoint);
+			return velocity + Vector3.Cross(angularVelocity, rotation * localPoint);
 		}
 
 
