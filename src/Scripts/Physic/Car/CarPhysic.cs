@@ -500,6 +500,8 @@ namespace DB.Physic.Car {
 
 			if(frc > 2) {
 				frc = 2;
+			} else if(frc < -2) {
+				frc = -2;
 			}
 
 			slidingAntyForceValue *= frc;
