@@ -66,7 +66,7 @@ namespace DB.Physic.Car {
 				float backAngular = (wheels [0].angularVelocity + wheels [1].angularVelocity) * 0.5f;
 				float forwardAngular = (wheels [2].angularVelocity + wheels [3].angularVelocity) * 0.5f;
 
-				float backTorque = backAngular / (backAngular + forwardAngular);
+				float backTorque = (backAngular + forwardAngular) != 0 ? backAngular / (backAngular + forwardAngular) : 0.5f;
 				float forwardTorque = 1 - backTorque;
 
 				float moment =  0.5f;
