@@ -230,6 +230,13 @@ namespace DB.Physic.Car
             if(gearIndex <= -1)
                 return;
 
+            switchingStartRatios = car.engine.currentRatio;
+            if(gearIndex > 1) {
+                switchingEndRetios = switchingStartRatios * (gears[gearIndex-2]/gears[gearIndex-1]);
+            } else {
+                switchingEndRetios = switchingStartRatios;
+            }
+
             switchingUp = false;
 
             switchProgress = 0f;
@@ -266,7 +273,7 @@ namespace DB.Physic.Car
                 data.optimalRatios = car.optimalRatios[0]*car.engine.maxRatios;
                 data.optimalZone = 28.274334f;
                 data.goodZone = 68.06784f;
-            } else if(index >= car.optimalRatios.Length) {
+            } else if(index < 0 || index >= car.optimalRatios.Length) {
                 
                 data.type = ShiftingType.nothing;
                 data.optimalRatios = car.optimalRatios[0] * car.engine.maxRatios;
@@ -299,7 +306,7 @@ namespace DB.Physic.Car
 
             if(_clutch == true)
             {
-                if(gearIndex < gearCount)
+                if(gearIndex >= 0 && gearIndex < gearCount)
                 {
                     float opt = car.optimalRatios[gearIndex] * car.engine.maxRatios;
                     float c  = car.engine.currentRatio;
