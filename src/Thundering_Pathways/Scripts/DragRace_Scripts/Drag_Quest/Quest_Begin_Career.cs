@@ -363,8 +363,10 @@ namespace DB.Race.Scripts.Drag
 				environment.timeScale = 1;
 				
 				helpUpdate = StartNitroCheck;
-				tapIcon.Remove();
-				infoWindow.RemoveInfo();
+				if (tapIcon != null)
+					tapIcon.Remove();
+				if (infoWindow != null)
+					infoWindow.RemoveInfo();
 				infoWindow = null;
 			}
 		}
