@@ -121,9 +121,9 @@ namespace DB.GUI.Race
             {
                 curIndex = (int)((dist) * 10 + 100);
             }
-            else if (dist < 40)
+            else
             {
-                curIndex = (int)((dist) + 200);
+                curIndex = (int)Mathf.Min(dist + 200, 299);
             }
 
             if (lastIndex != curIndex)
