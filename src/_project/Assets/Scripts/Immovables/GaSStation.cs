@@ -54,7 +54,7 @@ public class GasStation : Immovable{
 		if(fuelCount != cap){
 			while(nextReward <= LanteTra.Application.localTime){
 				fuelCount++;
-				_nextReward = LanteTra.Application.localTime + 20;
+				_nextReward += 20;
 				_ready = true;
 				if(fuelCount == cap) break;
 			}
