@@ -924,7 +924,7 @@ namespace DB
                                 shapePeak = Mathf.Lerp(shapePeak, 1, p.shapePeak);
                             }
                             else {
-                                shapePeak = Mathf.Lerp(shapePeak, 0, p.shapePeak);    
+                                shapePeak = Mathf.Lerp(shapePeak, 0, -p.shapePeak);    
                             }
 
                             shapeLow += p.shapeLow;
