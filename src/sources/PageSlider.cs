@@ -189,7 +189,7 @@ namespace LanteTra.UI.Advanced
 			if (_currentPageIndex == pageIndex)
 				return;
 
-			if (dragCanceled)
+			if (currentState == State.interpolating)
 				return;
 			
 			dragCanceled = true;
