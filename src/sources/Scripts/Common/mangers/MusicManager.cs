@@ -87,6 +87,11 @@ namespace LanteTra.UI
 			}
 			else if(source[0].clip == clip)
 			{
+				if(playerState == PlayerState.fadeOut)
+				{
+					playerState = PlayerState.fadeIn;
+					stateProgress = 1 - stateProgress;
+				}
 				return;
 			}
 			else
@@ -111,6 +116,11 @@ namespace LanteTra.UI
 		{
 			if(source[0].clip == null)
 				return;
+			if(playerState == PlayerState.switchTrack)
+			{
+				source[1].volume = 0;
+				source[1].Stop();
+			}
 			stateProgress = forced ? 1 : 0;
 			playerState = PlayerState.fadeOut;
 			if(!updaterBinded)
