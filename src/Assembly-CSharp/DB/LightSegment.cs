@@ -67,13 +67,13 @@ namespace DB
 				seg.startColor = Color.white;
 			else{
 				
-				if(!float.TryParse(rowData[0], out seg.startColor.r))
+				if(!float.TryParse(rowData[0], NumberStyles.Float, CultureInfo.InvariantCulture, out seg.startColor.r))
 					seg.startColor.r = 1;
 							 
-				if(!float.TryParse(rowData[1], out seg.startColor.g))
+				if(!float.TryParse(rowData[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seg.startColor.g))
 					seg.startColor.g = 1;
 				
-				if(!float.TryParse(rowData[2], out seg.startColor.b))
+				if(!float.TryParse(rowData[2], NumberStyles.Float, CultureInfo.InvariantCulture, out seg.startColor.b))
 					seg.startColor.b = 1;
 				
 				seg.startColor.a = 1;
@@ -85,13 +85,13 @@ namespace DB
 				seg.startDirection = Vector3.down;
 			else{
 				
-				if(!float.TryParse(rowData[0], out seg.startDirection.x))
+				if(!float.TryParse(rowData[0], NumberStyles.Float, CultureInfo.InvariantCulture, out seg.startDirection.x))
 					seg.startDirection.x = 0;
 							 
-				if(!float.TryParse(rowData[1], out seg.startDirection.y))
+				if(!float.TryParse(rowData[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seg.startDirection.y))
 					seg.startDirection.y = -1;
 				
-				if(!float.TryParse(rowData[2], out seg.startDirection.z))
+				if(!float.TryParse(rowData[2], NumberStyles.Float, CultureInfo.InvariantCulture, out seg.startDirection.z))
 					seg.startDirection.z = 0;
 			}
 			
