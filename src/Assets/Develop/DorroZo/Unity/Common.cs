@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using LanteTra.UI;
 using UnityEngine;
 
@@ -44,8 +45,8 @@ namespace LanteTra.Tools.Unity
 
                 try
                 {
-                    curve.AddKey(new Keyframe(float.Parse(parts[0]), float.Parse(parts[1]),
-                        float.Parse(parts[2]), float.Parse(parts[3])));
+                    curve.AddKey(new Keyframe(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture),
+                        float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture)));
                 }
                 catch
                 {
@@ -64,8 +65,8 @@ namespace LanteTra.Tools.Unity
 
             for (int i = 0; i < keys.Length; i++)
             {
-                builder.Append(keys[i].time).Append(":").Append(keys[i].value).Append(":")
-                    .Append(keys[i].inTangent).Append(":").Append(keys[i].outTangent);
+                builder.Append(keys[i].time.ToString(CultureInfo.InvariantCulture)).Append(":").Append(keys[i].value.ToString(CultureInfo.InvariantCulture)).Append(":")
+                    .Append(keys[i].inTangent.ToString(CultureInfo.InvariantCulture)).Append(":").Append(keys[i].outTangent.ToString(CultureInfo.InvariantCulture));
 
                 if (i < keys.Length - 1) builder.Append(";");
             }
