@@ -380,7 +380,7 @@ namespace DB.GUI.Garage.Painting
 				previewNext[overlastIndex-1].SetDesappearProgress(0f);
 
 				previewNext[overlastIndex] = overlastNext.SetPaint(paintSet[(currentPaintIndex+overlastIndex+1)%count])
-					.SetTargetOffset(1);
+					.SetTargetOffset(overlastIndex+1);
 
 
 				overlastIndex = previewPrev.Length-1;
@@ -602,6 +602,9 @@ namespace DB.GUI.Garage.Painting
 
 		void SampleTap(Element sender, Event evnt)
 		{
+			if(routine != RoutineType.idle)
+				return;
+
 			Swap(((PaintPrewiew)sender).targetOffset);
 		}
 
