@@ -519,6 +519,9 @@ namespace DB.GUI.Garage.Styling
 
         void SampleTap(Element sender, LanteTra.UI.Event evnt)
         {
+            if (routine != RoutineType.idle)
+                return;
+
             Swap((sender as VariantPreview).targetOffset);
         }
 
