@@ -73,7 +73,8 @@ namespace DB.GUI.Autosalon {
 		{
 			base.Remove();
 
-			environment.GetCamera().ContinueRendering();
+			if(environment.GetCamera() != null)
+				environment.GetCamera().ContinueRendering();
 		}
 	}
 
