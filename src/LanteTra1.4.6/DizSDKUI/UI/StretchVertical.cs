@@ -100,6 +100,9 @@ namespace LanteTra.UI
 					if ( cap.type == SUnit.pixel )
 							y /= pTex.height;
 
+					if ( rect.unitType == SUnit.pixel )
+							rect = new StyleRect( rect.left / pTex.width, (pTex.height - rect.top) / pTex.height, rect.right / pTex.width, (pTex.height - rect.bottom) / pTex.height, SUnit.uv );
+
 					sUV[0] = new Vector2( rect.left, rect.top );
 					sUV[1] = new Vector2( rect.right, rect.top );
 					sUV[2] = new Vector2( rect.left, rect.top-y );
