@@ -125,6 +125,18 @@ namespace Game.Tests
 			Assert.Equal(1000, PlayerState.silver);
 		}
 
+		// the booster storage's page dots: one tapped after another each turn the pages (the tier's boosters)
+		[Fact]
+		public void BoosterPagesTurnByTheirDotsOneAfterAnother()
+		{
+			StartInGarage("\"player\":{\"level\":3}");
+			var boosters = OpenStorage<DB.GUI.Garage.Storage.Boosters.BoostersTB>(1);
+			var pages = First<LanteTra.UI.Advanced.PageSlider>(boosters.container);
+			var dots = All<TexturedRect>(First<DB.GUI.PageSwitcher>(boosters.container));
+			Assert.True(TapUntil(dots[1], () => pages.curentPageIndex == 1));
+			Assert.True(TapUntil(dots[2], () => pages.curentPageIndex == 2));
+		}
+
 		// J27: the premium shop from the bottom bar: gold to silver, a resource at the market's price, a chest for gold
 		[Fact]
 		public void PremiumShopConvertsGoldAndSellsResourcesAndChests()
