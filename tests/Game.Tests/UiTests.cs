@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Reflection;
 using LanteTra.UI;
 using UnityEngine;
@@ -67,6 +68,29 @@ namespace Game.Tests
 			Frame(gui);
 			Assert.Null(tapped);
 			Assert.Equal(1, titleTaps);
+		}
+
+		// a phone set to Russian (decimal comma): a style's decimals, written in the code or made from its numbers, lay out as on others
+		[Fact]
+		public void StylesLayOutTheSameOnADecimalCommaPhone()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+			try
+			{
+				StartGuiCamera();
+				var gui = new LanteTra.UI.GUI(new LanteTra.Environment());
+				float sh = Screen.height;
+				var panel = new LanteTra.UI.Rect().Style("width:" + (3 * 0.05f) + "sh;height:0.25sh;left:0.1sh;top:0px;").AppendTo(gui.rootNode);
+				Frame(gui);
+				Assert.Equal(0.15f * sh, panel.v2Size.x, 0.5f);
+				Assert.Equal(0.25f * sh, panel.v2Size.y, 0.5f);
+				Assert.InRange(panel.v2Position.x, 0.1f * sh - 1, 0.1f * sh + 1);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 	}
 }
