@@ -331,7 +331,7 @@ namespace DB.Cars
 				stream.Append ("\"drag\":[");
 				for (int i = 0; i < 6; i++) {
 					if(i != 0) stream.Append(',');
-					stream.Append (historyDragTime[i]);
+					stream.Append (historyDragTime[i].ToString (System.Globalization.CultureInfo.InvariantCulture));
 				}
 				stream.Append (']');
 			}
