@@ -174,6 +174,20 @@ namespace Game.Tests
 			Assert.Equal(0.5f, Config.audio.music, 2);
 		}
 
+		// J29 on a device whose culture writes a decimal comma (a Russian phone): the saved levels stay JSON
+		[Fact]
+		public void AudioLevelsAreSavedAsJsonOnADecimalCommaDevice()
+		{
+			GameRun.StartWithSave("{\"common\":{\"version\":1015},\"quest\":{\"list\":[],\"compl\":[2]},\"cfg\":{\"audio\":{\"music\":0.5}}}");
+			OpenMenu();
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+			try { Escape(); }
+			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+			UnityEngine.Application.quitRequested = false;
+			Assert.Contains("\"audio\":{\"music\":0.5,", GameRun.SavedText());
+		}
+
 		// J30: the cloud tile saves to Google Play; another device of the player takes the cloud copy
 		[Fact]
 		public void CloudSaveIsTakenOnAnotherDevice()
