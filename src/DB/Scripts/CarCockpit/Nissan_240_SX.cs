@@ -116,11 +116,11 @@ namespace DB.Cars.Cockpit
 			
 			angle = -100f + (200f * ratio);
 			
-			ratioArrow.localRotation = Quaternion.AngleAxis( angle, cocpitTransform.rotation * rotationAxis) * baseRotation;
+			ratioArrow.localRotation = Quaternion.AngleAxis( angle, rotationAxis) * baseRotation;
 			
 			angle = -100f + (200f * maxspeed);
 			
-			speedArrow.localRotation = Quaternion.AngleAxis( angle, cocpitTransform.rotation * rotationAxis) * baseRotation;
+			speedArrow.localRotation = Quaternion.AngleAxis( angle, rotationAxis) * baseRotation;
 		}
 	}
 }
