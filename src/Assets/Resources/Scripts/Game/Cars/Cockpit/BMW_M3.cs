@@ -82,9 +82,9 @@ namespace DB.Cars.Cockpit
 			float speed = phisics.velocity.z / 55.55f;
 
 			angle = -103f + 206 * rpm;
-			ratioArrow.localRotation = Quaternion.AngleAxis(angle, cocpitTransform.rotation * rotationAxis) * baseRotation;
+			ratioArrow.localRotation = Quaternion.AngleAxis(angle, rotationAxis) * baseRotation;
 			angle = -133f + 266 * speed;
-			speedArrow.localRotation = Quaternion.AngleAxis(angle, cocpitTransform.rotation * rotationAxis) * baseRotation;
+			speedArrow.localRotation = Quaternion.AngleAxis(angle, rotationAxis) * baseRotation;
 		}
 	}
 }
