@@ -107,6 +107,20 @@ namespace Game.Tests
 			Assert.Equal(gold, PlayerState.gold);
 		}
 
+		// J25 with every paint tier opened by the collection (260 paints): the chest's paint card is shown with the others
+		[Fact]
+		public void ChestCardsAreAllShownWithThePaintCollectionComplete()
+		{
+			StartInGarage("\"player\":{\"level\":3},\"chests\":{\"slots\":[{\"type\":1,\"seed\":2,\"tier\":1,\"state\":4}]},\"collections\":{\"list\":[260]}");
+			var cards = Chest.Create(ChestType.small, 2, 1).CreateContent();
+			Assert.Contains(cards, c => c is DB.Cards.CollectionItemCard);
+			ChestsTB chests = OpenStorage<ChestsTB>(0);
+			var before = DB.GUI.Chests.ChestOpening.current;
+			Assert.True(TapUntil(First<Button_Green>(chests.container), () => DB.GUI.Chests.ChestOpening.current != before));
+
+			Assert.True(GameRun.RunUntil(() => All<DB.GUI.BigCard>(root).Count == cards.Count, 10));
+		}
+
 		// J26: a special booster is made from three normal ones and silver, from its info window
 		[Fact]
 		public void BoosterIsCraftedFromItsRecipe()
