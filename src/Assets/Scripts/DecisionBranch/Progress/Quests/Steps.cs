@@ -286,7 +286,7 @@ namespace DB.Progress.Quests
                         this.Complited();
                     }
                     else
-                        progress = (bestTime - startTime) / (targetTime - startTime);
+                        progress = Math.Max(0f, (bestTime - startTime) / (targetTime - startTime));
                 }
             }
             
