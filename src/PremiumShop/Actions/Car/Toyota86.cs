@@ -81,7 +81,7 @@ namespace DB.PremiumShop.Actions.Car
 					{
 						if( windowContainer.removed ) return;
 
-						if( loading ) button.Disable( false );
+						if( loading && s == StoreInitializationState.success ) button.Disable( false );
 
 						if( s == StoreInitializationState.success )
 						{
