@@ -67,7 +67,7 @@ namespace DB.PremiumShop.Actions.Pack
 					{
 						if( windowContainer.removed ) return;
 
-						if( loading ) button.Disable( false );
+						if( loading && s == StoreInitializationState.success ) button.Disable( false );
 
 						if( s == StoreInitializationState.success )
 						{
