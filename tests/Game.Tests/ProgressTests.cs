@@ -123,6 +123,20 @@ namespace Game.Tests
 			Assert.Equal(3, Statistics.resources.reources_earn_all);
 		}
 
+		// an achievement's count is kept in the save and goes on after a restart (Winner, the first in the list: 100 wins)
+		[Fact]
+		public void AchievementCountGoesOnAfterARestart()
+		{
+			StartInGarage();
+			Func<Dictionary<string, object>, int> wins = json => json.GetJSON("achivements").GetArray("list").GetJSON(0).GetInt("count");
+			RaceEnded(true);
+			GameProgress.ForseSave(); // as a race's end saves
+			RestartWhenSaved(json => wins(json) == 1);
+			RaceEnded(true);
+			GameProgress.ForseSave();
+			Assert.True(GameRun.RunUntil(() => wins(Saved()) == 2, 600));
+		}
+
 		[Fact]
 		public void J23_QuestStepAdvancedByARaceThenFinishedFromTheQuestScreen()
 		{
