@@ -82,7 +82,7 @@ namespace Game.Tests
 			return buttons[index];
 		}
 
-		// J1: a system language the game has no texts for asks for one; the main menu's tile restarts in another
+		// a system language the game has no texts for asks for one; the main menu's tile restarts in another
 		[Fact]
 		public void UnknownSystemLanguageAsksForOneAndTheMenuTileRestartsInAnother()
 		{
@@ -109,7 +109,7 @@ namespace Game.Tests
 			Assert.Equal("В гараж", Localization.GetString("mainMenu.toGarage"));
 		}
 
-		// J2: Google Play refuses, the sign-in screen offers the local save; its profile is kept in its own folder
+		// Google Play refuses, the sign-in screen offers the local save; its profile is kept in its own folder
 		[Fact]
 		public void RefusedGooglePlaySignInLetsThePlayerChooseTheLocalSave()
 		{
@@ -131,7 +131,7 @@ namespace Game.Tests
 			Assert.False(Directory.Exists(Path.Combine(persistent, "google")));
 		}
 
-		// J3: escape on the main menu saves and quits; the profile tile's logout goes back to the sign-in screen
+		// escape on the main menu saves and quits; the profile tile's logout goes back to the sign-in screen
 		[Fact]
 		public void QuitSavesAndLogoutGoesBackToSignIn()
 		{
@@ -148,7 +148,7 @@ namespace Game.Tests
 			Assert.Equal("undef", UnityEngine.PlayerPrefs.GetString("authMethod", null));
 		}
 
-		// J29: the settings page's music slider; the level is saved in the profile's cfg and loaded after a restart
+		// the settings page's music slider; the level is saved in the profile's cfg and loaded after a restart
 		[Fact]
 		public void SettingsKeepTheAudioLevelsInTheProfile()
 		{
@@ -174,7 +174,7 @@ namespace Game.Tests
 			Assert.Equal(0.5f, Config.audio.music, 2);
 		}
 
-		// J29 on a device whose culture writes a decimal comma (a Russian phone): the saved levels stay JSON
+		// the audio levels saved on a device whose culture writes a decimal comma (a Russian phone): the saved levels stay JSON
 		[Fact]
 		public void AudioLevelsAreSavedAsJsonOnADecimalCommaDevice()
 		{
@@ -188,7 +188,7 @@ namespace Game.Tests
 			Assert.Contains("\"audio\":{\"music\":0.5,", GameRun.SavedText());
 		}
 
-		// J30: the cloud tile saves to Google Play; another device of the player takes the cloud copy
+		// the cloud tile saves to Google Play; another device of the player takes the cloud copy
 		[Fact]
 		public void CloudSaveIsTakenOnAnotherDevice()
 		{
@@ -219,7 +219,7 @@ namespace Game.Tests
 			}
 		}
 
-		// J31: the rate window as the city map opens it once its cooldown has passed (the map itself waits for its
+		// the rate window as the city map opens it once its cooldown has passed (the map itself waits for its
 		// bundles): it starts a new cooldown, and rating opens the store's page
 		[Fact]
 		public void RateWindowStartsItsCooldownAndOpensTheStore()

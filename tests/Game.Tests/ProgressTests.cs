@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// the character menu: perks, statistics, quests, level-up (J21 to J24)
+	// the character menu: perks, statistics, quests, level-up
 	public class ProgressTests
 	{
 		// a player in the garage: one car, the training done, every garage partition open; extra sections as a test needs
@@ -74,7 +74,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J21_PerkLearnedWithSkillPointsRaisesFuelCapacity()
+		public void PerkLearnedWithSkillPointsRaisesFuelCapacity()
 		{
 			StartInGarage("", "\"player\":{\"fuel\":8},\"perks\":{\"point\":2}");
 			Assert.Equal(8, PlayerState.maxFuel);
@@ -98,7 +98,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J22_StatisticAndAchievementShowTheNumbersOfARace()
+		public void StatisticAndAchievementShowTheNumbersOfARace()
 		{
 			StartInGarage();
 			var gui = GameRun.Current<DB.Environments.OwnerGarage>().garageGUI;
@@ -138,7 +138,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J23_QuestStepAdvancedByARaceThenFinishedFromTheQuestScreen()
+		public void QuestStepAdvancedByARaceThenFinishedFromTheQuestScreen()
 		{
 			// quest 315: seven random races won in a row, six of them done
 			StartInGarage("{\"id\":315,\"step\":[{\"cnt\":6}]}");
@@ -164,7 +164,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J24_ExperienceLevelsUpAndPaysTheLevelRewards()
+		public void ExperienceLevelsUpAndPaysTheLevelRewards()
 		{
 			StartInGarage();
 			int silver = PlayerState.silver, gold = PlayerState.gold;

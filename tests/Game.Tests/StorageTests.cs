@@ -78,7 +78,7 @@ namespace Game.Tests
 			GameRun.RunUntil(() => false, 1);
 		}
 
-		// J25: a small chest in a slot is opened, boosted by an ad and with gold, taken; its cards stay after a restart
+		// a small chest in a slot is opened, boosted by an ad and with gold, taken; its cards stay after a restart
 		[Fact]
 		public void ChestInTheStorageOpensIsBoostedAndItsCardsAreKept()
 		{
@@ -107,7 +107,7 @@ namespace Game.Tests
 			Assert.Equal(gold, PlayerState.gold);
 		}
 
-		// J25 with every paint tier opened by the collection (260 paints): the chest's paint card is shown with the others
+		// a chest opened with every paint tier opened by the collection (260 paints): the chest's paint card is shown with the others
 		[Fact]
 		public void ChestCardsAreAllShownWithThePaintCollectionComplete()
 		{
@@ -121,7 +121,7 @@ namespace Game.Tests
 			Assert.True(GameRun.RunUntil(() => All<DB.GUI.BigCard>(root).Count == cards.Count, 10));
 		}
 
-		// J26: a special booster is made from three normal ones and silver, from its info window
+		// a special booster is made from three normal ones and silver, from its info window
 		[Fact]
 		public void BoosterIsCraftedFromItsRecipe()
 		{
@@ -151,7 +151,7 @@ namespace Game.Tests
 			Assert.True(TapUntil(dots[2], () => pages.curentPageIndex == 2));
 		}
 
-		// J27: the premium shop from the bottom bar: gold to silver, a resource at the market's price, a chest for gold
+		// the premium shop from the bottom bar: gold to silver, a resource at the market's price, a chest for gold
 		[Fact]
 		public void PremiumShopConvertsGoldAndSellsResourcesAndChests()
 		{
@@ -184,7 +184,7 @@ namespace Game.Tests
 			Assert.Equal(875 - price, PlayerState.gold);
 		}
 
-		// J28: an offer past its time (the NSX) is gone; a limited offer (the GT86 package) goes through the store, which
+		// an offer past its time (the NSX) is gone; a limited offer (the GT86 package) goes through the store, which
 		// answers unpaid: nothing is granted
 		[Fact]
 		public void LimitedOfferGoesThroughTheStoreAndUnpaidGrantsNothing()
