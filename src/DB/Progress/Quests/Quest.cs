@@ -412,7 +412,7 @@ namespace DB.Progress.Quests
 				case QuestID.region_2_ExpertShifting:
 					return new Region_2.ExpertShifting();
 				case QuestID.region_2_Collector:
-					return new Region_2.Сollector();
+					return new Region_2.Collector();
 				case QuestID.region_2_Perfectionist:
 					return new Region_2.Perfectionist();
 				case QuestID.region_2_Handicap:

@@ -3,9 +3,9 @@ using DB.Progress.Rewards;
 
 namespace DB.Progress.Quests.Region_2
 {
-    public class Сollector : VisibleQuest
+    public class Collector : VisibleQuest
     {
-        public Сollector()
+        public Collector()
             : base(QuestID.region_2_Collector, QuestType.important)
         {
             SetName("quest.name.region_2.collector");
