@@ -69,7 +69,7 @@ namespace DB.GUI
       typesHolder[3].center  = new ScreenHeight( sideLabelOffset );
       typesHolder[4].Hide().center  = new ScreenHeight( sideLabelOffset );
 
-      OnFingerDrag( FingerВкфп );
+      OnFingerDrag( FingerDrag );
 
       routine = Routine.idle;
 
@@ -152,7 +152,7 @@ namespace DB.GUI
     private bool _locked;
     public  bool locked { get { return _locked; } set { _locked = value; } }
 
-    private void FingerВкфп( Element sender, LanteTra.UI.Event evnt )
+    private void FingerDrag( Element sender, LanteTra.UI.Event evnt )
     {
       if( _locked == true ) return;
 
