@@ -1434,7 +1434,7 @@ namespace DB.Cars
 				pilotTransform = pilotGO.transform;
 				pilotTransform.parent = partsHolderTransform;
 				
-				PilotParamsParams pilotParams = prefab.pilotParams;
+				PilotParams pilotParams = prefab.pilotParams;
 				pilotTransform.localPosition = pilotParams.position;
 			}
 			else

@@ -1261,7 +1261,7 @@ namespace DB
             #region Cockpit Effect
             CockpitCameraParams _cockpitCameraPosition;
             CockpitHandsParams _cockpitHandsParams;
-            PilotParamsParams _pilotParams;
+            PilotParams _pilotParams;
 
             public CockpitCameraParams cockpitCameraPosition
             {
@@ -1272,7 +1272,7 @@ namespace DB
             {
                 get { return _cockpitHandsParams; }
             }
-            public PilotParamsParams pilotParams
+            public PilotParams pilotParams
             {
                 get { return _pilotParams; }
             }

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace DB.Cars
 {
 	// filled by CarPrefab from "pltShrd"
-	public struct PilotParamsParams
+	public struct PilotParams
 	{
 		public Vector3 position;
 	}
