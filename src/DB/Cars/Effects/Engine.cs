@@ -125,8 +125,8 @@ namespace DB.Cars.Effects
             engineEmitter[1] = this.sourceObject.AddComponent<AudioSource>();
             engineEmitter[0].enabled = false;
             engineEmitter[1].enabled = false;
-            SetSetEngineProperty(engineEmitter[0]);
-            SetSetEngineProperty(engineEmitter[1]);
+            SetEngineProperty(engineEmitter[0]);
+            SetEngineProperty(engineEmitter[1]);
             
 
             //Engine
@@ -164,7 +164,7 @@ namespace DB.Cars.Effects
                     engineBurbles[i].Enable();
         }
 
-        private void SetSetEngineProperty(AudioSource source)
+        private void SetEngineProperty(AudioSource source)
         {
             if (spatialBendCurve == null)
             {
