@@ -75,7 +75,7 @@ namespace LanteTra.UI
     /// <summary>
     /// Система кэширования объектов
     /// </summary>
-    public static void PrepareToToReload()
+    public static void PrepareToReload()
     {
       foreach (var obj in objectsCash) obj.Remove();
       objectsCash.Clear();
