@@ -80,7 +80,7 @@ namespace DB.Race
 
 		#region Reward event
 
-		public event RewardProcessingProcessing onRewardProcessing;
+		public event RewardItemProcessing onRewardProcessing;
 
 		public void RewardProcessing(ref RewardItem reward)
 		{
