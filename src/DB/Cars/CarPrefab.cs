@@ -1093,7 +1093,7 @@ namespace DB
 
                         if (item.condition.Check())
                         {
-                            var param = (DriveNitrous)item.param;
+                            var param = item.param;
 
                             p.time += param.time;
                             p.torque += param.torque;
@@ -1101,7 +1101,7 @@ namespace DB
                         }
                     }
 
-                    return (DriveNitrous)p;
+                    return p;
                 }
                 else {
                     return new DriveNitrous();
