@@ -748,8 +748,8 @@ namespace DB.Activty {
 		private static int _currentRegion;
 		public static int regionsOpened { get { return _regionsOpened; } }
 		public static int currentRegion { get { return _currentRegion; } set { _currentRegion = value; } }
-		public static void Migration(Dictionary<string, object> root, int toToVersion) {
-			switch (toToVersion) {
+		public static void Migration(Dictionary<string, object> root, int toVersion) {
+			switch (toVersion) {
 				case 1010: {
 						root["opened"] = 1;
 						root["current"] = 0;

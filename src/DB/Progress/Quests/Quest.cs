@@ -247,9 +247,9 @@ namespace DB.Progress.Quests
 
         
 
-        public static void Migration(Dictionary<string, object> root, int toToVersion)
+        public static void Migration(Dictionary<string, object> root, int toVersion)
         {
-            switch (toToVersion)
+            switch (toVersion)
             {
                 case 1013://удалить задания "до конца обучения"
                     List<object> list = root.GetArray("list");
