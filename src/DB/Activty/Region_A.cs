@@ -45,7 +45,7 @@ namespace DB.Activty
         {
             if (car.prefab.carClass == CarClass.A)
                 return true;
-            if (targetActivity is Activity_Boss && car.prefab.model == 4)
+            if (targetActivity is Activity_Boss && car.prefab.model == Physic.Car.ModelsID.TOYOTA_CELICA)
                 return true;
             return false;
         }

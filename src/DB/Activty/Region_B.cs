@@ -50,7 +50,7 @@ namespace DB.Activty
         {
             if (car.prefab.carClass == CarClass.A || car.prefab.carClass == CarClass.B)
                 return true;
-            if (targetActivity is Activity_Boss && car.prefab.model == 40)
+            if (targetActivity is Activity_Boss && car.prefab.model == Physic.Car.ModelsID.BMW_M3)
                 return true;
             return false;
         }
