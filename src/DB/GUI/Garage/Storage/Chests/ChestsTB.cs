@@ -58,7 +58,7 @@ namespace DB.GUI.Garage.Storage.Chests
 
 		private void CreateChestsSlots()
 		{
-			slots = new ChestContainer[4];
+			slots = new ChestContainer[Chest.Chest.slotCount];
 			Element slotsContainer = new LanteTra.UI.Rect().Style("width:1.25sh;height:0.4210sh;z-index:10;color:#fff2;top:0.19sh;center:0px;").AppendTo(container);
 
 			float slotWidth = 0;
@@ -74,7 +74,7 @@ namespace DB.GUI.Garage.Storage.Chests
 				slotsContainer.width = new Unit(1.25f*screenHeight);
 			}
 
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < Chest.Chest.slotCount; i++)
 			{
 				ChestContainer container = new ChestContainer(Chest.Chest.GetSlotState(i), Slot_onSelect).AppendTo(slotsContainer).Style("top:3px;") as ChestContainer;
 				container.left = new Unit(slotWidth * i + 3);
@@ -248,7 +248,7 @@ namespace DB.GUI.Garage.Storage.Chests
 
 		private void SlotStateChanged(ChestSlot obj)
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < Chest.Chest.slotCount; i++)
 			{
 				slots[i].UpdateSlotState();
 			}
