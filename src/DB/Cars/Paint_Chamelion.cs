@@ -17,11 +17,11 @@ namespace DB.Cars
         {
             if (material == null)
             {
-                _material = new Material(shaderCach[5]);
+                _material = new Material(shaderCach[(int)MaterialShader.chamelion]);
             }
             else
             {
-                _material.shader = shaderCach[5];
+                _material.shader = shaderCach[(int)MaterialShader.chamelion];
             }
 
             material.SetTexture("_Falloff", LockTexture(textureName));

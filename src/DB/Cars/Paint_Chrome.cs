@@ -14,11 +14,11 @@ namespace DB.Cars
         {
             if (material == null)
             {
-                _material = new Material(shaderCach[6]);
+                _material = new Material(shaderCach[(int)MaterialShader.chrome]);
             }
             else
             {
-                _material.shader = shaderCach[6];
+                _material.shader = shaderCach[(int)MaterialShader.chrome];
             }
 
             material.SetColor("_baseColor", baseColor);

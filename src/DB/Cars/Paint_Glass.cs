@@ -14,11 +14,11 @@ namespace DB.Cars
         {
             if (material == null)
             {
-                _material = new Material(shaderCach[20]);
+                _material = new Material(shaderCach[(int)MaterialShader.glass]);
             }
             else
             {
-                _material.shader = shaderCach[20];
+                _material.shader = shaderCach[(int)MaterialShader.glass];
             }
             material.SetColor("_baseColor", baseColor);
 

@@ -14,11 +14,11 @@ namespace DB.Cars
         {
             if (material == null)
             {
-                _material = new Material(shaderCach[0]);
+                _material = new Material(shaderCach[(int)MaterialShader.gloss]);
             }
             else
             {
-                _material.shader = shaderCach[0];
+                _material.shader = shaderCach[(int)MaterialShader.gloss];
             }
             material.SetColor("_baseColor", baseColor);
 

@@ -17,12 +17,12 @@ namespace DB.Cars
         {
             if (material == null)
             {
-                _material = new Material(shaderCach[2]);
+                _material = new Material(shaderCach[(int)MaterialShader.mate]);
 
             }
             else
             {
-                _material.shader = shaderCach[2];
+                _material.shader = shaderCach[(int)MaterialShader.mate];
             }
 
             material.SetTexture("_Falloff", LockTexture(textureName));

@@ -17,11 +17,11 @@ namespace DB.Cars
         {
             if (material == null)
             {
-                _material = new Material(shaderCach[4]);
+                _material = new Material(shaderCach[(int)MaterialShader.pearl]);
             }
             else
             {
-                _material.shader = shaderCach[4];
+                _material.shader = shaderCach[(int)MaterialShader.pearl];
             }
 
             material.SetTexture("_Falloff", LockTexture(textureName));

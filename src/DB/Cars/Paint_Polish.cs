@@ -14,11 +14,11 @@ namespace DB.Cars
         {
             if (material == null)
             {
-                _material = new Material(shaderCach[1]);
+                _material = new Material(shaderCach[(int)MaterialShader.polish]);
             }
             else
             {
-                _material.shader = shaderCach[1];
+                _material.shader = shaderCach[(int)MaterialShader.polish];
             }
             material.SetColor("_baseColor", baseColor);
 
