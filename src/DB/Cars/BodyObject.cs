@@ -34,7 +34,7 @@ namespace DB.Cars
 				DevTools.Report("Asset " + car.prefab.assetPath + ":" + name, " ", ReportLevel.warning);
 				return;
 			}
-			GameObject inst = GameObject.Instantiate(newBody) as GameObject;
+			GameObject inst = GameObject.Instantiate(newBody);
 			if (gameObject != null)
 			{
 				GameObject.Destroy(gameObject);

@@ -16,7 +16,7 @@ namespace DB.Cars
 		{
 			car=carPhysic;
 			emmiter=Resources.Load("misc/burnoutRand") as GameObject;
-			emmiter=GameObject.Instantiate(emmiter) as GameObject;
+			emmiter=GameObject.Instantiate(emmiter);
 			emmiter2=GameObject.Instantiate<GameObject>(emmiter);
 
 			Transform t=emmiter.transform;

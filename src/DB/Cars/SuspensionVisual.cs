@@ -264,7 +264,7 @@ namespace DB.Cars
 			diskBlur = diskGO.transform.Find("blur").gameObject;
 			diskHide = diskGO.transform.Find("hide").gameObject;
 			
-			Material mat = Object.Instantiate(disk.paint.material) as Material;
+			Material mat = Object.Instantiate(disk.paint.material);
 			mat.renderQueue = mat.renderQueue + 10;
 			mat.SetInt("_MySrcMode", 5);//sourceBlend
 			//4 - one minus destcolor

@@ -57,7 +57,7 @@ namespace DB.Cars.Effects
 
 		public void RegisterEmitter(GameObject dummy)
 		{
-			var go = GameObject.Instantiate(effectPrefab) as GameObject;
+			var go = GameObject.Instantiate(effectPrefab);
 			var tr = go.transform;
 			tr.parent = dummy.transform;
 			tr.localPosition = Vector3.zero;

@@ -117,7 +117,7 @@ namespace DB.GUI.Chests
 
         void CreateChestStudio()
         {
-            studioGO = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("models/chest/studio")) as GameObject;
+            studioGO = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("models/chest/studio"));
             Transform studioTransform = studioGO.transform;
 
             studioTransform.position = Vector3.zero;

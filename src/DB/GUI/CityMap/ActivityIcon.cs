@@ -55,7 +55,7 @@ namespace DB.GUI.CityMap
 			this.ladderActivity = activity;
 			this.region = region;
 			Atlas atlas = Environments.MapViewNew.mapAtlas;
-			label = new Label(new Unit(0.047f, SUnit.screenHeight), TextAlign.center, TextVAlign.top) as Label;
+			label = new Label(new Unit(0.047f, SUnit.screenHeight), TextAlign.center, TextVAlign.top);
 			label.SDF_Effect_DropShadow(new Color(0.7137f, 0.9764f, 1, 0.31f), 0.1f, 0.33f).SetColorFilling(Color.white, new Color(0.55F, 0.75F, 0.98F), FontColorFilling.verticalGradient).Style("width:100%;height:0.045sh;bottom:0.253sh;").AppendTo(this);
 			SetRaceName(Localization.GetString("activity.raceType.ladder"));
 			if(activity.complited)
@@ -276,7 +276,7 @@ namespace DB.GUI.CityMap
 			this.region = region;
 			activity_random = activity;
 			Atlas atlas = Environments.MapViewNew.mapAtlas;
-			label = new Label(new Unit(0.047f, SUnit.screenHeight), TextAlign.center, TextVAlign.top) as Label;
+			label = new Label(new Unit(0.047f, SUnit.screenHeight), TextAlign.center, TextVAlign.top);
 			label.SDF_Effect_DropShadow(new Color(0.7137f, 0.9764f, 1, 0.31f), 0.1f, 0.33f).SetColorFilling(Color.white, new Color(0.55F, 0.75F, 0.98F), FontColorFilling.verticalGradient).Style("width:100%;height:0.045sh;bottom:0.24sh;").AppendTo(this);
 			pin = new TexturedRect().SetSprite(atlas["activity.pin"], SpriteSetMode.textureAndSize).Style("center:0px;bottom:0px;").AppendTo(this) as TexturedRect;
 			background = new TexturedRect().SetSprite(atlas["activity.background"], SpriteSetMode.textureAndSize).Style("center:0px;bottom:0.08sh;").AppendTo(this) as TexturedRect;
