@@ -92,13 +92,13 @@ namespace LanteTra {
 							_current.Update();
 					}else {
 					if(transition.removeTarget) {
-							var exRemoved = (Environment)envStack.Pop();
+							var exRemoved = envStack.Pop();
 							exRemoved.Remove();
 					}
 					_current = transition.replaced;
 					if(_current == null) {
 						if(envStack.Count > 0) {
-							_current = (Environment)envStack.Pop();
+							_current = envStack.Pop();
 						} else {
 							DevTools.Report("Replace environment error", "Stack is empty",ReportLevel.critical);
 							return;

@@ -83,9 +83,9 @@ namespace DB.Physic {
 		// tensor update
 		public void UpdateTensor() {
 			// calculate inertia tensor
-			inertiaTensor.x = (float)(mass * (size.y * size.y + size.z * size.z) / 12f);
-			inertiaTensor.y = (float)(mass * (size.x * size.x + size.z * size.z) / 12f);
-			inertiaTensor.z = (float)(mass * (size.y * size.y + size.x * size.x) / 12f);
+			inertiaTensor.x = mass * (size.y * size.y + size.z * size.z) / 12f;
+			inertiaTensor.y = mass * (size.x * size.x + size.z * size.z) / 12f;
+			inertiaTensor.z = mass * (size.y * size.y + size.x * size.x) / 12f;
 		}
 
 		// up Get

@@ -221,7 +221,7 @@ namespace LanteTra.UI
                     Metrics.LogEvent("issue", new MetricEventParam[] {
                         new MetricEventParam("gui", new MetricEventParam[] {
                             new MetricEventParam("atlas", new MetricEventParam[] {
-                                new MetricEventParam("unloaded", (object)this.name)
+                                new MetricEventParam("unloaded", this.name)
                             })
                         })
                     });
@@ -235,7 +235,7 @@ namespace LanteTra.UI
                 Metrics.LogEvent("issue", new MetricEventParam[] {
                     new MetricEventParam("gui", new MetricEventParam[] {
                         new MetricEventParam("atlas", new MetricEventParam[] {
-                            new MetricEventParam("not_contain", (object)(this.name + ":" + name))
+                            new MetricEventParam("not_contain", this.name + ":" + name)
                         })
                     })
                 });

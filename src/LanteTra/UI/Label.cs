@@ -79,7 +79,7 @@ namespace LanteTra.UI
 			fontParams = TextParam.Default;
 			textMesh = new TextMesh();
 			textMesh.mesh = cashedObject.mesh;
-			this.font = font ?? Font.Get((string)null);
+			this.font = font ?? Font.Get(null);
 			
 			fontParams.charSize = size.value > 0 ? size : new Unit(this.font.sizeBase);
 			fontParams.align = align;
@@ -422,7 +422,7 @@ namespace LanteTra.UI
 			}
 			
 			if (_font == null)
-				_font = Font.Get((string)null);
+				_font = Font.Get(null);
 			
 			if (_text == string.Empty || _text == null)
 			{

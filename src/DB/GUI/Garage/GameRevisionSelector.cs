@@ -125,13 +125,13 @@ namespace DB.GUI.Garage
 
         string GetGameTimeString(int time)
         {
-            int dayCount = (int)(time / 86400);
-            int remainder = (int)(time % 86400);
+            int dayCount = time / 86400;
+            int remainder = time % 86400;
 
-            int hoursCount = (int)(remainder / 3600);
-            remainder = (int)(remainder % 3600);
+            int hoursCount = remainder / 3600;
+            remainder = remainder % 3600;
 
-            int minutesCount = (int)(remainder / 60);
+            int minutesCount = remainder / 60;
 
             StringBuilder sb = new StringBuilder(50);
 

@@ -31,19 +31,19 @@ public class Partition : LanteTra.UI.Rect
 		switch(this.partitionID)
 		{
 		case ShopPartition.gold:
-			Metrics.LogEvent("premShop", new MetricEventParam[]{new MetricEventParam("gold", (object)"show")});
+			Metrics.LogEvent("premShop", new MetricEventParam[]{new MetricEventParam("gold", "show")});
 			break;
 
 		case ShopPartition.chests:
-			Metrics.LogEvent("premShop", new MetricEventParam[]{new MetricEventParam("chest", (object)"show")});
+			Metrics.LogEvent("premShop", new MetricEventParam[]{new MetricEventParam("chest", "show")});
 			break;
 
 		case ShopPartition.resources:
-			Metrics.LogEvent("premShop", new MetricEventParam[]{new MetricEventParam("resources", (object)"show")});
+			Metrics.LogEvent("premShop", new MetricEventParam[]{new MetricEventParam("resources", "show")});
 			break;
 
 		case ShopPartition.silver:
-			Metrics.LogEvent("premShop", new MetricEventParam[]{new MetricEventParam("silver", (object)"show")});
+			Metrics.LogEvent("premShop", new MetricEventParam[]{new MetricEventParam("silver", "show")});
 			break;
 		}
 	}

@@ -160,7 +160,7 @@ namespace DB.Progress.Perks {
         }
 
         void RewardProcessing(ref RewardItem reward) {
-            reward.expa = (int)((float)reward.expa * 1.25f + 0.5f);
+            reward.expa = (int)(reward.expa * 1.25f + 0.5f);
         }
     }
 
@@ -176,7 +176,7 @@ namespace DB.Progress.Perks {
         }
 
         void RewardProcessing(ref RewardItem reward) {
-            reward.expa = (int)((float)reward.expa * 1.45f + 0.5f);
+            reward.expa = (int)(reward.expa * 1.45f + 0.5f);
         }
     }
 
@@ -192,7 +192,7 @@ namespace DB.Progress.Perks {
         }
 
         void RewardProcessing(ref RewardItem reward) {
-            reward.expa = (int)((float)reward.expa * 1.65f + 0.5f);
+            reward.expa = (int)(reward.expa * 1.65f + 0.5f);
         }
     }
 
@@ -244,7 +244,7 @@ namespace DB.Progress.Perks {
         }
 
         void RewardProcessing(ref RewardItem reward) {
-            reward.money = (int)((float)reward.money * 1.25f + 0.5f);
+            reward.money = (int)(reward.money * 1.25f + 0.5f);
         }
     }
 
@@ -260,7 +260,7 @@ namespace DB.Progress.Perks {
         }
 
         void RewardProcessing(ref RewardItem reward) {
-            reward.money = (int)((float)reward.money * 1.45f + 0.5f);
+            reward.money = (int)(reward.money * 1.45f + 0.5f);
         }
     }
 
@@ -276,7 +276,7 @@ namespace DB.Progress.Perks {
         }
 
         void RewardProcessing(ref RewardItem reward) {
-            reward.money = (int)((float)reward.money * 1.65f + 0.5f);
+            reward.money = (int)(reward.money * 1.65f + 0.5f);
         }
     }
 }

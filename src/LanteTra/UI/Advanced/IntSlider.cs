@@ -198,7 +198,7 @@ namespace LanteTra.UI.Advanced
 			
 			//Stretch
 			float capSize = spriteCapSize.value;
-			if ((int)spriteCapSize.type == (int)SUnit.px) {
+			if (spriteCapSize.type == SUnit.px) {
 				capSize = capSize / texture.width;
 			}
 			Vector2 v2UVLT = new Vector2(stretchSprite.uv.left, stretchSprite.uv.top);

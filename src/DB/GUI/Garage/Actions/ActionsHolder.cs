@@ -21,7 +21,7 @@ namespace DB.GUI.Garage.Actions
 			var list = ShopAction.actionList;
 			for (int i = 0; i < list.Count; i++)
 			{
-				var action = (ShopAction)list[i];
+				var action = list[i];
 				if(action != null && !action.silent)
 				{
 					AddAction(action);

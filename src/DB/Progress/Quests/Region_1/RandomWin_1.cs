@@ -264,7 +264,7 @@ namespace DB.Progress.Quests.Region_1
 			var cards = cardsScreen.cardsGUI;
 
 			if (PlayerState.gold < 20)
-				PlayerState.AddGold((int)(20 - PlayerState.gold));
+				PlayerState.AddGold(20 - PlayerState.gold);
 
 			foreach (var card in cards)
 			{

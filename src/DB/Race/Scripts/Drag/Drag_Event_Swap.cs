@@ -22,7 +22,7 @@ namespace DB.Race.Scripts.Drag
 		protected Activty.Activity_Event_Swap activitySwap;
 
 		public Drag_Event_Swap(Base race):base(race){
-			this.eventRace = (Base)race;
+			this.eventRace = race;
 			this.activitySwap = race.activity as Activty.Activity_Event_Swap;
 		}
 
