@@ -112,7 +112,7 @@ namespace DB.GUI.Chests
             currentGUI = currentEnvironment.gui;
             currentGUI.PushRoot();
 
-            TopBar gui = new TopBar(Environment.current, true);
+            new TopBar(Environment.current, true);
         }
 
         void CreateChestStudio()

@@ -89,7 +89,7 @@ namespace DB.Race.Drag
             heating = new TireHeating(member, wheelHeatingData);
 
             GUI.Cameras.BurnOut burnOut = new GUI.Cameras.BurnOut(member.physic, heating);
-            GUI.Race.Heating.TireHeating heatingGUI = new GUI.Race.Heating.TireHeating(this, heating, burnOut);
+            new GUI.Race.Heating.TireHeating(this, heating, burnOut);
             environment.cameraController = burnOut;
         }
 

@@ -45,7 +45,7 @@ namespace DB.GUI.Race.RaceEnded
 
         void CreateBaseGUI()
         {
-            var tp = new TopBar(this.race.environment, true);
+            new TopBar(this.race.environment, true);
 
             var cam3d = LanteTra.UI.GUI.active.camera3d;
             var screen = cam3d.CaptureScreenAndStopRendering(0);
