@@ -180,10 +180,7 @@ namespace Game.Tests
 		{
 			GameRun.StartWithSave("{\"common\":{\"version\":1015},\"quest\":{\"list\":[],\"compl\":[2]},\"cfg\":{\"audio\":{\"music\":0.5}}}");
 			OpenMenu();
-			var culture = System.Globalization.CultureInfo.CurrentCulture;
-			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
-			try { Escape(); }
-			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+			GameRun.OnDecimalCommaPhone(Escape);
 			UnityEngine.Application.quitRequested = false;
 			Assert.Contains("\"audio\":{\"music\":0.5,", GameRun.SavedText());
 		}

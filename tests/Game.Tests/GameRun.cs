@@ -90,6 +90,15 @@ namespace Game.Tests
 		}
 
 		// a finger put down on the middle of the element and lifted, a frame each (touches count from the bottom of the screen)
+		// runs it as on a phone set to Russian, whose culture writes and reads a decimal comma
+		public static void OnDecimalCommaPhone(Action play)
+		{
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+			try { play(); }
+			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+		}
+
 		public static void Tap(LanteTra.UI.Element e)
 		{
 			Vector2 p = e.v2Position + e.v2Size * 0.5f;

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Reflection;
 using LanteTra.UI;
 using UnityEngine;
@@ -74,9 +73,7 @@ namespace Game.Tests
 		[Fact]
 		public void StylesLayOutTheSameOnADecimalCommaPhone()
 		{
-			var culture = CultureInfo.CurrentCulture;
-			CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
-			try
+			GameRun.OnDecimalCommaPhone(() =>
 			{
 				StartGuiCamera();
 				var gui = new LanteTra.UI.GUI(new LanteTra.Environment());
@@ -86,11 +83,7 @@ namespace Game.Tests
 				Assert.Equal(0.15f * sh, panel.v2Size.x, 0.5f);
 				Assert.Equal(0.25f * sh, panel.v2Size.y, 0.5f);
 				Assert.InRange(panel.v2Position.x, 0.1f * sh - 1, 0.1f * sh + 1);
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
+			});
 		}
 	}
 }
