@@ -43,7 +43,7 @@ namespace LanteTra.Net.Request
 				for (int i = 0; i < wordInString; i++) {
 					byte chairToEncrypt = i < method.Length ? (byte)method [i] : (byte)0;
 					for (int j = 0; j < 4; j++) {
-						byte chairKey = (byte)((secret >> i * 8) & 0xFF);
+						byte chairKey = (byte)((secret >> j * 8) & 0xFF);
 						int shiftSize = reqId % 8;
 						chairKey = (byte)((chairKey << shiftSize) | (chairKey >> (8 - shiftSize)));
 						chairToEncrypt ^= chairKey;
