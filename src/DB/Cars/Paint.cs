@@ -99,13 +99,15 @@ namespace DB.Cars
         static MaterialCashEntry[][] materialCash;
         static Paint_Missed missedPaint;
         static PaintOpeningData[] openingSequence;
+        // the anodized paints stand after the chrome ones (#06), which are no partition of their own
+        const int anodizedSection = 7;
         #endregion
 
         #region properteis
         public Material material { get { return _material; } }
         public int sample { get { return _sampleID; } }
 
-        public PaintPartition paintPartition { get { return (PaintPartition)(_sampleID / 100); } }
+        public PaintPartition paintPartition { get { return _sampleID / 100 == anodizedSection ? PaintPartition.anodized : (PaintPartition)(_sampleID / 100); } }
         #endregion
 
         #region other
@@ -556,7 +558,7 @@ namespace DB.Cars
 
         public static MaterialCashEntry[] GetByType(PaintPartition partition)
         {
-            return materialCash[(int)partition];
+            return materialCash[partition == PaintPartition.anodized ? anodizedSection : (int)partition];
         }
 
         public static PartitionCost GetPaintCost(PaintPartition partition)
