@@ -73,6 +73,15 @@ namespace Game.Tests
 			Manager.Race_Ended(new DB.Race.Race(new Activity_Random(0)), new DB.Race.ProgressState { winner = winner });
 		}
 
+		// a drag race's start, raised as Drag_Base raises it when the lights turn green
+		static void Started(DB.Physic.Car.ShiftingState state)
+		{
+			var activity = new Activity_Random(0) { raceDefinition = RaceDefinition.drag_402 };
+			var race = new DB.Race.Drag.Drag_Random(activity, null);
+			Manager.Race_Begin(race);
+			typeof(DB.Race.Race).GetMethod("StartEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(race, new object[] { state });
+		}
+
 		[Fact]
 		public void PerkLearnedWithSkillPointsRaisesFuelCapacity()
 		{
@@ -182,11 +191,18 @@ namespace Game.Tests
 			Assert.Equal(1, Perk.GetAvailablePoints());
 		}
 
-		// an in-row step: a lost race resets its count; a finished step keeps its count whatever follows
+		// an in-row step: a lost race resets its count; a finished step keeps its count whatever follows; quest 316's best
+		// starts in a row start again after a poorer start
 		[Fact]
 		public void InRowStepResetsOnALossAndTheQuestCompletesOnce()
 		{
-			StartInGarage("{\"id\":315,\"step\":[{\"cnt\":5}]}");
+			StartInGarage("{\"id\":315,\"step\":[{\"cnt\":5}]},{\"id\":316,\"step\":[{\"cnt\":2}]}");
+			var starts = (DB.Progress.Quests.Incremental)Quest.GetExisting(QuestID.region_3_quest_316).steps[0];
+			Started(DB.Physic.Car.ShiftingState.best);
+			Assert.Equal(3, starts.correntCount);
+			Started(DB.Physic.Car.ShiftingState.good);
+			Assert.Equal(0, starts.correntCount);
+
 			var quest = Quest.GetExisting(QuestID.region_3_quest_315);
 			var step = (DB.Progress.Quests.Incremental)quest.steps[0];
 			RaceEnded(true);

@@ -51,6 +51,10 @@ namespace DB.Progress.Quests.Steps.Race
             {
                 IncrementCount(1);
             }
+            else if (atRow)
+            {
+                ResetValue();
+            }
         }
     }
 
