@@ -32,6 +32,7 @@ public class CarWash : Immovable{
 	public override void TakeReward(){
 		if(_ready){
 			_ready = false;
+			PlayerState.AddSilver(GetSumm(), CurrencyStream.unknown_In);
 			_nextReward = LanteTra.Application.localTime + 45;	
 		}
 	}
