@@ -54,6 +54,8 @@ namespace DB.Progress.Quests.Steps.Race
                 return;
             }
 
+            if (!CheckRaceLength(evnt.race.activity, lengthFilter)) return;
+
             if (evnt.race is Drag_Base && evnt.state.winner)
             {
                 SetTime(evnt.state.speed);
